@@ -1,0 +1,227 @@
+/*
+ * Draws one piece of chart text, either horizontally or turned a quarter turn for vertical labels.
+ * UpdateFormat rebuilds the native text format from boldness and font size, then measures the text
+ * to size the element. UpdatePosition then places the bounds from an anchor point and the two
+ * alignments. Drawing always ends in Draw, called unclipped by the base override or clipped
+ * through Render. The text format is owned here and released on every rebuild and on dispose.
+ */
+using System;
+using System.Drawing;
+using static StartupMarker;
+
+#nullable disable
+internal sealed class TextLabel : PointerTargetBase
+{
+  private Quad color;
+  private NativeHandle3 textFormat;
+  private bool vertical;
+  private bool bold;
+  private float anchorX;
+  private float anchorY;
+  private HorizontalAlign horizontalAlign = HorizontalAlign.Center;
+  private VerticalAlign verticalAlign = VerticalAlign.Top;
+  private int fontSize = 12;
+  private string text = string.Empty;
+
+  public TextLabel(LayoutElement.ElementContext context, string text, float x, float y, Quad color, bool bold, bool enabled, int order, HorizontalAlign horizontalAlign = HorizontalAlign.Center, VerticalAlign verticalAlign = VerticalAlign.Top, bool vertical = false, float padding = 20f, LineStyle style = LineStyle.Solid)
+    : base(context, enabled, order)
+  {
+    this.text = text;
+    this.vertical = vertical;
+    this.bold = bold;
+    this.horizontalAlign = horizontalAlign;
+    this.verticalAlign = verticalAlign;
+    this.anchorX = x;
+    this.anchorY = y;
+    this.color = color;
+    // Format must come first, because UpdatePosition reads the width and height that UpdateFormat
+    // measures.
+    this.UpdateFormat(padding, style);
+    this.UpdatePosition(x, y);
+  }
+
+  public TextLabel(LayoutElement.ElementContext context, string text, Quad color, bool bold, bool enabled, int order, HorizontalAlign horizontalAlign = HorizontalAlign.Center, VerticalAlign verticalAlign = VerticalAlign.Top, bool vertical = false)
+    : base(context, enabled, order)
+  {
+    this.text = text;
+    this.vertical = vertical;
+    this.bold = bold;
+    this.horizontalAlign = horizontalAlign;
+    this.verticalAlign = verticalAlign;
+    this.color = color;
+    // No position is set here, so the anchor stays at zero until SetOrigin is called.
+    this.UpdateFormat(20f, LineStyle.Solid);
+  }
+
+  public void SetEntrySource(Quad source) => this.color = source;
+
+  public string GetText() => this.text;
+
+  public void SetText(string value)
+  {
+    // Unchanged text returns early. Otherwise alignment is reapplied from anchorX and the current
+    // top, and the size measured by UpdateFormat is kept.
+    if (!(this.text != value))
+      return;
+    this.text = value;
+    this.UpdatePosition(this.anchorX, this.GetTop());
+  }
+
+  public void SetOrigin(PointF origin) => this.UpdatePosition(origin.X, origin.Y);
+
+  internal void SetFontSize(int size, float padding)
+  {
+    // Zero or negative sizes are ignored. A change also resets the line style to Solid.
+    if (size <= 0)
+      return;
+    this.fontSize = size;
+    this.UpdateFormat(padding, LineStyle.Solid);
+    this.UpdatePosition(this.anchorX, this.GetTop());
+  }
+
+  private void UpdateFormat(float padding, LineStyle style)
+  {
+    um weight = this.bold ? um.Bold : um.Normal;
+    // The previous format is disposed before a new one is created, so repeated rebuilds release
+    // each native format.
+    this.textFormat?.Dispose();
+    this.textFormat = (NativeHandle3) null;
+    this.textFormat = new NativeHandle3(this.Context.GetRenderer(), ObfuscatedStringCache.GetString(667386044), weight, bcz.Normal, (float) this.fontSize);
+    this.textFormat.SetShape(style);
+    this.textFormat.SetColor(agc.Black);
+    // Measuring uses a 500 by 500 layout box, which is released in finally even if reading its
+    // metrics throws.
+    NativeTextLayout layout = new NativeTextLayout(this.Context.GetRenderer(), this.text, this.textFormat, 500f, 500f);
+    try
+    {
+      int width = (int) Math.Ceiling((double) layout.GetParagraphFormat().pjg);
+      int height = (int) Math.Ceiling((double) layout.GetParagraphFormat().pji);
+      // Sizes are rounded up and padding always goes on the width. A vertical label swaps the
+      // measured sizes, so text measuring 60 by 16 gives width 16 plus padding and height 60.
+      this.SetWidth((this.vertical ? height : width) + padding);
+      this.SetHeight(this.vertical ? width : height);
+    }
+    finally
+    {
+      layout.Dispose();
+    }
+  }
+
+  private void UpdatePosition(float x, float y)
+  {
+    this.anchorX = x;
+    this.anchorY = y;
+    switch (this.horizontalAlign)
+    {
+      case HorizontalAlign.Left:
+        this.SetLeft(x);
+        break;
+      case HorizontalAlign.Right:
+        this.SetLeft(x - this.GetWidth());
+        break;
+      case HorizontalAlign.Center:
+      default:
+        // Centre alignment subtracts half the width, or a quarter for vertical labels. For
+        // example, width 80 at x 100 gives left 60, or 80 when vertical.
+        this.SetLeft(x - this.GetWidth() / (this.vertical ? 4f : 2f));
+        break;
+    }
+    switch (this.verticalAlign)
+    {
+      case VerticalAlign.Bottom:
+        this.SetTop(y - this.GetHeight());
+        break;
+      case VerticalAlign.Top:
+        // Top alignment puts the top at the anchor, moved down by 2 for vertical labels.
+        this.SetTop(y + (this.vertical ? 2f : 0.0f));
+        break;
+      case VerticalAlign.Center:
+      default:
+        this.SetTop(y - this.GetHeight() / 2f);
+        break;
+    }
+  }
+
+  /// <summary>
+  /// Draws with no clip and zero offsets.
+  /// </summary>
+  public override void __n889a231226ccbe3c44d18c25() => this.Draw(new LabelRect?(), 0.0f, 0.0f);
+
+  public void Render(LabelRect clip, float offsetY, float offsetX)
+  {
+    // The canvas call here is paired with the one in finally, so it is undone even if drawing
+    // throws.
+    this.Context.GetCanvas().qxl(clip, NativeBuffer2.PerPrimitive);
+    try
+    {
+      this.Draw(new LabelRect?(clip), offsetY, offsetX);
+    }
+    finally
+    {
+      this.Context.GetCanvas().qxm();
+    }
+  }
+
+  private void Draw(LabelRect? clip, float offsetY, float offsetX)
+  {
+    if (string.IsNullOrEmpty(this.text))
+      return;
+    if (this.vertical)
+    {
+      aup canvas = this.Context.GetCanvas();
+      MatrixValue previousTransform = canvas.qvw();
+      float x = this.GetLeft() + offsetX;
+      // The origin is the label's bottom-left corner plus the offsets. The 0, -1, 1, 0 terms swap
+      // the axes, which is why the layout box takes the height as its width and the width as its
+      // height.
+      float y = this.GetTop() + this.GetHeight() + offsetY;
+      MatrixValue rotation = new MatrixValue(0.0f, -1f, 1f, 0.0f, x, y);
+      this.Context.GetCanvas().qvx(rotation);
+      NativeTextLayout layout = new NativeTextLayout(this.Context.GetRenderer(), this.text, this.textFormat, this.GetHeight(), this.GetWidth());
+      try
+      {
+        zm brush = new zm(this.Context.GetCanvas(), this.color);
+        try
+        {
+          this.Context.GetCanvas().qvo(new PackedPoint(0.0f, 0.0f), layout, brush);
+        }
+        finally
+        {
+          brush.Dispose();
+        }
+      }
+      finally
+      {
+        layout.Dispose();
+      }
+      // Restores the transform read before the rotation, so later drawing on the canvas is not
+      // rotated.
+      this.Context.GetCanvas().qvx(previousTransform);
+    }
+    else
+    {
+      zm brush = new zm(this.Context.GetCanvas(), this.color);
+      try
+      {
+        LabelRect layoutRect = new LabelRect(this.Bounds.khy + offsetX, this.Bounds.khz + offsetY, this.Bounds.kia + offsetX, this.Bounds.kib + offsetY);
+        this.Context.GetCanvas().qvn(this.text, this.textFormat, layoutRect, brush);
+      }
+      finally
+      {
+        brush.Dispose();
+      }
+    }
+  }
+
+  protected override void __n5af86dabf7e77d02b3c1198f(bool disposing)
+  {
+    // Releases the text format once, and only on an explicit dispose, before the base cleanup
+    // runs.
+    if (!this.Disposed && disposing && this.textFormat != null)
+    {
+      this.textFormat.Dispose();
+      this.textFormat = (NativeHandle3) null;
+    }
+    base.__n5af86dabf7e77d02b3c1198f(disposing);
+  }
+}
