@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 
 [Serializable]
-internal sealed class ProcessingException : AppException
+internal sealed class ProcessingException : CacheException
 {
 	public ProcessingException()
 	{

@@ -1,12 +1,12 @@
 /*
- * Defines a serializable exception derived from ChannelStateException, with the usual four
+ * Defines a serializable exception derived from CacheException, with the usual four
  * constructors forwarding to the base, including the one that deserialization needs.
  */
 using System;
 using System.Runtime.Serialization;
 
 [Serializable]
-internal sealed class SshOperationException : ChannelStateException
+internal sealed class SshOperationException : CacheException
 {
     public SshOperationException()
     {
