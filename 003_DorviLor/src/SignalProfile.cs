@@ -447,7 +447,7 @@ internal class SignalProfile : TraceData
     /// mismatch returns false without touching samples; an exception returns false with its full
     /// text appended to message.
     /// </summary>
-    public bool TryReadFrame(BufferSlice<byte> frame, BufferSlice<byte>? tail, float offsetDb, out string message, bool strict, bool captureRaw, TraceData.InputAttenuation attenuation)
+    public bool TryReadFrame(ReadOnlyMemory<byte> frame, ReadOnlyMemory<byte>? tail, float offsetDb, out string message, bool strict, bool captureRaw, TraceData.InputAttenuation attenuation)
     {
         bool result = true;
         GetEnd();
@@ -457,11 +457,11 @@ internal class SignalProfile : TraceData
         SetOffset(offsetDb);
         try
         {
-            int frameLength = frame.Length();
-            int tailLength = tail.HasValue ? tail.Value.Length() : 0;
+            int frameLength = frame.Length;
+            int tailLength = tail.HasValue ? tail.Value.Length : 0;
             int total = frameLength + tailLength;
             // A 13-step profile accepts a 26-byte frame, which is read as 13 byte pairs.
-            if (length == 13 && frame.Length() == 26)
+            if (length == 13 && frame.Length == 26)
             {
                 total = 13;
             }
@@ -471,10 +471,10 @@ internal class SignalProfile : TraceData
                 // Raw bytes reach OnFrameDataRead before parsing, frame first and tail second.
                 if (captureRaw)
                 {
-                    OnFrameDataRead(frame.GetSpan());
+                    OnFrameDataRead(frame.Span);
                     if (tail.HasValue)
                     {
-                        OnFrameDataRead(tail.Value.GetSpan());
+                        OnFrameDataRead(tail.Value.Span);
                     }
                 }
                 ProcessFrame(frame, tail, 0, strict, attenuation);
@@ -497,7 +497,7 @@ internal class SignalProfile : TraceData
     /// Fills samples from bytes by index, with the tail numbered after the frame. Each parallel
     /// iteration writes its own index, so the iterations share no slot but may run in any order.
     /// </summary>
-    protected void ProcessFrame(BufferSlice<byte> frame, BufferSlice<byte>? tail, int startIndex, bool strict, TraceData.InputAttenuation scheme)
+    protected void ProcessFrame(ReadOnlyMemory<byte> frame, ReadOnlyMemory<byte>? tail, int startIndex, bool strict, TraceData.InputAttenuation scheme)
     {
         SignalProfile.FrameParseState state = new SignalProfile.FrameParseState();
         state.Frame = frame;
@@ -507,37 +507,37 @@ internal class SignalProfile : TraceData
         state.Tail = tail;
         // Pair mode: each sample takes the larger byte of its pair, which before correction and
         // offset maps to the lower level; for example, bytes 40 and 60 keep 60, giving -2000.
-        if (length == 13 && state.Frame.Length() == 26)
+        if (length == 13 && state.Frame.Length == 26)
         {
-            ushort pairCount = (ushort)((state.Frame.Length() - startIndex) / 2);
+            ushort pairCount = (ushort)((state.Frame.Length - startIndex) / 2);
             for (ushort index = 0; index < pairCount; index++)
             {
                 ushort firstIndex = (ushort)(startIndex + index * 2);
                 ushort secondIndex = (ushort)(firstIndex + 1);
-                if (secondIndex >= state.Frame.Length())
+                if (secondIndex >= state.Frame.Length)
                 {
                     return;
                 }
-                byte first = state.Frame.GetSpan()[firstIndex];
-                byte second = state.Frame.GetSpan()[secondIndex];
+                byte first = state.Frame.Span[firstIndex];
+                byte second = state.Frame.Span[secondIndex];
                 byte strongest = first > second ? first : second;
                 short value = ComputeSample(firstIndex, strongest, offset, state.Strict, state.Scheme);
                 SetSampleRaw(index, value);
             }
             return;
         }
-        if (startIndex < state.Frame.Length())
+        if (startIndex < state.Frame.Length)
         {
-            Parallel.For(startIndex, state.Frame.Length(), state.ProcessSample);
+            Parallel.For(startIndex, state.Frame.Length, state.ProcessSample);
         }
         // Tail byte i becomes sample frame length + i, so with a 20-byte frame tail byte 3 fills
         // sample 23.
-        if (state.Tail.HasValue && !state.Tail.Value.IsEmpty())
+        if (state.Tail.HasValue && !state.Tail.Value.IsEmpty)
         {
             SignalProfile.RangeWorkerState worker = new SignalProfile.RangeWorkerState();
             worker.State = state;
-            worker.Offset = worker.State.Frame.Length();
-            Parallel.For(0, worker.State.Tail.Value.Length(), worker.ProcessRange);
+            worker.Offset = worker.State.Frame.Length;
+            Parallel.For(0, worker.State.Tail.Value.Length, worker.ProcessRange);
         }
     }
 
@@ -1007,7 +1007,7 @@ internal class SignalProfile : TraceData
     {
     }
 
-    protected virtual void OnFrameDataRead(ElementSpan<byte> data)
+    protected virtual void OnFrameDataRead(ReadOnlySpan<byte> data)
     {
     }
 
@@ -1022,7 +1022,7 @@ internal class SignalProfile : TraceData
 
         internal void ProcessRange(int index)
         {
-            byte raw = State.Tail.Value.GetSpan()[index];
+            byte raw = State.Tail.Value.Span[index];
             int position = Offset + index;
             short value = State.Owner.ComputeSample((ushort)position, raw, State.Owner.offset, State.Strict, State.Scheme);
             State.Owner.SetSampleRaw((ushort)position, value);
@@ -1031,11 +1031,11 @@ internal class SignalProfile : TraceData
 
     private sealed class FrameParseState
     {
-        public BufferSlice<byte> Frame;
+        public ReadOnlyMemory<byte> Frame;
         public SignalProfile Owner;
         public bool Strict;
         public TraceData.InputAttenuation Scheme;
-        public BufferSlice<byte>? Tail;
+        public ReadOnlyMemory<byte>? Tail;
 
         public FrameParseState()
         {
@@ -1043,7 +1043,7 @@ internal class SignalProfile : TraceData
 
         internal void ProcessSample(int index)
         {
-            ElementSpan<byte> data = Frame.GetSpan();
+            ReadOnlySpan<byte> data = Frame.Span;
             byte raw = data[index];
             short value = Owner.ComputeSample((ushort)index, raw, Owner.offset, Strict, Scheme);
             Owner.SetSampleRaw((ushort)index, value);

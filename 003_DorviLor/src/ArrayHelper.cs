@@ -1,0 +1,45 @@
+/*
+ * Int-array helpers that IntArrayKey uses: owv copies an array (null stays null), owp compares two
+ * arrays by content and owu hashes an array by content, so equal contents give equal hashes.
+ */
+internal static class ArrayHelper
+{
+    internal static int[] owv(int[] values)
+    {
+        return values == null ? null : (int[])values.Clone();
+    }
+
+    internal static bool owp(int[] first, int[] second)
+    {
+        if (first == second)
+        {
+            return true;
+        }
+        if (first == null || second == null || first.Length != second.Length)
+        {
+            return false;
+        }
+        for (int index = 0; index < first.Length; index++)
+        {
+            if (first[index] != second[index])
+            {
+                return false;
+            }
+        }
+        return true;
+    }
+
+    internal static int owu(int[] values)
+    {
+        if (values == null)
+        {
+            return 0;
+        }
+        int hash = values.Length + 1;
+        foreach (int value in values)
+        {
+            hash = hash * 257 ^ value;
+        }
+        return hash;
+    }
+}
