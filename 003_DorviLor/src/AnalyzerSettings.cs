@@ -249,9 +249,9 @@ internal sealed class AnalyzerSettings
     /// byte throw FormatException, which TryParseFrame turns into a false result. For example,
     /// "-040" gives -40, and a lone sign gives 0.
     /// </summary>
-    private static int ParseInt(ElementSpan<byte> text)
+    private static int ParseInt(ReadOnlySpan<byte> text)
     {
-        if (text.IsEmpty())
+        if (text.IsEmpty)
         {
             throw new FormatException(ObfuscatedStringCache.GetString(667386533));
         }
@@ -267,7 +267,7 @@ internal sealed class AnalyzerSettings
         {
             start = 1;
         }
-        for (int i = start; i < text.Length(); i++)
+        for (int i = start; i < text.Length; i++)
         {
             byte digit = text[i];
             if (digit < '0' || digit > '9')
@@ -287,7 +287,7 @@ internal sealed class AnalyzerSettings
     /// Decodes the bytes as ASCII and parses them with the invariant culture, so the period is the
     /// decimal separator whatever the user's locale.
     /// </summary>
-    private static double ParseDouble(ElementSpan<byte> text)
+    private static double ParseDouble(ReadOnlySpan<byte> text)
     {
         return double.Parse(Encoding.ASCII.GetString(text.ToArray()), CultureInfo.InvariantCulture);
     }
@@ -298,84 +298,84 @@ internal sealed class AnalyzerSettings
     /// values. Any exception while decoding yields false, but fields assigned before the failure
     /// keep their new values.
     /// </summary>
-    public bool TryParseFrame(ElementSpan<byte> frame)
+    public bool TryParseFrame(ReadOnlySpan<byte> frame)
     {
         bool result = true;
         try
         {
             // The three sweep headers share one layout; the extended and wide forms differ only in
             // using a five-digit data point count.
-            if (frame.Length() >= 60 &&
-                (SpanHelper.StartsWith<byte>(frame, (ElementSpan<byte>)SweepConfigHeader) ||
-                 SpanHelper.StartsWith<byte>(frame, (ElementSpan<byte>)SweepConfigHeaderExtended) ||
-                 SpanHelper.StartsWith<byte>(frame, (ElementSpan<byte>)SweepConfigHeaderWide)))
+            if (frame.Length >= 60 &&
+                (frame.StartsWith((ReadOnlySpan<byte>)SweepConfigHeader) ||
+                 frame.StartsWith((ReadOnlySpan<byte>)SweepConfigHeaderExtended) ||
+                 frame.StartsWith((ReadOnlySpan<byte>)SweepConfigHeaderWide)))
             {
                 // Fields start after the 6-byte prefix and are separated by one byte each, so
                 // every read is followed by a skip of its width plus one.
                 int index = 6;
                 // Seven digits divided by 1000; for example, 0100000 gives 100.0.
-                StartFrequencyMHz = ParseInt(frame.SliceWithLength(index, 7)) / 1000d;
+                StartFrequencyMHz = ParseInt(frame.Slice(index, 7)) / 1000d;
                 index += 8;
                 // The step field is 7 or 8 digits long. The position of the following comma
                 // decides which, and moves index to 22 or 23.
                 if (frame[index + 7] == ',')
                 {
-                    StepFrequencyMHz = ParseInt(frame.SliceWithLength(index, 7)) / 1e+06;
+                    StepFrequencyMHz = ParseInt(frame.Slice(index, 7)) / 1e+06;
                     index += 8;
                 }
                 else if (frame[index + 8] == ',')
                 {
-                    StepFrequencyMHz = ParseInt(frame.SliceWithLength(index, 8)) / 1e+06;
+                    StepFrequencyMHz = ParseInt(frame.Slice(index, 8)) / 1e+06;
                     index += 9;
                 }
                 // Amplitudes are signed four-character fields such as -120, stored without
                 // scaling.
-                AmplitudeTopDbm = ParseInt(frame.SliceWithLength(index, 4));
+                AmplitudeTopDbm = ParseInt(frame.Slice(index, 4));
                 index += 5;
-                AmplitudeBottomDbm = ParseInt(frame.SliceWithLength(index, 4));
+                AmplitudeBottomDbm = ParseInt(frame.Slice(index, 4));
                 index += 5;
                 // Extended and wide frames carry five digits for the point count, and the extra
                 // index++ together with the shared += 4 steps past them. In a basic frame with a
                 // 7-digit step, the count occupies bytes 32 to 35 and index ends at 36.
-                if (SpanHelper.StartsWith<byte>(frame, (ElementSpan<byte>)SweepConfigHeaderExtended) ||
-                    SpanHelper.StartsWith<byte>(frame, (ElementSpan<byte>)SweepConfigHeaderWide))
+                if (frame.StartsWith((ReadOnlySpan<byte>)SweepConfigHeaderExtended) ||
+                    frame.StartsWith((ReadOnlySpan<byte>)SweepConfigHeaderWide))
                 {
-                    FreqSpectrumDataPoints = (ushort)ParseInt(frame.SliceWithLength(index, 5));
+                    FreqSpectrumDataPoints = (ushort)ParseInt(frame.Slice(index, 5));
                     index++;
                 }
                 else
                 {
-                    FreqSpectrumDataPoints = (ushort)ParseInt(frame.SliceWithLength(index, 4));
+                    FreqSpectrumDataPoints = (ushort)ParseInt(frame.Slice(index, 4));
                 }
                 index += 4;
                 // From here on, offsets are relative to index: the expansion flag is at +1 and the
                 // mode at +3. The minimum, maximum and span frequencies follow at +7, +15 and +23,
                 // each seven digits divided by 1000.
                 ExpansionBoardActive = frame[index + 1] == '1';
-                Mode = (TraceData.AnalyzerMode)ParseInt(frame.SliceWithLength(index + 3, 3));
-                MinFrequencyMHz = ParseInt(frame.SliceWithLength(index + 7, 7)) / 1000d;
-                MaxFrequencyMHz = ParseInt(frame.SliceWithLength(index + 15, 7)) / 1000d;
-                MaxSpanMHz = ParseInt(frame.SliceWithLength(index + 23, 7)) / 1000d;
+                Mode = (TraceData.AnalyzerMode)ParseInt(frame.Slice(index + 3, 3));
+                MinFrequencyMHz = ParseInt(frame.Slice(index + 7, 7)) / 1000d;
+                MaxFrequencyMHz = ParseInt(frame.Slice(index + 15, 7)) / 1000d;
+                MaxSpanMHz = ParseInt(frame.Slice(index + 23, 7)) / 1000d;
                 // The trailing fields are optional. Each is read only when the frame reaches the
                 // separator before it, at +30, +36, +41 and +45, so shorter frames still parse.
-                if (frame.Length() > index + 30)
+                if (frame.Length > index + 30)
                 {
-                    RbwKHz = ParseInt(frame.SliceWithLength(index + 31, 5));
+                    RbwKHz = ParseInt(frame.Slice(index + 31, 5));
                 }
-                if (frame.Length() > index + 36)
+                if (frame.Length > index + 36)
                 {
-                    OffsetDb = ParseInt(frame.SliceWithLength(index + 37, 4));
+                    OffsetDb = ParseInt(frame.Slice(index + 37, 4));
                 }
-                if (frame.Length() > index + 41)
+                if (frame.Length > index + 41)
                 {
-                    Calculator = (TraceData.TraceType)ParseInt(frame.SliceWithLength(index + 42, 3));
+                    Calculator = (TraceData.TraceType)ParseInt(frame.Slice(index + 42, 3));
                 }
-                if (frame.Length() > index + 45)
+                if (frame.Length > index + 45)
                 {
-                    nSweepIgnoreRegions = (ushort)ParseInt(frame.SliceWithLength(index + 46, 2));
+                    nSweepIgnoreRegions = (ushort)ParseInt(frame.Slice(index + 46, 2));
                 }
             }
-            else if (frame.Length() >= 29 && SpanHelper.StartsWith<byte>(frame, (ElementSpan<byte>)GeneratorConfigHeader))
+            else if (frame.Length >= 29 && frame.StartsWith((ReadOnlySpan<byte>)GeneratorConfigHeader))
             {
                 // The byte at offset 4 selects the generator sub-layout. Each case reads its own
                 // fixed offsets and sets Mode; an unknown selector sets MODE_NONE and returns
@@ -383,50 +383,50 @@ internal sealed class AnalyzerSettings
                 switch ((char)frame[4])
                 {
                     case '*':
-                        StartFrequencyMHz = ParseInt(frame.SliceWithLength(6, 7)) / 1000d;
-                        ZalreniaGenCwFrequencyMHz = ParseInt(frame.SliceWithLength(14, 7)) / 1000d;
+                        StartFrequencyMHz = ParseInt(frame.Slice(6, 7)) / 1000d;
+                        ZalreniaGenCwFrequencyMHz = ParseInt(frame.Slice(14, 7)) / 1000d;
                         // The frame carries a step count, so one is added to get data points; for
                         // example, 0100 gives 101.
-                        FreqSpectrumDataPoints = (ushort)(ParseInt(frame.SliceWithLength(22, 4)) + 1);
-                        StepFrequencyMHz = ParseInt(frame.SliceWithLength(27, 7)) / 1000d;
+                        FreqSpectrumDataPoints = (ushort)(ParseInt(frame.Slice(22, 4)) + 1);
+                        StepFrequencyMHz = ParseInt(frame.Slice(27, 7)) / 1000d;
                         ZalreniaGenHighPowerSwitch = frame[35] == '1';
                         // Power levels are a single ASCII digit, converted to a number by
                         // subtracting '0'.
                         ZalreniaGenPowerLevel = (byte)(frame[37] - '0');
-                        RfGenSweepPowerSteps = (ushort)ParseInt(frame.SliceWithLength(39, 4));
+                        RfGenSweepPowerSteps = (ushort)ParseInt(frame.Slice(39, 4));
                         ZalreniaGenStartHighPowerSwitch = frame[44] == '1';
                         ZalreniaGenStartPowerLevel = (byte)(frame[46] - '0');
                         ZalreniaGenStopHighPowerSwitch = frame[48] == '1';
                         ZalreniaGenStopPowerLevel = (byte)(frame[50] - '0');
                         ZalreniaGenPowerOn = frame[52] == '1';
-                        ZalreniaGenSweepWaitMs = (ushort)ParseInt(frame.SliceWithLength(54, 5));
+                        ZalreniaGenSweepWaitMs = (ushort)ParseInt(frame.Slice(54, 5));
                         Mode = TraceData.AnalyzerMode.MODE_NONE;
                         break;
                     case 'A':
-                        ZalreniaGenCwFrequencyMHz = ParseInt(frame.SliceWithLength(6, 7)) / 1000d;
-                        RfGenSweepPowerSteps = (ushort)ParseInt(frame.SliceWithLength(14, 4));
+                        ZalreniaGenCwFrequencyMHz = ParseInt(frame.Slice(6, 7)) / 1000d;
+                        RfGenSweepPowerSteps = (ushort)ParseInt(frame.Slice(14, 4));
                         ZalreniaGenStartHighPowerSwitch = frame[19] == '1';
                         ZalreniaGenStartPowerLevel = (byte)(frame[21] - '0');
                         ZalreniaGenStopHighPowerSwitch = frame[23] == '1';
                         ZalreniaGenStopPowerLevel = (byte)(frame[25] - '0');
                         ZalreniaGenPowerOn = frame[27] == '1';
-                        ZalreniaGenSweepWaitMs = (ushort)ParseInt(frame.SliceWithLength(29, 5));
+                        ZalreniaGenSweepWaitMs = (ushort)ParseInt(frame.Slice(29, 5));
                         Mode = TraceData.AnalyzerMode.MODE_GEN_SWEEP_AMP;
                         break;
                     case 'F':
-                        StartFrequencyMHz = ParseInt(frame.SliceWithLength(6, 7)) / 1000d;
-                        FreqSpectrumDataPoints = (ushort)(ParseInt(frame.SliceWithLength(14, 4)) + 1);
-                        StepFrequencyMHz = ParseInt(frame.SliceWithLength(19, 7)) / 1000d;
+                        StartFrequencyMHz = ParseInt(frame.Slice(6, 7)) / 1000d;
+                        FreqSpectrumDataPoints = (ushort)(ParseInt(frame.Slice(14, 4)) + 1);
+                        StepFrequencyMHz = ParseInt(frame.Slice(19, 7)) / 1000d;
                         ZalreniaGenHighPowerSwitch = frame[27] == '1';
                         ZalreniaGenPowerLevel = (byte)(frame[29] - '0');
                         ZalreniaGenPowerOn = frame[31] == '1';
-                        ZalreniaGenSweepWaitMs = (ushort)ParseInt(frame.SliceWithLength(33, 5));
+                        ZalreniaGenSweepWaitMs = (ushort)ParseInt(frame.Slice(33, 5));
                         Mode = TraceData.AnalyzerMode.MODE_GEN_SWEEP_FREQ;
                         break;
                     case 'G':
-                        ZalreniaGenCwFrequencyMHz = ParseInt(frame.SliceWithLength(14, 7)) / 1000d;
-                        FreqSpectrumDataPoints = (ushort)(ParseInt(frame.SliceWithLength(22, 4)) + 1);
-                        StepFrequencyMHz = ParseInt(frame.SliceWithLength(27, 7)) / 1000d;
+                        ZalreniaGenCwFrequencyMHz = ParseInt(frame.Slice(14, 7)) / 1000d;
+                        FreqSpectrumDataPoints = (ushort)(ParseInt(frame.Slice(22, 4)) + 1);
+                        StepFrequencyMHz = ParseInt(frame.Slice(27, 7)) / 1000d;
                         ZalreniaGenHighPowerSwitch = frame[35] == '1';
                         ZalreniaGenPowerLevel = (byte)(frame[37] - '0');
                         ZalreniaGenPowerOn = frame[39] == '1';
@@ -438,48 +438,48 @@ internal sealed class AnalyzerSettings
                         break;
                 }
             }
-            else if (frame.Length() >= 20 && SpanHelper.StartsWith<byte>(frame, (ElementSpan<byte>)ExpansionGeneratorConfigHeader))
+            else if (frame.Length >= 20 && frame.StartsWith((ReadOnlySpan<byte>)ExpansionGeneratorConfigHeader))
             {
                 // Uses the same selector scheme as the generator frame, but power is read as
                 // decimal text through ParseDouble instead of as a switch flag and a level digit.
                 switch ((char)frame[4])
                 {
                     case '*':
-                        StartFrequencyMHz = ParseInt(frame.SliceWithLength(6, 7)) / 1000d;
-                        ZalreniaGenCwFrequencyMHz = ParseInt(frame.SliceWithLength(14, 7)) / 1000d;
-                        FreqSpectrumDataPoints = (ushort)(ParseInt(frame.SliceWithLength(22, 4)) + 1);
-                        StepFrequencyMHz = ParseInt(frame.SliceWithLength(27, 7)) / 1000d;
+                        StartFrequencyMHz = ParseInt(frame.Slice(6, 7)) / 1000d;
+                        ZalreniaGenCwFrequencyMHz = ParseInt(frame.Slice(14, 7)) / 1000d;
+                        FreqSpectrumDataPoints = (ushort)(ParseInt(frame.Slice(22, 4)) + 1);
+                        StepFrequencyMHz = ParseInt(frame.Slice(27, 7)) / 1000d;
                         // Five-character decimal fields such as -10.5 are read with the invariant
                         // culture.
-                        ZalreniaGenExpansionPowerDbm = ParseDouble(frame.SliceWithLength(35, 5));
-                        ZalreniaGenExpansionPowerStepDbm = ParseDouble(frame.SliceWithLength(41, 5));
-                        ZalreniaGenExpansionPowerStartDbm = ParseDouble(frame.SliceWithLength(47, 5));
-                        ZalreniaGenExpansionPowerStopDbm = ParseDouble(frame.SliceWithLength(53, 5));
+                        ZalreniaGenExpansionPowerDbm = ParseDouble(frame.Slice(35, 5));
+                        ZalreniaGenExpansionPowerStepDbm = ParseDouble(frame.Slice(41, 5));
+                        ZalreniaGenExpansionPowerStartDbm = ParseDouble(frame.Slice(47, 5));
+                        ZalreniaGenExpansionPowerStopDbm = ParseDouble(frame.Slice(53, 5));
                         ZalreniaGenPowerOn = frame[59] == '1';
-                        ZalreniaGenSweepWaitMs = (ushort)ParseInt(frame.SliceWithLength(61, 5));
+                        ZalreniaGenSweepWaitMs = (ushort)ParseInt(frame.Slice(61, 5));
                         Mode = TraceData.AnalyzerMode.MODE_NONE;
                         break;
                     case 'A':
-                        ZalreniaGenCwFrequencyMHz = ParseInt(frame.SliceWithLength(6, 7)) / 1000d;
-                        ZalreniaGenExpansionPowerStepDbm = ParseDouble(frame.SliceWithLength(14, 5));
-                        ZalreniaGenExpansionPowerStartDbm = ParseDouble(frame.SliceWithLength(20, 5));
-                        ZalreniaGenExpansionPowerStopDbm = ParseDouble(frame.SliceWithLength(26, 5));
+                        ZalreniaGenCwFrequencyMHz = ParseInt(frame.Slice(6, 7)) / 1000d;
+                        ZalreniaGenExpansionPowerStepDbm = ParseDouble(frame.Slice(14, 5));
+                        ZalreniaGenExpansionPowerStartDbm = ParseDouble(frame.Slice(20, 5));
+                        ZalreniaGenExpansionPowerStopDbm = ParseDouble(frame.Slice(26, 5));
                         ZalreniaGenPowerOn = frame[32] == '1';
-                        ZalreniaGenSweepWaitMs = (ushort)ParseInt(frame.SliceWithLength(34, 5));
+                        ZalreniaGenSweepWaitMs = (ushort)ParseInt(frame.Slice(34, 5));
                         Mode = TraceData.AnalyzerMode.MODE_GEN_SWEEP_AMP;
                         break;
                     case 'F':
-                        StartFrequencyMHz = ParseInt(frame.SliceWithLength(6, 7)) / 1000d;
-                        FreqSpectrumDataPoints = (ushort)(ParseInt(frame.SliceWithLength(14, 4)) + 1);
-                        StepFrequencyMHz = ParseInt(frame.SliceWithLength(19, 7)) / 1000d;
-                        ZalreniaGenExpansionPowerDbm = ParseDouble(frame.SliceWithLength(27, 5));
+                        StartFrequencyMHz = ParseInt(frame.Slice(6, 7)) / 1000d;
+                        FreqSpectrumDataPoints = (ushort)(ParseInt(frame.Slice(14, 4)) + 1);
+                        StepFrequencyMHz = ParseInt(frame.Slice(19, 7)) / 1000d;
+                        ZalreniaGenExpansionPowerDbm = ParseDouble(frame.Slice(27, 5));
                         ZalreniaGenPowerOn = frame[33] == '1';
-                        ZalreniaGenSweepWaitMs = (ushort)ParseInt(frame.SliceWithLength(35, 5));
+                        ZalreniaGenSweepWaitMs = (ushort)ParseInt(frame.Slice(35, 5));
                         Mode = TraceData.AnalyzerMode.MODE_GEN_SWEEP_FREQ;
                         break;
                     case 'G':
-                        ZalreniaGenCwFrequencyMHz = ParseInt(frame.SliceWithLength(6, 7)) / 1000d;
-                        ZalreniaGenExpansionPowerDbm = ParseDouble(frame.SliceWithLength(14, 5));
+                        ZalreniaGenCwFrequencyMHz = ParseInt(frame.Slice(6, 7)) / 1000d;
+                        ZalreniaGenExpansionPowerDbm = ParseDouble(frame.Slice(14, 5));
                         ZalreniaGenPowerOn = frame[20] == '1';
                         Mode = TraceData.AnalyzerMode.MODE_GEN_CW;
                         break;
@@ -489,48 +489,48 @@ internal sealed class AnalyzerSettings
                         break;
                 }
             }
-            else if (frame.Length() >= 10 && SpanHelper.StartsWith<byte>(frame, (ElementSpan<byte>)DeviceConfigHeader))
+            else if (frame.Length >= 10 && frame.StartsWith((ReadOnlySpan<byte>)DeviceConfigHeader))
             {
                 // Device frame: the start frequency, expansion flag, mode, a baud divisor,
                 // modulation, RBW and threshold, each at a fixed offset.
-                StartFrequencyMHz = ParseInt(frame.SliceWithLength(6, 7)) / 1000d;
+                StartFrequencyMHz = ParseInt(frame.Slice(6, 7)) / 1000d;
                 ExpansionBoardActive = frame[14] == '1';
-                Mode = (TraceData.AnalyzerMode)ParseInt(frame.SliceWithLength(16, 3));
-                int divisor = ParseInt(frame.SliceWithLength(20, 5));
+                Mode = (TraceData.AnalyzerMode)ParseInt(frame.Slice(16, 3));
+                int divisor = ParseInt(frame.Slice(20, 5));
                 // Baudrate is 16000000 divided by the divisor and rounded; for example, a divisor
                 // of 32 gives 500000.
                 Baudrate = (uint)Math.Round(Convert.ToDouble(16000000u, CultureInfo.InvariantCulture) / divisor);
-                Modulation = (TraceData.ModulationMode)ParseInt(frame.SliceWithLength(26, 1));
-                RbwKHz = ParseInt(frame.SliceWithLength(28, 5));
+                Modulation = (TraceData.ModulationMode)ParseInt(frame.Slice(26, 1));
+                RbwKHz = ParseInt(frame.Slice(28, 5));
                 // The threshold field is scaled by -0.5, so 180 becomes -90.
-                ThresholdDbm = (float)(-0.5 * ParseDouble(frame.SliceWithLength(34, 3)));
+                ThresholdDbm = (float)(-0.5 * ParseDouble(frame.Slice(34, 3)));
             }
-            else if (frame.Length() >= 31 && SpanHelper.StartsWith<byte>(frame, (ElementSpan<byte>)PowerMeterConfigHeader))
+            else if (frame.Length >= 31 && frame.StartsWith((ReadOnlySpan<byte>)PowerMeterConfigHeader))
             {
                 // Power meter and zero span frames set Mode directly, because their header alone
                 // identifies the mode.
                 Mode = TraceData.AnalyzerMode.MODE_POWER_METER;
-                ePowerMeterMode = (TraceData.MotionMode)ParseInt(frame.SliceWithLength(6, 1));
-                nPowerMeterSampleTimeUS = (ushort)ParseInt(frame.SliceWithLength(8, 5));
+                ePowerMeterMode = (TraceData.MotionMode)ParseInt(frame.Slice(6, 1));
+                nPowerMeterSampleTimeUS = (ushort)ParseInt(frame.Slice(8, 5));
                 // The frequency is read as decimal text and divided by 1000.
-                fPowerMeterFreqMHZ = ParseDouble(frame.SliceWithLength(14, 7)) / 1000d;
+                fPowerMeterFreqMHZ = ParseDouble(frame.Slice(14, 7)) / 1000d;
                 bPowerMeterTriggerPositive = frame[22] == '1';
-                nPowerMeterSamples = (ushort)ParseInt(frame.SliceWithLength(24, 5));
+                nPowerMeterSamples = (ushort)ParseInt(frame.Slice(24, 5));
                 // The trigger level is a signed four-character field narrowed to short; for
                 // example, -040 gives -40.
-                nPowerMeterTriggerDBM = (short)ParseInt(frame.SliceWithLength(30, 4));
+                nPowerMeterTriggerDBM = (short)ParseInt(frame.Slice(30, 4));
             }
-            else if (frame.Length() >= 36 && SpanHelper.StartsWith<byte>(frame, (ElementSpan<byte>)ZeroSpanConfigHeader))
+            else if (frame.Length >= 36 && frame.StartsWith((ReadOnlySpan<byte>)ZeroSpanConfigHeader))
             {
                 Mode = TraceData.AnalyzerMode.MODE_ZERO_SPAN;
-                eZeroSpanMode = (TraceData.DirectionMode)ParseInt(frame.SliceWithLength(6, 1));
-                nZeroSpanSampleTimeUS = (ushort)ParseInt(frame.SliceWithLength(8, 5));
-                fZeroSpanFreqMHZ = ParseDouble(frame.SliceWithLength(14, 7)) / 1000d;
+                eZeroSpanMode = (TraceData.DirectionMode)ParseInt(frame.Slice(6, 1));
+                nZeroSpanSampleTimeUS = (ushort)ParseInt(frame.Slice(8, 5));
+                fZeroSpanFreqMHZ = ParseDouble(frame.Slice(14, 7)) / 1000d;
                 bZeroSpanTriggerPositive = frame[22] == '1';
-                nZeroSpanSamples = (ushort)ParseInt(frame.SliceWithLength(24, 5));
-                nZeroSpanThresholdDBM = (short)ParseInt(frame.SliceWithLength(30, 4));
+                nZeroSpanSamples = (ushort)ParseInt(frame.Slice(24, 5));
+                nZeroSpanThresholdDBM = (short)ParseInt(frame.Slice(30, 4));
                 // Zero span adds an RBW field at offset 35, which is also divided by 1000.
-                fZeroSpanRBW_KHZ = ParseDouble(frame.SliceWithLength(35, 7)) / 1000d;
+                fZeroSpanRBW_KHZ = ParseDouble(frame.Slice(35, 7)) / 1000d;
             }
             else
             {

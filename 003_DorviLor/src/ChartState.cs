@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using SharpDX.Mathematics.Interop;
 
 internal sealed class ChartState
 {
@@ -96,7 +97,7 @@ internal sealed class ChartState
 
 	private StateHolder stateHolder;
 
-	private List<LabelRect>[] sectorRects;
+	private List<RawRectangleF>[] sectorRects;
 
 	private List<string>[] sectorNames;
 
@@ -778,7 +779,7 @@ internal sealed class ChartState
 			{
 				counters.lookupCount++;
 				// Count >= 0 holds for any list, so a single non-null list in the array is enough.
-				if (sectorRects != null && sectorRects.Any((List<LabelRect> list) => list != null && list.Count >= 0))
+				if (sectorRects != null && sectorRects.Any((List<RawRectangleF> list) => list != null && list.Count >= 0))
 				{
 					data = new PrintPageData(null, null, null, sectorNames, sectorRects, null, null, null, null, null, -240f);
 				}
@@ -880,14 +881,14 @@ internal sealed class ChartState
 	/// Replaces both arrays together. A replacement is counted when the earlier rects array still
 	/// had a non-null list.
 	/// </summary>
-	internal void SetSectors(List<LabelRect>[] rects, List<string>[] names)
+	internal void SetSectors(List<RawRectangleF>[] rects, List<string>[] names)
 	{
 		try
 		{
 			lock (syncRoot)
 			{
 				counters.updateCount++;
-				if (sectorRects != null && sectorRects.Any((List<LabelRect> list) => list != null))
+				if (sectorRects != null && sectorRects.Any((List<RawRectangleF> list) => list != null))
 				{
 					counters.replaceCount++;
 				}
@@ -1046,15 +1047,15 @@ internal sealed class ChartState
 				if (pendingInfo != null)
 				{
 					tracks = null;
-					tracks = pendingInfo.GetRequest().vfy;
-					primaryStyle = pendingInfo.GetRequest().vga;
-					isReady = pendingInfo.GetRequest().vfz;
-					isEnabled = pendingInfo.GetRequest().vgb;
-					isVisible = pendingInfo.GetRequest().vgc;
-					hasNames = pendingInfo.GetRequest().vgd;
-					firstIndex = pendingInfo.GetRequest().vge;
-					trackCount = pendingInfo.GetRequest().vgf;
-					lastIndex = pendingInfo.GetRequest().vgg;
+					tracks = pendingInfo.GetRequest().keyframes;
+					primaryStyle = pendingInfo.GetRequest().fillStyle;
+					isReady = pendingInfo.GetRequest().isEnabled;
+					isEnabled = pendingInfo.GetRequest().isFilled;
+					isVisible = pendingInfo.GetRequest().isClosed;
+					hasNames = pendingInfo.GetRequest().isSmooth;
+					firstIndex = pendingInfo.GetRequest().startIndex;
+					trackCount = pendingInfo.GetRequest().endIndex;
+					lastIndex = pendingInfo.GetRequest().stepCount;
 				}
 				if (pendingStatus != null)
 				{

@@ -6,6 +6,8 @@
  * class, and the text label is created and disposed within each Draw call.
  */
 using System;
+using SharpDX.Direct2D1;
+using SharpDX.Mathematics.Interop;
 
 internal sealed class LabelPainter : IDisposable
 {
@@ -33,13 +35,13 @@ internal sealed class LabelPainter : IDisposable
 
 	private bool disposed;
 
-	private Quad color = new Quad(1f, 0f, 0f, 0.5f);
+	private RawColor4 color = new RawColor4(1f, 0f, 0f, 0.5f);
 
-	private Quad backgroundColor = new Quad(0.502f, 0.502f, 0.502f, 0.5f);
+	private RawColor4 backgroundColor = new RawColor4(0.502f, 0.502f, 0.502f, 0.5f);
 
 	private bool rotateLabel = true;
 
-	public LabelPainter(LayoutElement.ElementContext context, float startX, float endX, float baseY, string text, bool fillBackground, bool drawOutline, Quad color, ushort fontSize, ushort shapeKind, MarkerData.SignalClass signalClass, bool rotateLabel)
+	public LabelPainter(LayoutElement.ElementContext context, float startX, float endX, float baseY, string text, bool fillBackground, bool drawOutline, RawColor4 color, ushort fontSize, ushort shapeKind, MarkerData.SignalClass signalClass, bool rotateLabel)
 	{
 		this.context = context;
 		this.color = color;
@@ -56,14 +58,14 @@ internal sealed class LabelPainter : IDisposable
 		this.fontSize = fontSize;
 	}
 
-	public void Draw(LabelRect bounds, float strokeWidth, float offset, float scale, float pivot)
+	public void Draw(RawRectangleF bounds, float strokeWidth, float offset, float scale, float pivot)
 	{
 		bool flag = this.disposed;
 		if (!flag)
 		{
 			// The clip is pushed before the try, so the PopClip in finally always matches it, even
 			// when drawing throws.
-			this.context.GetCanvas().PushClip(bounds, NativeBuffer2.PerPrimitive);
+			this.context.GetCanvas().PushAxisAlignedClip(bounds, AntialiasMode.PerPrimitive);
 			try
 			{
 				// A zero or inverted span is widened to one unit centred on startX: for example,
@@ -78,8 +80,8 @@ internal sealed class LabelPainter : IDisposable
 				bool flag3 = this.fillBackground;
 				if (flag3)
 				{
-					LabelRect area = new LabelRect(this.startX, bounds.Top, this.endX, bounds.Bottom);
-					ColorBrush brush = new ColorBrush(this.context.GetCanvas(), this.backgroundColor);
+					RawRectangleF area = new RawRectangleF(this.startX, bounds.Top, this.endX, bounds.Bottom);
+					SolidColorBrush brush = new SolidColorBrush(this.context.GetCanvas(), this.backgroundColor);
 					try
 					{
 						this.context.GetCanvas().FillRectangle(area, brush);
@@ -105,14 +107,14 @@ internal sealed class LabelPainter : IDisposable
 					// pivot times (scale − 1), plus offset: midpoint 110, pivot 100, scale 2 and
 					// offset 3 give 10 × 1 + 3 = 13.
 					float shift = (num - pivot) * (scale - 1f) + offset;
-					this.label = new TextLabel(this.context, this.text, num, labelY, this.color, false, false, -1, StartupMarker.HorizontalAlign.Center, StartupMarker.VerticalAlign.Center, this.rotateLabel, 0f, LineStyle.Clip);
+					this.label = new TextLabel(this.context, this.text, num, labelY, this.color, false, false, -1, StartupMarker.HorizontalAlign.Center, StartupMarker.VerticalAlign.Center, this.rotateLabel, 0f, SharpDX.DirectWrite.WordWrapping.NoWrap);
 					this.label.SetFontSize(this.fontSize, this.rotateLabel ? 30 : 0);
 					this.label.Render(bounds, 0f, this.rotateLabel ? shift : 0f);
 				}
 			}
 			finally
 			{
-				this.context.GetCanvas().PopClip();
+				this.context.GetCanvas().PopAxisAlignedClip();
 				TextLabel textLabel = this.label;
 				if (textLabel != null)
 				{
@@ -128,22 +130,22 @@ internal sealed class LabelPainter : IDisposable
 	/// Class 1 uses the built-in dash, class 2 uses round-capped zero-length dashes with gaps of 3,
 	/// class 3 uses a four-value custom pattern, and any other class is solid.
 	/// </summary>
-	private BufferHandle CreateStrokeStyle()
+	private StrokeStyle CreateStrokeStyle()
 	{
-		StrokeProperties properties = default(StrokeProperties);
+		StrokeStyleProperties properties = default(StrokeStyleProperties);
 		properties.StartCap = CapStyle.Flat;
 		properties.EndCap = CapStyle.Flat;
 		properties.DashCap = CapStyle.Flat;
-		properties.LineJoin = JoinStyle.Miter;
+		properties.LineJoin = LineJoin.Miter;
 		properties.MiterLimit = 10f;
-		properties.DashStyle = DashKind.Custom;
+		properties.DashStyle = DashStyle.Custom;
 		properties.DashOffset = 0f;
-		StrokeProperties properties2 = properties;
+		StrokeStyleProperties properties2 = properties;
 		float[] array = null;
 		switch (this.signalClass)
 		{
 		case (MarkerData.SignalClass)1:
-			properties2.DashStyle = DashKind.Dash;
+			properties2.DashStyle = DashStyle.Dash;
 			break;
 		case (MarkerData.SignalClass)2:
 			properties2.DashCap = CapStyle.Round;
@@ -163,19 +165,19 @@ internal sealed class LabelPainter : IDisposable
 			};
 			break;
 		default:
-			properties2.DashStyle = DashKind.Solid;
+			properties2.DashStyle = DashStyle.Solid;
 			break;
 		}
-		BufferHandle result;
+		StrokeStyle result;
 		// Only classes 2 and 3 leave DashStyle as Custom, and those two are the only classes that
 		// pass a dash array.
 		if (array != null)
 		{
-			result = new BufferHandle(this.context.GetPalette(), properties2, array);
+			result = new StrokeStyle(this.context.GetPalette(), properties2, array);
 		}
 		else
 		{
-			result = new BufferHandle(this.context.GetPalette(), properties2);
+			result = new StrokeStyle(this.context.GetPalette(), properties2);
 		}
 		return result;
 	}
@@ -183,10 +185,10 @@ internal sealed class LabelPainter : IDisposable
 	/// <summary>
 	/// A new stroke style and brush are made for each outline, in the marker's own colour.
 	/// </summary>
-	private void DrawOutline(LabelRect bounds, float strokeWidth)
+	private void DrawOutline(RawRectangleF bounds, float strokeWidth)
 	{
-		BufferHandle strokeStyle = this.CreateStrokeStyle();
-		ColorBrush brush = new ColorBrush(this.context.GetCanvas(), this.color);
+		StrokeStyle strokeStyle = this.CreateStrokeStyle();
+		SolidColorBrush brush = new SolidColorBrush(this.context.GetCanvas(), this.color);
 		try
 		{
 			bool flag = this.drawBracket;
@@ -214,36 +216,36 @@ internal sealed class LabelPainter : IDisposable
 	/// midpoint, and back down at endX. It uses two cubic Bézier segments whose inner control
 	/// points lie on the baseY line, which gives a rounded bracket.
 	/// </summary>
-	private void DrawBracket(ColorBrush brush, BufferHandle strokeStyle, LabelRect bounds, float strokeWidth)
+	private void DrawBracket(SolidColorBrush brush, StrokeStyle strokeStyle, RawRectangleF bounds, float strokeWidth)
 	{
-		PathShape path = new PathShape(this.context.GetPalette());
+		PathGeometry path = new PathGeometry(this.context.GetPalette());
 		try
 		{
-			QueryKind sink = path.Open();
+			GeometrySink sink = path.Open();
 			try
 			{
 				float num = this.endX - this.startX;
 				float num2 = this.startX + num / 2f;
 				float bottom = bounds.Bottom;
 				float top = this.baseY;
-				sink.BeginFigure(new PackedPoint(this.startX, bottom), FigureStart.Hollow);
+				sink.BeginFigure(new RawVector2(this.startX, bottom), FigureBegin.Hollow);
 				sink.AddBezier(new BezierSegment
 				{
-					Point1 = new PackedPoint(this.startX, top),
-					Point2 = new PackedPoint(num2, top),
-					Point3 = new PackedPoint(num2, top)
+					Point1 = new RawVector2(this.startX, top),
+					Point2 = new RawVector2(num2, top),
+					Point3 = new RawVector2(num2, top)
 				});
 				sink.AddBezier(new BezierSegment
 				{
-					Point1 = new PackedPoint(num2, top),
-					Point2 = new PackedPoint(this.endX, top),
-					Point3 = new PackedPoint(this.endX, bottom)
+					Point1 = new RawVector2(num2, top),
+					Point2 = new RawVector2(this.endX, top),
+					Point3 = new RawVector2(this.endX, bottom)
 				});
 				// The figure is left open, so no line is drawn along the bottom between its two
 				// ends.
-				sink.EndFigure(FigureClose.Open);
+				sink.EndFigure(FigureEnd.Open);
 				sink.Close();
-				this.context.GetCanvas().DrawGeometry((SpatialQuery)path, (NativeStatus)brush, strokeWidth, strokeStyle);
+				this.context.GetCanvas().DrawGeometry(path, brush, strokeWidth, strokeStyle);
 			}
 			finally
 			{
@@ -263,15 +265,15 @@ internal sealed class LabelPainter : IDisposable
 	/// The frame's top edge is at baseY and its bottom is 20 units below the clip bottom, so the
 	/// two lower rounded corners fall outside the clip and only the top corners show.
 	/// </summary>
-	private void DrawFrame(ColorBrush brush, BufferHandle strokeStyle, LabelRect bounds, float strokeWidth)
+	private void DrawFrame(SolidColorBrush brush, StrokeStyle strokeStyle, RawRectangleF bounds, float strokeWidth)
 	{
-		CallbackToken frame = new CallbackToken
+		RoundedRectangle frame = new RoundedRectangle
 		{
-			Rect = new LabelRect(this.startX, this.baseY, this.endX, bounds.Bottom + 20f),
+			Rect = new RawRectangleF(this.startX, this.baseY, this.endX, bounds.Bottom + 20f),
 			RadiusX = 20f,
 			RadiusY = 20f
 		};
-		this.context.GetCanvas().DrawRoundedRectangle(frame, (NativeStatus)brush, strokeWidth, strokeStyle);
+		this.context.GetCanvas().DrawRoundedRectangle(frame, brush, strokeWidth, strokeStyle);
 	}
 
 	public void Dispose()

@@ -8,6 +8,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using SharpDX.Mathematics.Interop;
 
 internal sealed class PrintPageData : IDisposable
 {
@@ -21,7 +22,7 @@ internal sealed class PrintPageData : IDisposable
   private Bitmap preview;
   private PageLayout layout;
   private List<string>[] textLines;
-  private List<LabelRect>[] cells;
+  private List<RawRectangleF>[] cells;
   /// <summary>
   /// The constructor always assigns offset, so this -240 only matters through the constructor's
   /// matching default.
@@ -29,7 +30,7 @@ internal sealed class PrintPageData : IDisposable
   private float offset = -240f;
   private string pendingMessage = string.Empty;
 
-  public PrintPageData(ActiveSource header, MapSurface title, MapSurface footer, List<string>[] textLines, List<LabelRect>[] cells, Bitmap preview, PageLayout layout, SignalProfile printSettings, List<LabelPainter> elements, StateHolder options, float offset = -240f)
+  public PrintPageData(ActiveSource header, MapSurface title, MapSurface footer, List<string>[] textLines, List<RawRectangleF>[] cells, Bitmap preview, PageLayout layout, SignalProfile printSettings, List<LabelPainter> elements, StateHolder options, float offset = -240f)
   {
     this.header = header;
     this.title = title;
@@ -95,7 +96,7 @@ internal sealed class PrintPageData : IDisposable
     return textLines;
   }
 
-  public List<LabelRect>[] GetCells()
+  public List<RawRectangleF>[] GetCells()
   {
     return cells;
   }

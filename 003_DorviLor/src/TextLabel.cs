@@ -7,13 +7,16 @@
  */
 using System;
 using System.Drawing;
+using SharpDX.Direct2D1;
+using SharpDX.DirectWrite;
+using SharpDX.Mathematics.Interop;
 using static StartupMarker;
 
 #nullable disable
 internal sealed class TextLabel : PointerTargetBase
 {
-  private Quad color;
-  private NativeHandle3 textFormat;
+  private RawColor4 color;
+  private TextFormat textFormat;
   private bool vertical;
   private bool bold;
   private float anchorX;
@@ -23,7 +26,7 @@ internal sealed class TextLabel : PointerTargetBase
   private int fontSize = 12;
   private string text = string.Empty;
 
-  public TextLabel(LayoutElement.ElementContext context, string text, float x, float y, Quad color, bool bold, bool enabled, int order, HorizontalAlign horizontalAlign = HorizontalAlign.Center, VerticalAlign verticalAlign = VerticalAlign.Top, bool vertical = false, float padding = 20f, LineStyle style = LineStyle.Solid)
+  public TextLabel(LayoutElement.ElementContext context, string text, float x, float y, RawColor4 color, bool bold, bool enabled, int order, HorizontalAlign horizontalAlign = HorizontalAlign.Center, VerticalAlign verticalAlign = VerticalAlign.Top, bool vertical = false, float padding = 20f, WordWrapping style = WordWrapping.Wrap)
     : base(context, enabled, order)
   {
     this.text = text;
@@ -40,7 +43,7 @@ internal sealed class TextLabel : PointerTargetBase
     this.UpdatePosition(x, y);
   }
 
-  public TextLabel(LayoutElement.ElementContext context, string text, Quad color, bool bold, bool enabled, int order, HorizontalAlign horizontalAlign = HorizontalAlign.Center, VerticalAlign verticalAlign = VerticalAlign.Top, bool vertical = false)
+  public TextLabel(LayoutElement.ElementContext context, string text, RawColor4 color, bool bold, bool enabled, int order, HorizontalAlign horizontalAlign = HorizontalAlign.Center, VerticalAlign verticalAlign = VerticalAlign.Top, bool vertical = false)
     : base(context, enabled, order)
   {
     this.text = text;
@@ -50,10 +53,10 @@ internal sealed class TextLabel : PointerTargetBase
     this.verticalAlign = verticalAlign;
     this.color = color;
     // No position is set here, so the anchor stays at zero until SetOrigin is called.
-    this.UpdateFormat(20f, LineStyle.Solid);
+    this.UpdateFormat(20f, WordWrapping.Wrap);
   }
 
-  public void SetEntrySource(Quad source) => this.color = source;
+  public void SetEntrySource(RawColor4 source) => this.color = source;
 
   public string GetText() => this.text;
 
@@ -75,27 +78,27 @@ internal sealed class TextLabel : PointerTargetBase
     if (size <= 0)
       return;
     this.fontSize = size;
-    this.UpdateFormat(padding, LineStyle.Solid);
+    this.UpdateFormat(padding, WordWrapping.Wrap);
     this.UpdatePosition(this.anchorX, this.GetTop());
   }
 
-  private void UpdateFormat(float padding, LineStyle style)
+  private void UpdateFormat(float padding, WordWrapping style)
   {
-    um weight = this.bold ? um.Bold : um.Normal;
+    FontWeight weight = this.bold ? FontWeight.Bold : FontWeight.Normal;
     // The previous format is disposed before a new one is created, so repeated rebuilds release
     // each native format.
     this.textFormat?.Dispose();
-    this.textFormat = (NativeHandle3) null;
-    this.textFormat = new NativeHandle3(this.Context.GetRenderer(), ObfuscatedStringCache.GetString(667386044), weight, bcz.Normal, (float) this.fontSize);
-    this.textFormat.SetShape(style);
-    this.textFormat.SetColor(agc.Black);
+    this.textFormat = (TextFormat) null;
+    this.textFormat = new TextFormat(this.Context.GetRenderer(), ObfuscatedStringCache.GetString(667386044), weight, SharpDX.DirectWrite.FontStyle.Normal, (float) this.fontSize);
+    this.textFormat.WordWrapping = style;
+    this.textFormat.TextAlignment = TextAlignment.Leading;
     // Measuring uses a 500 by 500 layout box, which is released in finally even if reading its
     // metrics throws.
-    NativeTextLayout layout = new NativeTextLayout(this.Context.GetRenderer(), this.text, this.textFormat, 500f, 500f);
+    TextLayout layout = new TextLayout(this.Context.GetRenderer(), this.text, this.textFormat, 500f, 500f);
     try
     {
-      int width = (int) Math.Ceiling((double) layout.GetParagraphFormat().pjg);
-      int height = (int) Math.Ceiling((double) layout.GetParagraphFormat().pji);
+      int width = (int) Math.Ceiling((double) layout.Metrics.Width);
+      int height = (int) Math.Ceiling((double) layout.Metrics.Height);
       // Sizes are rounded up and padding always goes on the width. A vertical label swaps the
       // measured sizes, so text measuring 60 by 16 gives width 16 plus padding and height 60.
       this.SetWidth((this.vertical ? height : width) + padding);
@@ -145,45 +148,45 @@ internal sealed class TextLabel : PointerTargetBase
   /// <summary>
   /// Draws with no clip and zero offsets.
   /// </summary>
-  public override void __n889a231226ccbe3c44d18c25() => this.Draw(new LabelRect?(), 0.0f, 0.0f);
+  public override void DrawContent() => this.Draw(new RawRectangleF?(), 0.0f, 0.0f);
 
-  public void Render(LabelRect clip, float offsetY, float offsetX)
+  public void Render(RawRectangleF clip, float offsetY, float offsetX)
   {
     // The canvas call here is paired with the one in finally, so it is undone even if drawing
     // throws.
-    this.Context.GetCanvas().qxl(clip, NativeBuffer2.PerPrimitive);
+    this.Context.GetCanvas().PushAxisAlignedClip(clip, AntialiasMode.PerPrimitive);
     try
     {
-      this.Draw(new LabelRect?(clip), offsetY, offsetX);
+      this.Draw(new RawRectangleF?(clip), offsetY, offsetX);
     }
     finally
     {
-      this.Context.GetCanvas().qxm();
+      this.Context.GetCanvas().PopAxisAlignedClip();
     }
   }
 
-  private void Draw(LabelRect? clip, float offsetY, float offsetX)
+  private void Draw(RawRectangleF? clip, float offsetY, float offsetX)
   {
     if (string.IsNullOrEmpty(this.text))
       return;
     if (this.vertical)
     {
-      aup canvas = this.Context.GetCanvas();
-      MatrixValue previousTransform = canvas.qvw();
+      RenderTarget canvas = this.Context.GetCanvas();
+      RawMatrix3x2 previousTransform = canvas.Transform;
       float x = this.GetLeft() + offsetX;
       // The origin is the label's bottom-left corner plus the offsets. The 0, -1, 1, 0 terms swap
       // the axes, which is why the layout box takes the height as its width and the width as its
       // height.
       float y = this.GetTop() + this.GetHeight() + offsetY;
-      MatrixValue rotation = new MatrixValue(0.0f, -1f, 1f, 0.0f, x, y);
-      this.Context.GetCanvas().qvx(rotation);
-      NativeTextLayout layout = new NativeTextLayout(this.Context.GetRenderer(), this.text, this.textFormat, this.GetHeight(), this.GetWidth());
+      RawMatrix3x2 rotation = new RawMatrix3x2(0.0f, -1f, 1f, 0.0f, x, y);
+      this.Context.GetCanvas().Transform = rotation;
+      TextLayout layout = new TextLayout(this.Context.GetRenderer(), this.text, this.textFormat, this.GetHeight(), this.GetWidth());
       try
       {
-        zm brush = new zm(this.Context.GetCanvas(), this.color);
+        SolidColorBrush brush = new SolidColorBrush(this.Context.GetCanvas(), this.color);
         try
         {
-          this.Context.GetCanvas().qvo(new PackedPoint(0.0f, 0.0f), layout, brush);
+          this.Context.GetCanvas().DrawTextLayout(new RawVector2(0.0f, 0.0f), layout, brush);
         }
         finally
         {
@@ -196,15 +199,15 @@ internal sealed class TextLabel : PointerTargetBase
       }
       // Restores the transform read before the rotation, so later drawing on the canvas is not
       // rotated.
-      this.Context.GetCanvas().qvx(previousTransform);
+      this.Context.GetCanvas().Transform = previousTransform;
     }
     else
     {
-      zm brush = new zm(this.Context.GetCanvas(), this.color);
+      SolidColorBrush brush = new SolidColorBrush(this.Context.GetCanvas(), this.color);
       try
       {
-        LabelRect layoutRect = new LabelRect(this.Bounds.khy + offsetX, this.Bounds.khz + offsetY, this.Bounds.kia + offsetX, this.Bounds.kib + offsetY);
-        this.Context.GetCanvas().qvn(this.text, this.textFormat, layoutRect, brush);
+        RawRectangleF layoutRect = new RawRectangleF(this.Bounds.Left + offsetX, this.Bounds.Top + offsetY, this.Bounds.Right + offsetX, this.Bounds.Bottom + offsetY);
+        this.Context.GetCanvas().DrawText(this.text, this.textFormat, layoutRect, brush);
       }
       finally
       {
@@ -220,7 +223,7 @@ internal sealed class TextLabel : PointerTargetBase
     if (!this.Disposed && disposing && this.textFormat != null)
     {
       this.textFormat.Dispose();
-      this.textFormat = (NativeHandle3) null;
+      this.textFormat = (TextFormat) null;
     }
     base.__n5af86dabf7e77d02b3c1198f(disposing);
   }

@@ -8,6 +8,44 @@ internal partial class TraceData
     {
         Dbm,
         Dbuv,
-        Watt
+        Watt,
+        DBM = Dbm,
+        DBUV = Dbuv,
+        WATT = Watt
+    }
+
+    /// <summary>
+    /// The trace kinds of a sweep history, in the order of the chart's trace rows: the live trace,
+    /// the average, the maximum, the minimum over the history depth, and the max-hold.
+    /// </summary>
+    public enum Mode
+    {
+        NORMAL = 0,
+        MINIMUM = 1,
+        PEAK = 2,
+        MAXIMUM = 3,
+        AVERAGE = 4
+    }
+
+    /// <summary>Where the chart's sweeps come from; the default is the live device.</summary>
+    public enum Alignment
+    {
+        MAIN_SUBORDINATE_DEVICE = 0
+    }
+
+    /// <summary>The modulation of the signal generator, as the device's frames number it.</summary>
+    public enum ModulationMode
+    {
+        MODULATION_NONE = 0
+    }
+
+    /// <summary>The power-meter mode, as the device's frames number it.</summary>
+    public enum MotionMode
+    {
+    }
+
+    /// <summary>The zero-span mode, as the device's frames number it.</summary>
+    public enum DirectionMode
+    {
     }
 }

@@ -18,18 +18,20 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using SharpDX.Mathematics.Interop;
+using SharpDX.DirectWrite;
 
 internal sealed class TraceProcessor
 {
     /// <summary>
     /// Grey used by BuildMarkerTable for the placeholder row of a track that has no levels.
     /// </summary>
-    private readonly Quad disabledColor = new Quad(0.6627451f, 0.6627451f, 0.6627451f, 1f);
+    private readonly RawColor4 disabledColor = new RawColor4(0.6627451f, 0.6627451f, 0.6627451f, 1f);
     /// <summary>
     /// Row colour for the mode GetDisplayedMode picks, so the table marks the same level that the
     /// marker texts and detector follow.
     /// </summary>
-    private readonly Quad selectedColor = new Quad(1f, 0.527451f, 0.47843137f, 1f);
+    private readonly RawColor4 selectedColor = new RawColor4(1f, 0.527451f, 0.47843137f, 1f);
     /// <summary>
     /// Input from the device side: strings, SignalProfile sweeps, AnalyzerSettings or any other
     /// object. The worker takes at most one item per pass.
@@ -1567,10 +1569,10 @@ internal sealed class TraceProcessor
             List<string> texts40 = new List<string>();
             List<string> texts80 = new List<string>();
             List<string> texts160 = new List<string>();
-            List<LabelRect> bars = new List<LabelRect>();
-            List<LabelRect> bars40 = new List<LabelRect>();
-            List<LabelRect> bars80 = new List<LabelRect>();
-            List<LabelRect> bars160 = new List<LabelRect>();
+            List<RawRectangleF> bars = new List<RawRectangleF>();
+            List<RawRectangleF> bars40 = new List<RawRectangleF>();
+            List<RawRectangleF> bars80 = new List<RawRectangleF>();
+            List<RawRectangleF> bars160 = new List<RawRectangleF>();
             for (ushort channel = 0; channel < channelCount; channel++)
             {
                 bool fromLive = false;
@@ -1715,7 +1717,7 @@ internal sealed class TraceProcessor
                     }
                 }
             }
-            List<LabelRect>[] sectors = new List<LabelRect>[4];
+            List<RawRectangleF>[] sectors = new List<RawRectangleF>[4];
             sectors[0] = bars;
             sectors[1] = bars40;
             sectors[2] = bars80;
@@ -2341,12 +2343,12 @@ internal sealed class TraceProcessor
         surface.izm(null);
         surface.izm(new List<float[]>());
         ushort track, mode;
-        Quad lineColor = ThemeColors.acgv(Color.FromArgb(chartState.GetFirstIndex()));
+        RawColor4 lineColor = ThemeColors.acgv(Color.FromArgb(chartState.GetFirstIndex()));
         try
         {
             bool showText = chartState.GetIsEnabled() || chartState.GetIsVisible() || chartState.GetHasNames();
             TraceData.Mode displayed = GetDisplayedMode();
-            List<LabelRect> placed = new List<LabelRect>();
+            List<RawRectangleF> placed = new List<RawRectangleF>();
             // Reset for each track and cloned for each marker, because the same arrays are reused
             // for the next track.
             float[] positions = new float[] { -1, -1, -1, -1, -1 };
@@ -2395,7 +2397,7 @@ internal sealed class TraceProcessor
                         surface.izu(null);
                         if (y > 0)
                         {
-                            surface.izu(new TextLabel(chartState.GetMode(), text, x, y, PlotTrace.xph, true, false, -1, StartupMarker.HorizontalAlign.CENTER, StartupMarker.VerticalAlign.TOP, false, 0f, LineStyle.FRAMED));
+                            surface.izu(new TextLabel(chartState.GetMode(), text, x, y, PlotTrace.xph, true, false, -1, StartupMarker.HorizontalAlign.CENTER, StartupMarker.VerticalAlign.TOP, false, 0f, WordWrapping.NoWrap));
                         }
                     }
                 }
@@ -2497,10 +2499,10 @@ internal sealed class TraceProcessor
     /// in the spot, anchored at the spot edge nearer the line and 75% of the way down, and
     /// highlighted with the spot.
     /// </summary>
-    private Callout BuildCallout(PlotTrace marker, List<LabelRect> placed)
+    private Callout BuildCallout(PlotTrace marker, List<RawRectangleF> placed)
     {
         Callout callout;
-        LabelRect spot;
+        RawRectangleF spot;
         float lineX, left, right;
         bool toRight;
         bool fits = false;
@@ -2516,8 +2518,8 @@ internal sealed class TraceProcessor
             toRight = false;
         }
         float height;
-        LabelRect area = new LabelRect(chartState.GetLeftOffset(), chartState.GetTopOffset(), chartState.GetRightOffset(), chartState.GetBottomOffset());
-        LabelRect candidate = new LabelRect(left, callout.GetLabel().GetTop(), right, callout.GetLabel().GetBounds().kib + 2);
+        RawRectangleF area = new RawRectangleF(chartState.GetLeftOffset(), chartState.GetTopOffset(), chartState.GetRightOffset(), chartState.GetBottomOffset());
+        RawRectangleF candidate = new RawRectangleF(left, callout.GetLabel().GetTop(), right, callout.GetLabel().GetBounds().Bottom + 2);
         spot = PlaceLabel(lineX, candidate, area, toRight, placed, ref fits);
         placed.Add(spot);
         if (!fits)
@@ -2525,15 +2527,15 @@ internal sealed class TraceProcessor
             marker.xqa(TrackSettings.TrackMode.DISABLED);
             return null;
         }
-        callout.GetLabel().SetTop(spot.khz + 2);
-        callout.GetLabel().SetLeft(spot.khy + 2);
-        callout.SetAnchorX(spot.khy > lineX ? spot.khy : spot.kia);
-        height = spot.kib - spot.khz;
-        callout.SetAnchorY(spot.khz + height * 0.75f);
-        CallbackToken highlight = default(CallbackToken);
-        highlight.adbl = spot;
-        highlight.adbm = 2f;
-        highlight.adbn = 2f;
+        callout.GetLabel().SetTop(spot.Top + 2);
+        callout.GetLabel().SetLeft(spot.Left + 2);
+        callout.SetAnchorX(spot.Left > lineX ? spot.Left : spot.Right);
+        height = spot.Bottom - spot.Top;
+        callout.SetAnchorY(spot.Top + height * 0.75f);
+        SharpDX.Direct2D1.RoundedRectangle highlight = default(SharpDX.Direct2D1.RoundedRectangle);
+        highlight.Rect = spot;
+        highlight.RadiusX = 2f;
+        highlight.RadiusY = 2f;
         callout.SetHighlightShape(highlight);
         return callout;
     }
@@ -2542,9 +2544,9 @@ internal sealed class TraceProcessor
     /// The gap is the distance from the line to the candidate's near edge; FlipLabel uses it when
     /// switching sides.
     /// </summary>
-    private LabelRect PlaceLabel(float lineX, LabelRect candidate, LabelRect area, bool toRight, List<LabelRect> placed, ref bool fits)
+    private RawRectangleF PlaceLabel(float lineX, RawRectangleF candidate, RawRectangleF area, bool toRight, List<RawRectangleF> placed, ref bool fits)
     {
-        float gap = toRight ? candidate.khy - lineX : lineX - candidate.kia;
+        float gap = toRight ? candidate.Left - lineX : lineX - candidate.Right;
         return FindFreeSpot(gap, candidate, area, toRight, placed, ref fits);
     }
 
@@ -2555,24 +2557,24 @@ internal sealed class TraceProcessor
     /// it fits. A spot outside the area switches side the same way. After 20 tries without a fit,
     /// fits stays false and the last spot is returned.
     /// </summary>
-    private LabelRect FindFreeSpot(float gap, LabelRect candidate, LabelRect area, bool toRight, List<LabelRect> placed, ref bool fits)
+    private RawRectangleF FindFreeSpot(float gap, RawRectangleF candidate, RawRectangleF area, bool toRight, List<RawRectangleF> placed, ref bool fits)
     {
-        LabelRect spot = candidate;
+        RawRectangleF spot = candidate;
         fits = false;
         for (int attempt = 0; attempt < 20; attempt++)
         {
-            if ((toRight && spot.kia <= area.kia) || (!toRight && spot.khy >= area.khy))
+            if ((toRight && spot.Right <= area.Right) || (!toRight && spot.Left >= area.Left))
             {
                 bool collided = false;
-                foreach (LabelRect other in placed)
+                foreach (RawRectangleF other in placed)
                 {
                     if (RectanglesOverlap(spot, other))
                     {
                         float height;
-                        height = spot.kib - spot.khz;
-                        spot.khz += height + 1;
-                        spot.kib += height + 1;
-                        if (spot.kib >= area.kib)
+                        height = spot.Bottom - spot.Top;
+                        spot.Top += height + 1;
+                        spot.Bottom += height + 1;
+                        if (spot.Bottom >= area.Bottom)
                         {
                             toRight = !toRight;
                             spot = FlipLabel(gap, candidate, toRight);
@@ -2600,10 +2602,10 @@ internal sealed class TraceProcessor
     /// The comparisons are strict, so rectangles that only share an edge do not overlap: 0 to 10
     /// and 10 to 20 count as apart.
     /// </summary>
-    public static bool RectanglesOverlap(LabelRect first, LabelRect second)
+    public static bool RectanglesOverlap(RawRectangleF first, RawRectangleF second)
     {
-        bool horizontal = first.khy < second.kia && first.kia > second.khy;
-        bool vertical = first.khz < second.kib && first.kib > second.khz;
+        bool horizontal = first.Left < second.Right && first.Right > second.Left;
+        bool vertical = first.Top < second.Bottom && first.Bottom > second.Top;
         return horizontal && vertical;
     }
 
@@ -2612,12 +2614,12 @@ internal sealed class TraceProcessor
     /// true and to the right otherwise, keeping its top and bottom. Candidate 110 to 170 with gap
     /// 10 becomes 30 to 90 leftwards or 190 to 250 rightwards.
     /// </summary>
-    private LabelRect FlipLabel(float gap, LabelRect candidate, bool toLeft)
+    private RawRectangleF FlipLabel(float gap, RawRectangleF candidate, bool toLeft)
     {
-        float width = candidate.kia - candidate.khy;
-        float left = toLeft ? candidate.khy - width - 2 * gap : candidate.khy + width + 2 * gap;
+        float width = candidate.Right - candidate.Left;
+        float left = toLeft ? candidate.Left - width - 2 * gap : candidate.Left + width + 2 * gap;
         float right = left + width;
-        return new LabelRect(left, candidate.khz, right, candidate.kib);
+        return new RawRectangleF(left, candidate.Top, right, candidate.Bottom);
     }
 
     /// <summary>
@@ -2640,7 +2642,7 @@ internal sealed class TraceProcessor
         string summary;
         TextLabel block;
         float headerX;
-        Quad headerColor, rowColor;
+        RawColor4 headerColor, rowColor;
         string format = TraceData.GetUnitSymbol(chartState.GetFormat());
         string unit = TraceData.GetUnitName(chartState.GetFormat());
         y = chartState.GetTopOffset() + 5;
@@ -2653,7 +2655,7 @@ internal sealed class TraceProcessor
             if (chartState.IsTrackEnabled(track))
             {
                 string title = MapSurface.izy(chartState.GetTrackValue(track), track);
-                header = new TextLabel(chartState.GetMode(), title, headerX, y, headerColor, true, false, -1, StartupMarker.HorizontalAlign.LEFT, StartupMarker.VerticalAlign.MIDDLE, false, 0f, LineStyle.FRAMED);
+                header = new TextLabel(chartState.GetMode(), title, headerX, y, headerColor, true, false, -1, StartupMarker.HorizontalAlign.LEFT, StartupMarker.VerticalAlign.MIDDLE, false, 0f, WordWrapping.NoWrap);
                 y = header.GetTop() + header.GetHeight();
                 surface.izr().Add(header);
                 for (mode = 0; mode < 5; mode++)
@@ -2676,7 +2678,7 @@ internal sealed class TraceProcessor
                             rowColor = disabledColor;
                             text = ObfuscatedStringCache.GetString(667323081);
                         }
-                        row = new TextLabel(chartState.GetMode(), text, rowX, y, rowColor, false, false, -1, StartupMarker.HorizontalAlign.LEFT, StartupMarker.VerticalAlign.MIDDLE, false, 0f, LineStyle.FRAMED);
+                        row = new TextLabel(chartState.GetMode(), text, rowX, y, rowColor, false, false, -1, StartupMarker.HorizontalAlign.LEFT, StartupMarker.VerticalAlign.MIDDLE, false, 0f, WordWrapping.NoWrap);
                         surface.izr().Add(row);
                         y = row.GetTop() + row.GetHeight();
                         if (!hasLevels)
@@ -2723,7 +2725,7 @@ internal sealed class TraceProcessor
                         summary = summary + Environment.NewLine + line;
                     }
                 }
-                block = new TextLabel(chartState.GetMode(), summary, headerX + 15, y, headerColor, false, false, -1, StartupMarker.HorizontalAlign.LEFT, StartupMarker.VerticalAlign.MIDDLE, false, 0f, LineStyle.NONE);
+                block = new TextLabel(chartState.GetMode(), summary, headerX + 15, y, headerColor, false, false, -1, StartupMarker.HorizontalAlign.LEFT, StartupMarker.VerticalAlign.MIDDLE, false, 0f, WordWrapping.Wrap);
                 y = block.GetTop() + block.GetHeight();
                 surface.izr().Add(block);
             }
@@ -2788,14 +2790,14 @@ internal sealed class TraceProcessor
     /// down to the plot bottom. Center 2412 with width 5 spans 2409.5 to 2414.5 before mapping to
     /// x.
     /// </summary>
-    private LabelRect BuildBar(double center, double width, double level)
+    private RawRectangleF BuildBar(double center, double width, double level)
     {
         float start = (float)(center - width / 2);
         float end = (float)(center + width / 2);
         float left = FrequencyToX(start);
         float right = FrequencyToX(end);
         float top = LevelToY((float)level);
-        return new LabelRect(left, top, right, chartState.GetBottomOffset());
+        return new RawRectangleF(left, top, right, chartState.GetBottomOffset());
     }
 
     /// <summary>
@@ -2922,7 +2924,7 @@ internal sealed class TraceProcessor
         }
         try
         {
-            Quad lineColor = ThemeColors.acgv(Color.FromArgb(chartState.GetTrackCount()));
+            RawColor4 lineColor = ThemeColors.acgv(Color.FromArgb(chartState.GetTrackCount()));
             double start = trace.GetPosition(0);
             double end = trace.GetPosition((ushort)(trace.GetLength() - 1));
             showLevel = chartState.GetIsVisible();
@@ -3043,7 +3045,7 @@ internal sealed class TraceProcessor
         StateHolder state;
         ushort point;
         bool secondHit, firstHit;
-        List<PackedPoint> points;
+        List<RawVector2> points;
         double start, end;
         bool firstCross, secondCross;
         TraceData.Mode displayed = GetDisplayedMode();
@@ -3069,12 +3071,12 @@ internal sealed class TraceProcessor
             }
             if (secondHit || firstHit)
             {
-                points = new List<PackedPoint>((int)trace.GetLength());
+                points = new List<RawVector2>((int)trace.GetLength());
                 for (point = 0; point < trace.GetLength(); point++)
                 {
                     float level = trace.GetValueAt(point);
                     double frequency = trace.GetPosition(point);
-                    points.Add(new PackedPoint((float)frequency, level));
+                    points.Add(new RawVector2((float)frequency, level));
                 }
                 state = new StateHolder();
                 firstCross = false;
@@ -3117,14 +3119,14 @@ internal sealed class TraceProcessor
                 xs[i] = FrequencyToX(series.GetPoints()[i].X);
                 ys[i] = LevelToY(series.GetPoints()[i].Y);
             }
-            PackedPoint[] rest;
+            RawVector2[] rest;
             float firstX = xs[0];
-            rest = new PackedPoint[count - 1];
+            rest = new RawVector2[count - 1];
             for (j = 1; j < count; j++)
             {
-                rest[j - 1] = new PackedPoint(xs[j], ys[j]);
+                rest[j - 1] = new RawVector2(xs[j], ys[j]);
             }
-            line = new PolyLine(rest, new PackedPoint(firstX, ys[0]));
+            line = new PolyLine(rest, new RawVector2(firstX, ys[0]));
         }
         return line;
     }
