@@ -45,7 +45,7 @@ internal sealed partial class LayoutForm : Form
 				this.debugLog.AppendFormat(ObfuscatedStringCache.GetString(667367461), DateTime.Now);
 				this.debugLog.AppendFormat(ObfuscatedStringCache.GetString(667367491), new object[]
 				{
-					base.DeviceDpi,
+					this.ScreenDpi,
 					this.columnWidth,
 					this.padding.Left,
 					this.padding.Top,
@@ -456,10 +456,9 @@ internal sealed partial class LayoutForm : Form
 				});
 				this.debugLog.AppendLine(ObfuscatedStringCache.GetString(667368270) + this.CountLabels().ToString());
 				List<string> overlaps = new List<string>();
-				// Checks every pair of blocks that pass the IsNotSpacer filter (the delegate is
-				// cached in a static field). Pairs where either block has zero width or height are
-				// skipped.
-				List<LayoutForm.Block> visibleBlocks = this.blocks.Where(LayoutForm.FontNameCache.IsCellNotSpacer ?? (LayoutForm.FontNameCache.IsCellNotSpacer = new Func<LayoutForm.Block, bool>(LayoutForm.FontNameCache.Instance.IsNotSpacer))).ToList<LayoutForm.Block>();
+				// Checks every pair of blocks that are not spacers. Pairs where either block has zero
+				// width or height are skipped.
+				List<LayoutForm.Block> visibleBlocks = this.blocks.Where(block => !(block is LayoutForm.SpacerElement)).ToList<LayoutForm.Block>();
 				for (int first = 0; first < visibleBlocks.Count; first++)
 				{
 					for (int second = first + 1; second < visibleBlocks.Count; second++)
@@ -885,7 +884,7 @@ internal sealed partial class LayoutForm : Form
 					bool opened;
 					try
 					{
-						opened = this.OpenLink(region.Link);
+						opened = LayoutForm.OpenLink(region.Link);
 					}
 					catch
 					{

@@ -20,7 +20,7 @@ internal sealed partial class LayoutForm : System.Windows.Forms.Form
         var pixelHeight = System.Math.Max(1, canvas.Height);
         // The bitmap is tagged with the control's DPI so that drawing in points matches the screen
         // scale of the window hosting it.
-        var targetDpi = (float)DeviceDpi;
+        var targetDpi = (float)ScreenDpi;
 
         var pixelBitmap = new System.Drawing.Bitmap(pixelWidth, pixelHeight);
         pixelBitmap.SetResolution(targetDpi, targetDpi);

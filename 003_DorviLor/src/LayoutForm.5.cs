@@ -193,8 +193,9 @@ internal sealed partial class LayoutForm : System.Windows.Forms.Form
             {
                 string line = ObfuscatedStringCache.GetString(667365336) + lines[i];
                 // Style.Color is the foreground and textColor the background, the same order as in
-                // LabelElement.
-                System.Windows.Forms.TextRenderer.DrawText(g, line, Style.Font, new System.Drawing.Rectangle(Bounds.Left, y, lineWidth, int.MaxValue), Style.Color, textColor, flags);
+                // LabelElement. The line may use the rest of Bounds, which Layout sized to hold
+                // every line.
+                System.Windows.Forms.TextRenderer.DrawText(g, line, Style.Font, new System.Drawing.Rectangle(Bounds.Left, y, lineWidth, Bounds.Bottom - y), Style.Color, textColor, flags);
                 System.Drawing.Size size = System.Windows.Forms.TextRenderer.MeasureText(g, line, Style.Font, new System.Drawing.Size(lineWidth, int.MaxValue), flags);
                 y += size.Height + 2;
             }

@@ -247,8 +247,10 @@ internal sealed partial class LayoutForm : Form
 
     public static int Show(IWin32Window owner, string text, ResourceManager resources, DialogOptions dialogOptions, out string log)
     {
+        // Localizes here and passes no resources on, so the overload that opens the dialog does
+        // not translate the text twice.
         string localized = Localize(text, resources);
-        return Show(owner, localized, dialogOptions, out log);
+        return Show(owner, localized, (ResourceManager)null, (Func<string, object, bool>)null, dialogOptions, out log);
     }
 
     /// <summary>
@@ -265,7 +267,7 @@ internal sealed partial class LayoutForm : Form
         // ShowDialog.
         using (LayoutForm form = new LayoutForm(Localize(text, resources), dialogOptions))
         {
-            Bootstrap.Initialize();
+            WaitWindowManager.Reset();
             form.externalHandler = handler;
             // Centers on the owner when one is given, otherwise on the screen.
             form.StartPosition = owner == null ? FormStartPosition.CenterScreen : FormStartPosition.CenterParent;
