@@ -22,26 +22,41 @@ public class LayoutFormTests
             K(667385855) + Opt(667366711, "Yes") + Opt(667367078, "yes") + Opt(667366789, "do-yes") + Below,
             K(667385855) + Opt(667366711, "No") + Opt(667367078, "no") + Opt(667366789, "do-no") + Below);
         string command = null;
-        EventHandler clickNo = null;
-        clickNo = (s, e) =>
-        {
-            Form form = Application.OpenForms.OfType<LayoutForm>().FirstOrDefault();
-            if (form == null || !form.Visible)
-                return;
-            Application.Idle -= clickNo;
-            var regions = (System.Collections.IList)Field(form, "hitRegions");
-            object region = regions.Cast<object>().Single(r => (string)Field(r, "Tooltip") == "do-no");
-            var bounds = (Rectangle)Field(region, "Bounds");
-            typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(Field(form, "canvas"), new object[] { new MouseEventArgs(MouseButtons.Left, 1, bounds.X + 5, bounds.Y + 5, 0) });
-        };
-        Application.Idle += clickNo;
+        ClickWhenShown("no");
 
         int result = LayoutForm.Show(null, markup, null, (cmd, arg) => { command = cmd; return true; }, out string log);
 
         Assert.Equal(1, result);
         Assert.Equal("do-no", command);
         Assert.StartsWith(K(667366137), log);
+    }
+
+    [Fact]
+    public void ShowWithoutHandlerClosesOnAButtonMarkedToClose()
+    {
+        // The short overloads reach the one that opens the dialog; with no handler the command
+        // runs nothing, and the close flag closes.
+        string markup = K(667385855) + Opt(667366711, "OK") + Opt(667367078, "ok") + Opt(667366789, "done") + Opt(667366794, K(667394178));
+        ClickWhenShown("ok");
+
+        Assert.Equal(1, LayoutForm.Show(null, markup, out string log));
+    }
+
+    private static void ClickWhenShown(string key)
+    {
+        EventHandler click = null;
+        click = (s, e) =>
+        {
+            Form form = Application.OpenForms.OfType<LayoutForm>().FirstOrDefault();
+            if (form == null || !form.Visible)
+                return;
+            Application.Idle -= click;
+            var regions = (System.Collections.IList)Field(form, "hitRegions");
+            var bounds = (Rectangle)Field(regions.Cast<object>().Single(r => (string)Field(r, "Text") == key), "Bounds");
+            typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Field(form, "canvas"), new object[] { new MouseEventArgs(MouseButtons.Left, 1, bounds.X + 5, bounds.Y + 5, 0) });
+        };
+        Application.Idle += click;
     }
 
     [Fact]
