@@ -60,7 +60,7 @@ public class LayoutFormTests
     }
 
     [Fact]
-    public void TryExportPngDrawsTextListGridImageAndButtonAtTheContentSize()
+    public void TryExportPngDrawsTextListGridQrImageAndButtonAtTheContentSize()
     {
         string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
@@ -79,6 +79,7 @@ public class LayoutFormTests
             K(667365739) + " 1|2",
             K(667365758),
             K(667385855) + Opt(667366711, "OK") + Below,
+            K(667365499) + Opt(667366955, "https://example.invalid/") + Opt(667366832, "120x120") + Opt(667367350, "400") + Opt(667367358, "16"),
             K(667365690) + Opt(667366830, imagePath) + Opt(667367358, "600"));
         string png = Path.Combine(dir, "out", "page.png");
 
@@ -90,6 +91,10 @@ public class LayoutFormTests
             // Page padding 16 around the 600 px column; the image, lowest, ends at 600 + 40.
             Assert.Equal(new Size(16 + 600 + 16, 600 + 40 + 16), saved.Size);
             Assert.Equal(Color.Red.ToArgb(), saved.GetPixel(16 + 25, 620).ToArgb());
+            // The code element is a QR code (black modules), not the grey placeholder.
+            var code = Enumerable.Range(16, 120).SelectMany(y => Enumerable.Range(400, 120).Select(x => saved.GetPixel(x, y).ToArgb())).ToList();
+            Assert.Contains(Color.Black.ToArgb(), code);
+            Assert.DoesNotContain(Color.DarkGray.ToArgb(), code);
             // Text, list, grid and button drew something above the image.
             Assert.Contains(Enumerable.Range(16, 300).SelectMany(y => Enumerable.Range(16, 300).Select(x => saved.GetPixel(x, y).ToArgb())),
                 argb => argb != Color.White.ToArgb());

@@ -18,7 +18,7 @@ internal sealed partial class LayoutForm : System.Windows.Forms.Form
         // dimension, which a collapsed canvas would otherwise produce.
         var pixelWidth = System.Math.Max(1, canvas.Width);
         var pixelHeight = System.Math.Max(1, canvas.Height);
-        // The bitmap is tagged with the control's DPI so that drawing in points matches the screen
+        // The bitmap is tagged with the screen's DPI so that drawing in points matches the screen
         // scale of the window hosting it.
         var targetDpi = (float)ScreenDpi;
 
