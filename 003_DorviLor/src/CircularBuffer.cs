@@ -128,18 +128,18 @@ internal sealed class CircularBuffer
         return true;
     }
 
-    public BufferSlice<byte> ReadBytes(int size, bool peekOnly)
+    public System.ReadOnlyMemory<byte> ReadBytes(int size, bool peekOnly)
     {
         if (size <= 0 || size > count)
         {
-            return BufferSlice<byte>.Empty();
+            return System.ReadOnlyMemory<byte>.Empty;
         }
         // A contiguous run is returned as a slice built on the internal array at head. A run that
         // wraps is copied into a new array of size bytes. With peekOnly, head stays put either
         // way.
         if (head + size <= GetCapacity())
         {
-            BufferSlice<byte> result = new BufferSlice<byte>(_Queue, head, size);
+            System.ReadOnlyMemory<byte> result = new System.ReadOnlyMemory<byte>(_Queue, head, size);
             if (!peekOnly)
             {
                 Advance(size);
@@ -155,7 +155,36 @@ internal sealed class CircularBuffer
         {
             Advance(size);
         }
-        return new BufferSlice<byte>(array);
+        return new System.ReadOnlyMemory<byte>(array);
+    }
+
+    /// <summary>
+    /// Reads the bytes from offset skip up to offset length, counted from head, as the one or two
+    /// pieces of the ring they lie in: the second piece is there only when the run wraps past the
+    /// end of the array. Without peekOnly the whole length, skipped bytes included, is consumed.
+    /// The pieces are views on the ring, valid until it is written again.
+    /// </summary>
+    public bool TryReadSpans(out ByteSpanPair spans, int length, int skip, bool peekOnly)
+    {
+        spans = default(ByteSpanPair);
+        if (length <= 0 || length > count || skip < 0 || skip > length)
+        {
+            return false;
+        }
+        int start = (head + skip) % GetCapacity();
+        int size = length - skip;
+        int first = System.Math.Min(size, GetCapacity() - start);
+        System.ReadOnlyMemory<byte>? second = null;
+        if (size > first)
+        {
+            second = new System.ReadOnlyMemory<byte>(_Queue, 0, size - first);
+        }
+        spans = new ByteSpanPair(new System.ReadOnlyMemory<byte>(_Queue, start, first), second);
+        if (!peekOnly)
+        {
+            Advance(length);
+        }
+        return true;
     }
 
     public bool Skip(int size)
@@ -243,18 +272,16 @@ internal sealed class CircularBuffer
         {
             num = start;
         }
-        int index = -1;
-        // Offsets are relative to head and are tested in parallel. A match stores its offset and
-        // breaks; if nothing matches, -1 is returned.
-        System.Threading.Tasks.Parallel.For(0, num, delegate (int i, System.Threading.Tasks.ParallelLoopState loopState)
+        // Offsets are relative to head and are tested in parallel. A match breaks; the lowest
+        // offset that broke is the first CR LF. If nothing matches, -1 is returned.
+        System.Threading.Tasks.ParallelLoopResult result = System.Threading.Tasks.Parallel.For(0, num, delegate (int i, System.Threading.Tasks.ParallelLoopState loopState)
         {
             if (MatchesAt(i, newline))
             {
-                System.Threading.Interlocked.Exchange(ref index, i);
                 loopState.Break();
             }
         });
-        return index;
+        return result.LowestBreakIteration.HasValue ? (int)result.LowestBreakIteration.Value : -1;
     }
 
     public bool TryStripByteOrderMark(int size, bool consume, int start)
@@ -266,18 +293,17 @@ internal sealed class CircularBuffer
         {
             return false;
         }
-        bool success = false;
-        int index = -1;
-        System.Threading.Tasks.Parallel.For(start, start + num, delegate (int i, System.Threading.Tasks.ParallelLoopState loopState)
+        // The lowest offset that broke is the first lead byte.
+        System.Threading.Tasks.ParallelLoopResult lead = System.Threading.Tasks.Parallel.For(start, start + num, delegate (int i, System.Threading.Tasks.ParallelLoopState loopState)
         {
             int num2 = (head + i) % GetCapacity();
             if (_Queue[num2] == byteOrderMarkLead)
             {
-                success = true;
-                System.Threading.Interlocked.Exchange(ref index, i);
                 loopState.Break();
             }
         });
+        bool success = lead.LowestBreakIteration.HasValue;
+        int index = success ? (int)lead.LowestBreakIteration.Value : -1;
         if (success)
         {
             success = false;

@@ -49,7 +49,7 @@ internal sealed partial class MountController : IDisposable
 						// point counts when startMhz <= position < stopMhz.
 						for (ushort i = 0; i < this.eventLog.GetLength(); i++)
 						{
-							if (i < this.eventLog.GetValidCount())
+							if (i < this.eventLog.GetValidPointCount())
 							{
 								if (this.eventLog.GetPosition(i) >= startMhz && this.eventLog.GetPosition(i) < stopMhz)
 								{
@@ -95,7 +95,7 @@ internal sealed partial class MountController : IDisposable
 					Monitor.Enter(this.eventLog);
 					for (ushort i = 0; i < this.eventLog.GetLength(); i++)
 					{
-						if (i < this.eventLog.GetValidCount())
+						if (i < this.eventLog.GetValidPointCount())
 						{
 							if (this.eventLog.GetPosition(i) >= startMhz && this.eventLog.GetPosition(i) < stopMhz)
 							{
@@ -152,7 +152,7 @@ internal sealed partial class MountController : IDisposable
 							double position = 0.0;
 							// With useLiveData false, every index comes from the profile, but the
 							// loop bound is still eventLog's length.
-							if (useLiveData && this.eventLog != null && i < this.eventLog.GetValidCount())
+							if (useLiveData && this.eventLog != null && i < this.eventLog.GetValidPointCount())
 							{
 								position = this.eventLog.GetPosition(i);
 								if (position >= startMhz && position < stopMhz)
@@ -409,7 +409,7 @@ internal sealed partial class MountController : IDisposable
 	public bool NeedsLegacyMode()
 	{
 		bool result = false;
-		if (this.IsExpansionActive())
+		if (this.IsSubModelEnabled())
 		{
 			result = (this.IsFirmwareAtLeast(3.1) && !this.IsFirmwareAtLeast(3.19));
 		}
@@ -1517,7 +1517,7 @@ internal sealed partial class MountController : IDisposable
 	/// buffered; then frameLength + 2 are read into commandQueue, and a following line break is
 	/// skipped. For example, header[2] = 10 needs 14 bytes and reads 12.
 	/// </summary>
-	private bool TryReadFrame(CircularBuffer buffer, ElementSpan<byte> header, int minLength, char frameType, ushort frameLength)
+	private bool TryReadFrame(CircularBuffer buffer, ReadOnlySpan<byte> header, int minLength, char frameType, ushort frameLength)
 	{
 		bool result = false;
 		if (buffer.GetCount() > minLength && header[1] == (byte)frameType)
@@ -1633,7 +1633,7 @@ internal sealed partial class MountController : IDisposable
 					send = true;
 				}
 			}
-			else if (this.IsExpansionActive() && this.IsFirmwareAtLeast(3.15))
+			else if (this.IsSubModelEnabled() && this.IsFirmwareAtLeast(3.15))
 			{
 				value = 64;
 				send = true;
@@ -1641,7 +1641,7 @@ internal sealed partial class MountController : IDisposable
 		}
 		else if (expansion)
 		{
-			if (this.IsExpansionActive())
+			if (this.IsSubModelEnabled())
 			{
 				value = 0;
 				send = true;

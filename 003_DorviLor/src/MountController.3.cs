@@ -123,8 +123,8 @@ internal sealed partial class MountController : IDisposable
                     radio1 = ObfuscatedStringCache.GetString(667343648);
                 }
 
-                SetMainModel(ParseModelType(radio1));
-                SetSubModel(ParseModelType(radio2));
+                SetMainModel(ParseModel(radio1));
+                SetSubModel(ParseModel(radio2));
                 // When the marker was present the sub-model becomes the active model; otherwise
                 // the main model does.
                 if (this.isEnabled)
@@ -157,7 +157,7 @@ internal sealed partial class MountController : IDisposable
             // returns true.
             if (this.activeModel != LicenseManager.ModelType.MODEL_WSUB3G)
             {
-                if (!IsWideBandModel())
+                if (!IsSubModelPlusHigh())
                     return;
             }
 
@@ -371,7 +371,7 @@ internal sealed partial class MountController : IDisposable
         return this.calibration.Contains(key);
     }
 
-    public float GetCalibrationValue(int index)
+    public float GetLimitValue(int index)
     {
         return this.calibration.GetValue(index);
     }
@@ -431,7 +431,7 @@ internal sealed partial class MountController : IDisposable
                 this.amplitudeOffset = profile.GetStep();
                 // The trace index is set to the last sample of the first trace, its length minus
                 // 1.
-                this.SetTraceIndex((ushort)(profile.GetLength() - 1));
+                this.SetDeviceAddress((ushort)(profile.GetLength() - 1));
                 // A trace of standard length is shown in the Wi-Fi analyzer mode; any other length
                 // in the spectrum analyzer mode.
                 if (profile.IsStandardLength())
@@ -486,7 +486,7 @@ internal sealed partial class MountController : IDisposable
         SignalProfile profile = this.resultQueue.GetTrace(0);
         this.SetStartOffsetWithCorrection(profile.GetStart());
         this.amplitudeOffset = profile.GetStep();
-        this.SetTraceIndex((ushort)(profile.GetLength() - 1));
+        this.SetDeviceAddress((ushort)(profile.GetLength() - 1));
         if (profile.IsStandardLength())
             this.operatingMode = TraceData.AnalyzerMode.MODE_WIFI_ANALYZER;
         else
@@ -770,7 +770,7 @@ internal sealed partial class MountController : IDisposable
         try
         {
             Monitor.Enter(this.eventLog);
-            result = this.eventLog.Clone();
+            result = this.eventLog.fhc();
         }
         finally
         {
@@ -785,7 +785,7 @@ internal sealed partial class MountController : IDisposable
         try
         {
             Monitor.Enter(this.eventLog);
-            flag = this.eventLog != null && this.eventLog.GetCount() > 0;
+            flag = this.eventLog != null && this.eventLog.GetValidPointCount() > 0;
         }
         finally
         {
@@ -981,7 +981,7 @@ internal sealed partial class MountController : IDisposable
     /// True while a reset is pending or while tracking is refreshing. StartTracking sets
     /// isRefreshing and StopTracking clears it.
     /// </summary>
-    public bool IsBusy()
+    public bool IsRefreshing()
     {
         if (!this.isResetting)
             return this.isRefreshing;

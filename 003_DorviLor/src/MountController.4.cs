@@ -365,13 +365,13 @@ internal sealed partial class MountController : IDisposable
 
 	private void LogCurrentState()
     {
-        // Appends a state line from wgl() and the firmware version, whether or not logging is
+        // Appends a state line from GetModelDisplayName() and the firmware version, whether or not logging is
         // enabled.
         this.labelText = string.Concat(new string[]
         {
             this.labelText,
             ObfuscatedStringCache.GetString(667346918),
-            this.wgl(),
+            this.GetModelDisplayName(),
             ObfuscatedStringCache.GetString(667408865),
             this.firmwareVersion,
             Environment.NewLine
@@ -384,7 +384,7 @@ internal sealed partial class MountController : IDisposable
         {
             // The nhs(false) call on the result queue happens only when logging is on, together
             // with the SWEEPS_FULL entry.
-            this.resultQueue.nhs(false);
+            this.resultQueue.SetEnabled(false);
             this.labelText = this.labelText + ObfuscatedStringCache.GetString(667400073) + Command.SWEEPS_FULL.ToString() + Environment.NewLine;
         }
     }
@@ -392,12 +392,12 @@ internal sealed partial class MountController : IDisposable
 	public bool IsLocked()
     {
         // Lock state lives in commandPort. This class keeps no copy of it.
-        return this.commandPort.zqn();
+        return this.commandPort.GetFrozen();
     }
 
 	public void SetLocked(bool locked)
     {
-        this.commandPort.zqo(locked);
+        this.commandPort.SetFrozen(locked);
     }
 
 	public void BeginAcquisition(bool queue)
@@ -409,12 +409,12 @@ internal sealed partial class MountController : IDisposable
             Monitor.Enter(this.resultQueue);
             // Both buffers are reset for the address one above deviceAddress. The addition is cast
             // back to ushort, so an address of 65535 wraps to 0.
-            this.resultQueue.ohb((ushort)(this.deviceAddress + 1));
-            this.resultQueue.njd();
+            this.resultQueue.ConfigureCapacity((ushort)(this.deviceAddress + 1));
+            this.resultQueue.ResetStore();
             try
             {
                 Monitor.Enter(this.eventLog);
-                this.eventLog.fgz(0);
+                this.eventLog.SetCount(0);
                 this.eventLog.ClearSamples((ushort)(this.deviceAddress + 1));
                 // isQueued is only ever set here, never cleared. Passing false leaves any earlier
                 // queued state in place.
@@ -444,13 +444,13 @@ internal sealed partial class MountController : IDisposable
     {
         // Each trace gets njd() only when it exists and ogy() reports a positive count. Null or
         // empty traces are skipped.
-        if (this.primaryTrace != null && this.primaryTrace.ogy() > 0)
+        if (this.primaryTrace != null && this.primaryTrace.GetCount() > 0)
         {
-            this.primaryTrace.njd();
+            this.primaryTrace.ResetStore();
         }
-        if (this.currentQueue != null && this.currentQueue.ogy() > 0)
+        if (this.currentQueue != null && this.currentQueue.GetCount() > 0)
         {
-            this.currentQueue.njd();
+            this.currentQueue.ResetStore();
         }
     }
 
@@ -520,10 +520,10 @@ internal sealed partial class MountController : IDisposable
                 // Both counts are read under the queue lock, so total and remaining come from the
                 // same moment.
                 Monitor.Enter(this.resultQueue);
-                if (this.resultQueue.ogy() > 0 && this.batteryLevel > 0.0)
+                if (this.resultQueue.GetCount() > 0 && this.batteryLevel > 0.0)
                 {
-                    total = this.resultQueue.ogz();
-                    remaining = this.resultQueue.ogy();
+                    total = this.resultQueue.GetCapacity();
+                    remaining = this.resultQueue.GetCount();
                 }
             }
             finally
@@ -777,14 +777,14 @@ internal sealed partial class MountController : IDisposable
 
 	public double GetAzimuthWithOffset()
     {
-        // Adds the wfq() correction to the value that ApplyTableRow chose from the table.
-        return this.decimation + this.wfq();
+        // Adds the GetInputOffset() correction to the value that ApplyTableRow chose from the table.
+        return this.decimation + this.GetInputOffset();
     }
 
 	public double GetAltitudeWithOffset()
     {
-        // Altitude counterpart, also corrected by wfq().
-        return this.attenuation2 + this.wfq();
+        // Altitude counterpart, also corrected by GetInputOffset().
+        return this.attenuation2 + this.GetInputOffset();
     }
 
 	public void ApplyTableRow()
@@ -833,7 +833,7 @@ internal sealed partial class MountController : IDisposable
 
 	public void ResetCommandBuffer()
     {
-        this.leftChannel.rvr();
+        this.leftChannel.ResetState();
     }
 
 	public void MoveToPosition(TraceData.MotionMode mode, double angle, ushort steps, short speed, ushort stepSize, bool reversed)
@@ -928,14 +928,14 @@ internal sealed partial class MountController : IDisposable
 
 	public double GetMinimumAltitude()
     {
-        // Fixed 35 plus the wfq() correction.
-        return 35.0 + this.wfq();
+        // Fixed 35 plus the GetInputOffset() correction.
+        return 35.0 + this.GetInputOffset();
     }
 
 	public double GetMaximumAltitude()
     {
-        // Fixed -120 plus the wfq() correction.
-        return -120.0 + this.wfq();
+        // Fixed -120 plus the GetInputOffset() correction.
+        return -120.0 + this.GetInputOffset();
     }
 
 	public ushort GetCalibrationRate()
@@ -974,7 +974,7 @@ internal sealed partial class MountController : IDisposable
 
 	public void ResetPendingCommands()
     {
-        this.rightChannel.rvr();
+        this.rightChannel.ResetState();
     }
 
 	public void ApplyTrackingState()
@@ -1176,12 +1176,12 @@ internal sealed partial class MountController : IDisposable
 
 	private static int WriteIoControl(SafeFileHandle handle, ushort code, ushort value)
     {
-        return MountController.wxd(handle, code, value);
+        return MountController.WriteLatch(handle, code, value);
     }
 
 	private static int WriteIoControlBuffer(SafeFileHandle handle, ushort[] values)
     {
-        return MountController.wxf(handle, values);
+        return MountController.ReadLatch(handle, values);
     }
 
 	public bool Connect(string portName)
@@ -1205,13 +1205,13 @@ internal sealed partial class MountController : IDisposable
                 this.WaitForReady(15);
                 // If the device is not ready after 15 s, or its firmware version reads as the
                 // unknown placeholder, it is reset once and given another 15 s.
-                if (!this.wha() || this.GetFirmwareVersion() == ObfuscatedStringCache.GetString(667391009))
+                if (!this.IsModelReady() || this.GetFirmwareVersion() == ObfuscatedStringCache.GetString(667391009))
                 {
                     this.Log(ObfuscatedStringCache.GetString(667346488), true);
                     this.Reset();
                     this.WaitForReady(15);
                 }
-                if (this.wha())
+                if (this.IsModelReady())
                 {
                     this.Log(ObfuscatedStringCache.GetString(667346618), true);
                     // Once ready, motor power is switched off and streaming is marked stopped, so
@@ -1236,13 +1236,13 @@ internal sealed partial class MountController : IDisposable
         this.Log(string.Concat(new string[]
         {
             ObfuscatedStringCache.GetString(667346653),
-            this.wha().ToString(),
+            this.IsModelReady().ToString(),
             ObfuscatedStringCache.GetString(667346671),
             this.GetFirmwareVersion()
         }), true);
-        // Success needs both wha() and a known firmware version. Without isEnabledFlag no wait is
+        // Success needs both IsModelReady() and a known firmware version. Without isEnabledFlag no wait is
         // done, so the result depends on the state left by OpenPort.
-        return this.wha() && this.GetFirmwareVersion() != ObfuscatedStringCache.GetString(667391009);
+        return this.IsModelReady() && this.GetFirmwareVersion() != ObfuscatedStringCache.GetString(667391009);
     }
 
 	public static bool PulseLine(bool pulse, string portName)
@@ -1250,9 +1250,9 @@ internal sealed partial class MountController : IDisposable
         bool result = false;
         if (!string.IsNullOrEmpty(portName))
         {
-            // Opens the port by name through wxc. The using block closes the handle before the
+            // Opens the port by name through CreateFile. The using block closes the handle before the
             // method returns, including on failure.
-            using (SafeFileHandle commPortHandle = MountController.wxc(ObfuscatedStringCache.GetString(667355013) + portName, 3221225472U, 0U, IntPtr.Zero, 3U, 1073741952U, IntPtr.Zero))
+            using (SafeFileHandle commPortHandle = MountController.CreateFile(ObfuscatedStringCache.GetString(667355013) + portName, 3221225472U, 0U, IntPtr.Zero, 3U, 1073741952U, IntPtr.Zero))
             {
                 if (!commPortHandle.IsInvalid)
                 {
@@ -1308,8 +1308,8 @@ internal sealed partial class MountController : IDisposable
         string text = string.Empty;
         int count = 0;
         // Polls every 100 ms for up to seconds × 10 rounds, draining queued replies each round
-        // until wha() reports ready.
-        while (!this.wha() && count < seconds * 10)
+        // until IsModelReady() reports ready.
+        while (!this.IsModelReady() && count < seconds * 10)
         {
             Thread.Sleep(100);
             this.ProcessQueuedResponses(true, out text);
@@ -1317,7 +1317,7 @@ internal sealed partial class MountController : IDisposable
         }
         // Elapsed time is logged in whole seconds by integer division. Example: 37 polls log 3.
         this.Log(ObfuscatedStringCache.GetString(667347277) + (count / 10).ToString() + ObfuscatedStringCache.GetString(667347296) + seconds.ToString() + ObfuscatedStringCache.GetString(667347333), true);
-        return this.wha();
+        return this.IsModelReady();
     }
 
 	public void NotifyHostOpened()
@@ -1352,9 +1352,9 @@ internal sealed partial class MountController : IDisposable
 	public void ToggleHemisphere()
     {
         string command = string.Empty;
-        // Sends one of two commands chosen by wfe(). ToggleDirection makes the opposite choice for
-        // the same wfe() value.
-        if (this.wfe())
+        // Sends one of two commands chosen by IsOpenAndStarted(). ToggleDirection makes the opposite choice for
+        // the same IsOpenAndStarted() value.
+        if (this.IsOpenAndStarted())
         {
             command = ObfuscatedStringCache.GetString(667347371);
         }
@@ -1362,7 +1362,7 @@ internal sealed partial class MountController : IDisposable
         {
             command = ObfuscatedStringCache.GetString(667347389);
         }
-        this.Log(ObfuscatedStringCache.GetString(667347399) + (this.wfe() ? ObfuscatedStringCache.GetString(667347419) : ObfuscatedStringCache.GetString(667347415)), true);
+        this.Log(ObfuscatedStringCache.GetString(667347399) + (this.IsOpenAndStarted() ? ObfuscatedStringCache.GetString(667347419) : ObfuscatedStringCache.GetString(667347415)), true);
         this.SendCommand(command);
     }
 
@@ -1370,7 +1370,7 @@ internal sealed partial class MountController : IDisposable
     {
         string command = string.Empty;
         // Mirror image of ToggleHemisphere: for the same wfe() state, the other command is sent.
-        if (this.wfe())
+        if (this.IsOpenAndStarted())
         {
             command = ObfuscatedStringCache.GetString(667347389);
         }
@@ -1378,7 +1378,7 @@ internal sealed partial class MountController : IDisposable
         {
             command = ObfuscatedStringCache.GetString(667347371);
         }
-        this.Log(ObfuscatedStringCache.GetString(667347439) + (this.wfe() ? ObfuscatedStringCache.GetString(667347419) : ObfuscatedStringCache.GetString(667347415)), true);
+        this.Log(ObfuscatedStringCache.GetString(667347439) + (this.IsOpenAndStarted() ? ObfuscatedStringCache.GetString(667347419) : ObfuscatedStringCache.GetString(667347415)), true);
         this.SendCommand(command);
     }
 
@@ -1406,7 +1406,7 @@ internal sealed partial class MountController : IDisposable
         int attempts;
         // By operator precedence this reads (!high && wey()) || wep(). That case allows 100 polls
         // of 50 ms (5 s); any other allows 150 polls (7.5 s).
-        if (!high && this.wey() || this.wep())
+        if (!high && this.IsSubModelPlusHigh() || this.IsW5GModel())
         {
             attempts = 100;
         }
@@ -1496,7 +1496,7 @@ internal sealed partial class MountController : IDisposable
 	public void SetSpeed(ushort speed)
     {
         // When wfb() is true, speeds below 101 are raised to 101.
-        if (this.wfb() && speed < 101)
+        if (this.IsTabPro() && speed < 101)
         {
             speed = 101;
         }

@@ -48,14 +48,14 @@ internal sealed partial class MountController : IDisposable
                     {
                         // An empty queue leaves the do-while at once. The call then does nothing
                         // except raise the progress notification after the loop.
-                        if (commandPort.GetItems().Count == 0) {
+                        if (commandPort.GetOutgoingQueue().Count == 0) {
                             break;
                         }
                         // A failed TryDequeue is retried for ten attempts in total, with a 10 ms
                         // sleep between attempts. In the worst case this sleeps nine times, about
                         // 90 ms, before giving up.
                         int retries = 10;
-                        while (!commandPort.GetItems().TryDequeue(out item)) {
+                        while (!commandPort.GetOutgoingQueue().TryDequeue(out item)) {
                             retries--;
                             if (retries <= 0) { break; }
                             Thread.Sleep(10);
@@ -654,7 +654,7 @@ internal sealed partial class MountController : IDisposable
                         // Stored only when no auto-stop has fired and sensorInfo is not
                         // MEASURE_NONE. With MEASURE_NONE, the "!DisF" branch feeds leftChannel
                         // instead, so the two sources never store points under the same setting.
-                        if (!autoStopFired && sensorInfo != TraceData.MeasureMode.MEASURE_NONE)
+                        if (!autoStopFired && sensorInfo != TraceData.MotionMode.MEASURE_NONE)
                         {
                             FieldPointMessage point = (FieldPointMessage)item;
 
@@ -685,7 +685,7 @@ internal sealed partial class MountController : IDisposable
                         // Mirrors the field-point branch for rightChannel, controlled by
                         // sweepConfig instead of sensorInfo.
                         if (!autoStopFired &&
-                            sweepConfig != TraceData.MeasureMode.MEASURE_NONE)
+                            sweepConfig != TraceData.DirectionMode.MEASURE_NONE)
                         {
                             ValueStringParser value = (ValueStringParser)item;
 
@@ -870,7 +870,7 @@ internal sealed partial class MountController : IDisposable
                             // The 16 characters after "!ID" are cached, then the capture is ended.
                             altSerialCache = response.Substring(3, 16);
                             EndCapture();
-                            Log("ID STRING: " + GetAltSerialText(), true);
+                            Log("ID STRING: " + GetFormattedAltSerial(), true);
                         }
 
                         #endregion
@@ -881,7 +881,7 @@ internal sealed partial class MountController : IDisposable
                             // The 16 characters after "!ER" replace modelName. A boot ID found in
                             // a memory dump also writes this field.
                             modelName = response.Substring(3, 16);
-                            Log("Error: " + GetModelNameText(), true);
+                            Log("Error: " + GetFormattedMainSerial(), true);
                         }
 
                         #endregion
@@ -1315,7 +1315,7 @@ internal sealed partial class MountController : IDisposable
                             // The calibration checks run after either header kind. A CFSTOP code
                             // (codeBuffer[1]) that differs from the calibration header code
                             // (codeBuffer[3]) clears isValidSerial.
-                            if (HasCalibrationHeader())
+                            if (AreFlagsSet())
                             {
                                 if (codeBuffer[1] != codeBuffer[3])
                                 {
@@ -1693,7 +1693,7 @@ internal sealed partial class MountController : IDisposable
                             if (operatingMode == TraceData.AnalyzerMode.MODE_POWER_METER || operatingMode == TraceData.AnalyzerMode.MODE_GEN_CW)
                             {
                                 if (!autoStopFired &&
-                                    sensorInfo == TraceData.MeasureMode.MEASURE_NONE &&
+                                    sensorInfo == TraceData.MotionMode.MEASURE_NONE &&
                                     payloadValue.Length <= 3 &&
                                     !payloadValue.Contains('w') &&
                                     !payloadValue.Contains('#'))
@@ -1710,7 +1710,7 @@ internal sealed partial class MountController : IDisposable
                                     // The input offset is added only when the input stage is not
                                     // the first one and an offset exists.
                                     if (connectionMode != 0 &&
-                                        HasInputOffset())
+                                        SupportsInputStage())
                                     {
                                         inputOffset = Convert.ToInt32(GetInputOffset());
                                     }
@@ -1732,7 +1732,7 @@ internal sealed partial class MountController : IDisposable
                             else if (operatingMode == TraceData.AnalyzerMode.MODE_ZERO_SPAN)
                             {
                                 if (!autoStopFired &&
-                                    sweepConfig == TraceData.MeasureMode.MEASURE_NONE &&
+                                    sweepConfig == TraceData.DirectionMode.MEASURE_NONE &&
                                     payloadValue.Length <= 3 &&
                                     !payloadValue.Contains('w') &&
                                     !payloadValue.Contains('#'))
@@ -1748,7 +1748,7 @@ internal sealed partial class MountController : IDisposable
 
                                     int inputOffset = 0;
                                     if (connectionMode != 0 &&
-                                        HasInputOffset())
+                                        SupportsInputStage())
                                     {
                                         inputOffset = Convert.ToInt32(GetInputOffset());
                                     }
@@ -2042,7 +2042,7 @@ internal sealed partial class MountController : IDisposable
                                         {
                                             modelName += Convert.ToChar(block.GetData()[10 + charIndex]);
                                         }
-                                        Log("Boot ID String: " + GetModelNameText(), true);
+                                        Log("Boot ID String: " + GetFormattedMainSerial(), true);
                                     }
                                 }
                                 else if (isCalibrating &&
@@ -2105,7 +2105,7 @@ internal sealed partial class MountController : IDisposable
                                                     isShown = (index < 81) ||
                                                       ((index >= 256) && (index < 337));
                                                 }
-                                                else if (IsWideBandModel())
+                                                else if (IsSubModelPlusHigh())
                                                 {
                                                     isShown = (index < 915);
                                                 }
@@ -2350,7 +2350,7 @@ internal sealed partial class MountController : IDisposable
 
                     #endregion
                 } while (processAll &&
-                         commandPort.GetItems().Count > 0);
+                         commandPort.GetOutgoingQueue().Count > 0);
 
                 // Raised after the loop even when the queue was empty. It is skipped only when an
                 // exception escaped the loop.

@@ -119,10 +119,10 @@ internal sealed partial class MountController : IDisposable
     /// an empty prefix returns true. Example: a three-character prefix checked against a two-byte
     /// span fails at the length check.
     /// </summary>
-    internal bool StartsWithAscii(ElementSpan<byte> span, string prefix)
+    internal bool StartsWithAscii(ReadOnlySpan<byte> span, string prefix)
     {
 		byte[] bytes = Encoding.GetEncoding(28591).GetBytes(prefix);
-		if (span.Length() < bytes.Length)
+		if (span.Length < bytes.Length)
 		{
 			return false;
 		}
@@ -150,7 +150,7 @@ internal sealed partial class MountController : IDisposable
     /// </summary>
     private bool ProcessSweepCommands(CircularBuffer buffer, ref AnalyzerSettings settings, ref TraceData.InputAttenuation input)
     {
-		ElementSpan<byte> line;
+		ReadOnlySpan<byte> line;
 		int length;
 		AnalyzerSettings trackingSettings;
 		AnalyzerSettings currentSettings;
@@ -166,7 +166,7 @@ internal sealed partial class MountController : IDisposable
 		{
 			// ReadBytes with false removes the line from the buffer; Skip(2) then drops the
 			// two-byte terminator that the length excludes.
-			line = buffer.ReadBytes(length, false).AsSpan();
+			line = buffer.ReadBytes(length, false).Span;
 			buffer.Skip(2);
 			flag = true;
 			isTracking = this.StartsWithAscii(line, ObfuscatedStringCache.GetString(667386451));
@@ -289,7 +289,7 @@ internal sealed partial class MountController : IDisposable
 			{
 				// At least three bytes are needed before byte 1, which selects the frame kind, can
 				// be examined.
-				ElementSpan<byte> header = buffer.ReadBytes(3, true).AsSpan();
+				ReadOnlySpan<byte> header = buffer.ReadBytes(3, true).Span;
 				// Byte 2 sets the total length. Kind 98 takes 2 + (byte 4 + 1) × 16 + 10, e.g.
 				// byte 4 = 6 gives 124. Kinds 99 and 100 take 2 + byte 3 + 4, e.g. byte 3 = 20
 				// gives 26. Any other kind leaves the length at 2, and nothing is read.
@@ -297,7 +297,7 @@ internal sealed partial class MountController : IDisposable
 				{
 					handled = true;
 					ushort num = 2;
-					header = buffer.ReadBytes(5, true).AsSpan();
+					header = buffer.ReadBytes(5, true).Span;
 					byte kind = header[2];
 					if (kind == 98)
 					{
@@ -340,7 +340,7 @@ internal sealed partial class MountController : IDisposable
 					// terminator, e.g. kind 81 with bytes 16 and 1 gives 4 + 272 + 2 = 278 bytes.
 					if (buffer.GetCount() > 3 && (header[1] == 113 || header[1] == 81))
 					{
-						header = buffer.ReadBytes(4, true).AsSpan();
+						header = buffer.ReadBytes(4, true).Span;
 						ushort num2 = header[2];
 						int num3 = 3;
 						if (header[1] == 81)
@@ -388,7 +388,7 @@ internal sealed partial class MountController : IDisposable
 					else if (buffer.GetCount() > 10 && header[1] == 82)
 					{
 						handled = true;
-						header = buffer.ReadBytes(4, true).AsSpan();
+						header = buffer.ReadBytes(4, true).Span;
 						int num5 = header[2] + header[3] * 256;
 						if (buffer.GetCount() >= num5 + 6)
 						{
@@ -400,7 +400,7 @@ internal sealed partial class MountController : IDisposable
 					}
 					else if (buffer.GetCount() > 3 && header[1] == 109)
 					{
-						header = buffer.ReadBytes(4, true).AsSpan();
+						header = buffer.ReadBytes(4, true).Span;
 						handled = true;
 						ushort num6 = (ushort)(header[2] * 256 + header[3]);
 						int num7 = 3 + 1;
@@ -429,7 +429,7 @@ internal sealed partial class MountController : IDisposable
 									int num9 = 0;
 									// The input-stage offset is applied only for a stage other
 									// than Direct and only when offsets are enabled.
-									if (input != TraceData.InputAttenuation.Direct && this.IsInputOffsetEnabled())
+									if (input != TraceData.InputAttenuation.Direct && this.SupportsAttenuation())
 									{
 										num9 = Convert.ToInt32(this.GetInputOffset(input));
 									}
@@ -511,8 +511,8 @@ internal sealed partial class MountController : IDisposable
 			return false;
 		}
 		bool flag = false;
-		ElementSpan<byte> header = buffer.ReadBytes(4, true).AsSpan();
-		if (header != (ElementSpan<byte>)(byte[])null && header[1] == 83 || header[1] == 115 || header[1] == 122)
+		ReadOnlySpan<byte> header = buffer.ReadBytes(4, true).Span;
+		if (header != (ReadOnlySpan<byte>)(byte[])null && header[1] == 83 || header[1] == 115 || header[1] == 122)
 		{
 			flag = true;
 			// Point count by kind: 83 uses byte 2 with a three-byte header. 115 uses byte 2 × 16,
@@ -620,7 +620,7 @@ internal sealed partial class MountController : IDisposable
 							// Besides the conditions used for measurement frames, the input offset
 							// here also requires calibration not to be bypassed and a model other
 							// than MODEL_2400_PLUS.
-							if (input != TraceData.InputAttenuation.Direct && this.IsInputOffsetEnabled() && (!this.IsCalibrationBypassed() && this.activeModel != LicenseManager.ModelType.MODEL_2400_PLUS))
+							if (input != TraceData.InputAttenuation.Direct && this.SupportsAttenuation() && (!this.IsCalibrationBypassed() && this.activeModel != LicenseManager.ModelType.MODEL_2400_PLUS))
 							{
 								num8 = Convert.ToInt32(this.GetInputOffset(input));
 							}
@@ -692,7 +692,7 @@ internal sealed partial class MountController : IDisposable
 					}
 					else
 					{
-						this.commandQueue.Enqueue(ObfuscatedStringCache.GetString(667321270) + num.ToString() + ObfuscatedStringCache.GetString(667321288) + (this.GetMaxSweepIndex() + 1).ToString());
+						this.commandQueue.Enqueue(ObfuscatedStringCache.GetString(667321270) + num.ToString() + ObfuscatedStringCache.GetString(667321288) + (this.GetDeviceAddress() + 1).ToString());
 					}
 				}
 			}
@@ -749,7 +749,7 @@ internal sealed partial class MountController : IDisposable
 							{
 								input = TraceData.InputAttenuation.LNA_25dB;
 							}
-							if (input != TraceData.InputAttenuation.Direct && this.IsInputOffsetEnabled() && !this.IsCalibrationBypassed())
+							if (input != TraceData.InputAttenuation.Direct && this.SupportsAttenuation() && !this.IsCalibrationBypassed())
 							{
 								num4 = Convert.ToInt32(this.GetInputOffset(input));
 							}

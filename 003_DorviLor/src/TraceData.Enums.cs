@@ -11,7 +11,12 @@ internal partial class TraceData
         Watt,
         DBM = Dbm,
         DBUV = Dbuv,
-        WATT = Watt
+        WATT = Watt,
+        PEAK_POWER = Dbm,
+        AVERAGE_POWER = Dbuv,
+        RMS_POWER = Watt,
+        /// <summary>The controller's input path setting for "leave as it is", kept with the units.</summary>
+        CHANGE_NONE
     }
 
     /// <summary>
@@ -24,7 +29,9 @@ internal partial class TraceData
         MINIMUM = 1,
         PEAK = 2,
         MAXIMUM = 3,
-        AVERAGE = 4
+        AVERAGE = 4,
+        /// <summary>The live trace, as the controller's band-power code names it.</summary>
+        REALTIME = NORMAL
     }
 
     /// <summary>Where the chart's sweeps come from; the default is the live device.</summary>
@@ -39,13 +46,18 @@ internal partial class TraceData
         MODULATION_NONE = 0
     }
 
-    /// <summary>The power-meter mode, as the device's frames number it.</summary>
+    /// <summary>
+    /// The power-meter mode, as the device's frames number it; MEASURE_NONE takes single readings
+    /// in place of captures.
+    /// </summary>
     public enum MotionMode
     {
+        MEASURE_NONE = 0
     }
 
-    /// <summary>The zero-span mode, as the device's frames number it.</summary>
+    /// <summary>The zero-span mode, numbered as MotionMode is.</summary>
     public enum DirectionMode
     {
+        MEASURE_NONE = 0
     }
 }
