@@ -44,7 +44,7 @@ internal static class AppEnvironment
 
 	private static List<string> macAddresses = new List<string>();
 
-	private static LogEventArgs[] pendingLogs = new LogEventArgs[100];
+	private static TextEventArgs[] pendingLogs = new TextEventArgs[100];
 
 	private static int pendingLogCount = 0;
 
@@ -71,6 +71,10 @@ internal static class AppEnvironment
 	public static string ConfigUrl = StringDecoder.iaa(-1818510252);
 
 	public static string UpdateUrl = StringDecoder.iaa(-1818512439);
+
+	// The "UpdateServer" setting: the base address that DownloadBytes reads relative addresses
+	// against, such as the stand-in update server on this machine.
+	public static string UpdateServer = System.Configuration.ConfigurationManager.AppSettings["UpdateServer"] ?? string.Empty;
 
 	private static string payloadSignature = StringDecoder.iaa(-1818512515);
 
@@ -244,7 +248,7 @@ internal static class AppEnvironment
 		}
 	}
 
-	private static void RaiseLog(LogEventArgs args)
+	private static void RaiseLog(TextEventArgs args)
 	{
 		if (AppEnvironment.logHandler != null)
 		{
@@ -252,7 +256,7 @@ internal static class AppEnvironment
 			{
 				for (int i = 0; i <= AppEnvironment.pendingLogCount; i++)
 				{
-					LogEventArgs pending = AppEnvironment.pendingLogs[i];
+					TextEventArgs pending = AppEnvironment.pendingLogs[i];
 					if (pending != null)
 					{
 						AppEnvironment.logHandler(null, pending);
@@ -273,7 +277,7 @@ internal static class AppEnvironment
 
 	private static void WriteLog(string text)
 	{
-		AppEnvironment.RaiseLog(new LogEventArgs(text));
+		AppEnvironment.RaiseLog(new TextEventArgs(text));
 	}
 
 	internal static void CreateFlagFile()
@@ -849,6 +853,7 @@ internal static class AppEnvironment
 				ServicePointManager.Expect100Continue = true;
 				using (WebClient webClient = new WebClient())
 				{
+					webClient.BaseAddress = AppEnvironment.UpdateServer;
 					result = webClient.DownloadData(url);
 				}
 			}
@@ -1502,7 +1507,7 @@ internal static class AppEnvironment
 				body = binaryReader.ReadBytes(112640000);
 			}
 		}
-		if (!ChecksumVerifier.nlm(new ChecksumCalculator().kbj(body, 0), checksum))
+		if (!ConstantTime.ConstantTimeEquals(new Crc16Calculator().ComputeChecksumBytes(body, 0), checksum))
 		{
 			message = message + StringDecoder.iaa(-1818525361) + name + Environment.NewLine;
 			return false;
@@ -1755,7 +1760,7 @@ internal static class AppEnvironment
 
 	internal static string BuildMachineId()
 	{
-		return IdentityCodec.joh() + AppEnvironment.ReadRegistryPrefix() + AppEnvironment.CreateRandomNumber();
+		return MachineIdentity.GetMachineId() + AppEnvironment.ReadRegistryPrefix() + AppEnvironment.CreateRandomNumber();
 	}
 
 	internal static string ReadRegistryPrefix()
@@ -1763,7 +1768,7 @@ internal static class AppEnvironment
 		string text = StringDecoder.iaa(-1818523993);
 		try
 		{
-			string value = IdentityCodec.jok(AppEnvironment.HashText(IdentityCodec.joh()));
+			string value = MachineIdentity.EncodeAlphabet(AppEnvironment.HashText(MachineIdentity.GetMachineId()));
 			RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(StringDecoder.iaa(-1818523990), false);
 			RegistryKey subKey = registryKey.OpenSubKey(StringDecoder.iaa(-1818508135) + value, false);
 			object storedValue = subKey.GetValue(StringDecoder.iaa(-1818524085));
@@ -1979,8 +1984,8 @@ internal static class AppEnvironment
 
 	public static string HashText(string text)
 	{
-		HashComputer hashComputer = new HashComputer();
-		return hashComputer.gzj(Encoding.ASCII.GetBytes(text)).ToString(StringDecoder.iaa(-1818511047));
+		Crc32Calculator hashComputer = new Crc32Calculator();
+		return hashComputer.ComputeHash(Encoding.ASCII.GetBytes(text)).ToString(StringDecoder.iaa(-1818511047));
 	}
 
 	public static string XorEncodeText(string text)
@@ -1993,7 +1998,7 @@ internal static class AppEnvironment
 			byte value = bytes[i];
 			result += (value ^ key).ToString(StringDecoder.iaa(-1818509757));
 		}
-		return IdentityCodec.jok(result);
+		return MachineIdentity.EncodeAlphabet(result);
 	}
 
 	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]

@@ -1,7 +1,7 @@
 /*
  * Picks the interface language and translates form captions and tooltips, keeping the chosen
  * language and a running diagnostic log in static fields shared by every method.
- * InitializeLanguage first tries the saved setting file under AppPaths.jrf(); when that yields
+ * InitializeLanguage first tries the saved setting file under AppEnvironment.GetAppDataFolder(); when that yields
  * nothing, it falls back to the current UI culture. Every method catches its own exceptions and
  * appends them to the log instead of throwing, so callers see only defaults. FlushLog hands out
  * the accumulated text and resets it to its header line.
@@ -161,7 +161,7 @@ internal static class Localizer
     {
         try
         {
-            string path = Path.Combine(AppPaths.jrf(), ObfuscatedStringCache.GetString(667376186));
+            string path = Path.Combine(AppEnvironment.GetAppDataFolder(), ObfuscatedStringCache.GetString(667376186));
             // Stores the enum's integer value, which is the form LoadLanguage parses back.
             File.WriteAllText(path, ((int)currentLanguage).ToString());
             logText = logText + ObfuscatedStringCache.GetString(667376223) + path + ObfuscatedStringCache.GetString(667409047) + currentLanguage.ToString() + Environment.NewLine;
@@ -177,7 +177,7 @@ internal static class Localizer
         bool result = false;
         try
         {
-            string text = Path.Combine(AppPaths.jrf(), ObfuscatedStringCache.GetString(667376186));
+            string text = Path.Combine(AppEnvironment.GetAppDataFolder(), ObfuscatedStringCache.GetString(667376186));
             if (File.Exists(text))
             {
                 // An empty file has no lines, so indexing throws and the catch below handles it. A

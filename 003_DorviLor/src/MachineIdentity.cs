@@ -2,7 +2,7 @@
  * Builds and caches a machine identifier from hardware data. GetMachineId joins three WMI lookups,
  * falling back to the drive size and format and then to a string from the cache. CRC32 hashes of
  * the machine name and of that text form the hashed identity, which is encoded into the machine ID
- * and passed to AppPaths.jqw to build the signed identity, followed by a one-byte checksum.
+ * and passed to AppEnvironment.XorEncodeText to build the signed identity, followed by a one-byte checksum.
  * GetSignedIdentity and GetHashedIdentity only return stored values, so GetMachineId must run
  * first.
  */
@@ -133,7 +133,7 @@ internal sealed class MachineIdentity
 					hashedIdentity.ewf (arg);
 					string text2 = EncodeAlphabet (hashedIdentity.ewc ());
 					machineId.ewf (text2);
-					string text3 = AppPaths.jqw (hashedIdentity.ewc ());
+					string text3 = AppEnvironment.XorEncodeText (hashedIdentity.ewc ());
 					signedIdentity.ewf (text3);
 					byte b = 0;
 					string text4 = signedIdentity.ewc ();

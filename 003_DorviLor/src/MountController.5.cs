@@ -2019,7 +2019,7 @@ internal sealed partial class MountController : IDisposable
 
                                 // The full block is hex-dumped only with debug logging or when
                                 // isPortClosed is set.
-                                if (AppPaths.IsDebugLogging() || isPortClosed)
+                                if (AppEnvironment.IsNamedMachine() || isPortClosed)
                                 {
                                     Log("BLOCK: " + block.GetAddress().ToString("X4") + " ORIGLEN: " + System.Environment.NewLine, true);
                                     Log(FormatHexDump(System.Text.Encoding.ASCII.GetString(block.GetData())), true);

@@ -11,7 +11,7 @@ internal sealed class SoftwareUpdateForm : Form
 {
     private string primaryNotes = string.Empty, secondaryNotes = string.Empty, detailsPath = string.Empty;
 
-    private AppPaths.UpdateKind updateKind;
+    private AppEnvironment.SoftwareKind updateKind;
     private DataSet? updateData;
     private EventHandler? logHandler;
     private IContainer? components;
@@ -26,7 +26,7 @@ internal sealed class SoftwareUpdateForm : Form
     private TextBox notesTextBox;
     private Button helpButton;
 
-    public SoftwareUpdateForm(DataSet data, AppPaths.UpdateKind kind)
+    public SoftwareUpdateForm(DataSet data, AppEnvironment.SoftwareKind kind)
     {
         InitializeComponent();
         Size = new Size(550, 520);
@@ -42,21 +42,21 @@ internal sealed class SoftwareUpdateForm : Form
         DataRow row = updateData.Tables[StringTable.gso(-188955055)].Rows[0];
         if (row[StringTable.gso(-188879234)] != System.DBNull.Value && !string.IsNullOrEmpty((string)row[StringTable.gso(-188879234)]))
         {
-            secondaryNotes = AppPaths.dsb((string)row[StringTable.gso(-188879234)]);
+            secondaryNotes = AppEnvironment.StripMarkers((string)row[StringTable.gso(-188879234)]);
         }
         else
             Log(StringTable.gso(-188879249));
 
         if (row[StringTable.gso(-188879429)] != System.DBNull.Value && !string.IsNullOrEmpty((string)row[StringTable.gso(-188879429)]))
         {
-            primaryNotes = AppPaths.dsb((string)row[StringTable.gso(-188879429)]);
+            primaryNotes = AppEnvironment.StripMarkers((string)row[StringTable.gso(-188879429)]);
         }
         else Log(StringTable.gso(-188879442));
 
         switch (updateKind)
         {
-            case AppPaths.UpdateKind.RFETOUCH_SOFTWARE:
-            case AppPaths.UpdateKind.RFEWIN_SOFTWARE:
+            case AppEnvironment.SoftwareKind.RFETOUCH_SOFTWARE:
+            case AppEnvironment.SoftwareKind.RFEWIN_SOFTWARE:
                 titleLabel.Text = AppResources.meg();
                 detailsPath = StringTable.gso(-188879364);
                 break;
@@ -76,7 +76,7 @@ internal sealed class SoftwareUpdateForm : Form
         }
         else Log(StringTable.gso(-188879497));
 
-        previewPictureBox.Image = (Image)AppPaths.ImageHolder.dto;
+        previewPictureBox.Image = (Image)AppEnvironment.Status.Image;
         ArrangeLayout();
     }
 
@@ -174,11 +174,11 @@ internal sealed class SoftwareUpdateForm : Form
 
             switch (updateKind)
             {
-                case AppPaths.UpdateKind.RFETOUCH_SOFTWARE:
+                case AppEnvironment.SoftwareKind.RFETOUCH_SOFTWARE:
                     succeeded = DownloadAndRunInstaller(StringTable.gso(-188879734), StringTable.gso(-188879662));
                     ProgramCommands.lmu(CommandKind.UPDATE_SW, string.Empty);
                     break;
-                case AppPaths.UpdateKind.RFEWIN_SOFTWARE:
+                case AppEnvironment.SoftwareKind.RFEWIN_SOFTWARE:
                     succeeded = DownloadAndRunInstaller(StringTable.gso(-188879823), StringTable.gso(-188879854));
                     ProgramCommands.lmu(CommandKind.UPDATE_SW, string.Empty);
                     break;
@@ -209,7 +209,7 @@ internal sealed class SoftwareUpdateForm : Form
             var messages = string.Empty;
             var installerPath = Path.Combine(Environment.GetEnvironmentVariable(StringTable.gso(-188879955)), targetFileName);
 
-            if (AppPaths.drh())
+            if (AppEnvironment.IsDownloadSucceeded())
             {
                 fileName = fileName.Replace(StringTable.gso(-188952747), StringTable.gso(-188952768));
             }
@@ -217,7 +217,7 @@ internal sealed class SoftwareUpdateForm : Form
             byte[] data;
             var downloadError = string.Empty;
 
-            data = AppPaths.drt(StringTable.gso(-188879976) + fileName, out downloadError, string.Empty, false);
+            data = AppEnvironment.DownloadBytes(StringTable.gso(-188879976) + fileName, out downloadError, string.Empty, false);
 
             if (!string.IsNullOrEmpty(downloadError))
             {
@@ -227,7 +227,7 @@ internal sealed class SoftwareUpdateForm : Form
             if (data != null && data.Length != 0)
             {
                 Log(StringTable.gso(-188879873) + fileName);
-                success = AppPaths.dsd(Path.GetFileName(fileName), data, installerPath, out messages, false);
+                success = AppEnvironment.TrySavePayload(Path.GetFileName(fileName), data, installerPath, out messages, false);
 
                 if (success)
                 {
@@ -347,14 +347,14 @@ internal sealed class SoftwareUpdateForm : Form
         while (!ReferenceEquals(current, original));
     }
 
-    private void OnLogMessage(LogEventArgs args)
+    private void OnLogMessage(TextEventArgs args)
     {
         logHandler?.Invoke(this, args);
     }
 
     protected void Log(string message)
     {
-        OnLogMessage(new LogEventArgs(message));
+        OnLogMessage(new TextEventArgs(message));
     }
 
     private void HelpButton_Click(object? sender, EventArgs e)
