@@ -1324,8 +1324,8 @@ internal sealed partial class MountController : IDisposable
     {
         object[] args = new object[1];
         args[0] = this;
-        // Passes this controller to the resource engine's dmi call, using a fixed key string.
-        ResourceLoader.GetOrCreateEngine().dmi(ResourceLoader.GetResourceStream(), "!\"KGH$OR3I", args);
+        // Passes this controller to the code-virtualisation engine, using a fixed key string.
+        RemoteInvoker.gkf().bye(RemoteInvoker.gkd(), "!\"KGH$OR3I", args);
     }
 
 	public void StartMotion()
@@ -1342,7 +1342,7 @@ internal sealed partial class MountController : IDisposable
     {
         object[] args = new object[1];
         args[0] = this;
-        ResourceLoader.GetOrCreateEngine().dmi(ResourceLoader.GetResourceStream(), "9+DC>$OR3J", args);
+        RemoteInvoker.gkf().bye(RemoteInvoker.gkd(), "9+DC>$OR3J", args);
     }
 
 	public void Placeholder()
