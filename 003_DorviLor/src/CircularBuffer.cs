@@ -272,16 +272,18 @@ internal sealed class CircularBuffer
         {
             num = start;
         }
-        // Offsets are relative to head and are tested in parallel. A match breaks; the lowest
-        // offset that broke is the first CR LF. If nothing matches, -1 is returned.
-        System.Threading.Tasks.ParallelLoopResult result = System.Threading.Tasks.Parallel.For(0, num, delegate (int i, System.Threading.Tasks.ParallelLoopState loopState)
+        int index = -1;
+        // Offsets are relative to head and are tested in parallel. A match stores its offset and
+        // breaks; if nothing matches, -1 is returned.
+        System.Threading.Tasks.Parallel.For(0, num, delegate (int i, System.Threading.Tasks.ParallelLoopState loopState)
         {
             if (MatchesAt(i, newline))
             {
+                System.Threading.Interlocked.Exchange(ref index, i);
                 loopState.Break();
             }
         });
-        return result.LowestBreakIteration.HasValue ? (int)result.LowestBreakIteration.Value : -1;
+        return index;
     }
 
     public bool TryStripByteOrderMark(int size, bool consume, int start)
@@ -293,17 +295,18 @@ internal sealed class CircularBuffer
         {
             return false;
         }
-        // The lowest offset that broke is the first lead byte.
-        System.Threading.Tasks.ParallelLoopResult lead = System.Threading.Tasks.Parallel.For(start, start + num, delegate (int i, System.Threading.Tasks.ParallelLoopState loopState)
+        bool success = false;
+        int index = -1;
+        System.Threading.Tasks.Parallel.For(start, start + num, delegate (int i, System.Threading.Tasks.ParallelLoopState loopState)
         {
             int num2 = (head + i) % GetCapacity();
             if (_Queue[num2] == byteOrderMarkLead)
             {
+                success = true;
+                System.Threading.Interlocked.Exchange(ref index, i);
                 loopState.Break();
             }
         });
-        bool success = lead.LowestBreakIteration.HasValue;
-        int index = success ? (int)lead.LowestBreakIteration.Value : -1;
         if (success)
         {
             success = false;

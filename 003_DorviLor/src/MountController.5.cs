@@ -662,7 +662,7 @@ internal sealed partial class MountController : IDisposable
                             // leftChannel keeps only the newest point.
                             if (!isSuspended)
                             {
-                                leftChannel.Clear();
+                                leftChannel.ResetState();
                             }
 
                             leftChannel.Add(point);
@@ -692,7 +692,7 @@ internal sealed partial class MountController : IDisposable
                             // Without suspension rightChannel keeps only the newest value.
                             if (!isSuspended)
                             {
-                                rightChannel.Clear();
+                                rightChannel.ResetState();
                             }
 
                             rightChannel.Add(value);
