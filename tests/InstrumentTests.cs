@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Threading;
 using Xunit;
 
 public class InstrumentTests
@@ -41,6 +46,78 @@ public class InstrumentTests
         finally
         {
             File.Delete(path);
+        }
+    }
+
+    private static bool WaitUntil(Func<bool> condition, int milliseconds = 10000)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!condition() && watch.ElapsedMilliseconds < milliseconds)
+        {
+            Thread.Sleep(20);
+        }
+        return condition();
+    }
+
+    [Fact]
+    public void ConnectsSendsFramedCommandsAndDisconnects()
+    {
+        using (var instrument = new Instrument("061", "03.31"))
+        using (var controller = new MountController(true, false, true))
+        {
+            Assert.True(controller.Connect(instrument.PortName));
+            Assert.True(controller.IsModelReady());
+            Assert.Equal("03.31", controller.GetFirmwareVersion());
+            Assert.Equal(LicenseManager.ModelType.MODEL_RFETABPRO, controller.GetMainModel());
+
+            controller.SendSweepCommandSimple(2400.0, 2500.0, 0);
+            Assert.True(WaitUntil(() => instrument.GetCommands().Any(c => c.StartsWith("k00249F00 002625A0 ", StringComparison.Ordinal))), string.Join(" | ", instrument.GetCommands()));
+
+            controller.CloseConnection(false);
+            Assert.False(controller.IsConnected2());
+            Assert.False(controller.IsModelReady());
+        }
+    }
+
+    [Fact]
+    public void SweepsReachTheHistoryAndTheWorkerAndSaveAndLoad()
+    {
+        string path = Path.Combine(Path.GetTempPath(), "sweeps-" + Guid.NewGuid().ToString("N") + ObfuscatedStringCache.GetString(667395270));
+        using (var instrument = new Instrument("061", "03.31"))
+        using (var controller = new MountController(true, false, true))
+        {
+            Assert.True(controller.Connect(instrument.PortName));
+            // The reader queues each decoded sweep; its frame prefix is a hidden string, so the
+            // sweeps are queued here as the reader would queue them.
+            var queue = (ConcurrentQueue<object>)typeof(MountController).GetField("commandQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
+            for (int t = 0; t < 3; t++)
+            {
+                queue.Enqueue(TraceFileTests.MakeTrace(t, DateTime.Now));
+            }
+            TraceSet history = controller.GetTraceStore();
+            Assert.True(WaitUntil(() =>
+            {
+                controller.ProcessQueuedResponses(true, out string last);
+                return history.GetCount() == 3;
+            }));
+
+            Assert.True(controller.SaveTrace(path, false));
+            history.ResetStore();
+            Assert.True(controller.LoadTraceFile(path));
+            Assert.Equal(3, history.GetCount());
+            Assert.Equal(TraceFileTests.MakeTrace(2, DateTime.Now).GetValueAt(5), history.GetTrace(2).GetValueAt(5));
+        }
+        File.Delete(path);
+    }
+
+    [Fact]
+    public void ConnectingWhereNothingAnswersFails()
+    {
+        using (var silent = new PseudoTerminal())
+        using (var controller = new MountController(true, false, true))
+        {
+            Assert.False(controller.Connect(silent.PortName));
+            Assert.False(controller.IsModelReady());
         }
     }
 }

@@ -1,6 +1,6 @@
-// Stand-in instrument (skeleton): opens a pseudo-terminal the program finds as a serial port, prints
-// its name, and logs what the program sends as hex until stopped (Ctrl+C). The instrument's replies
-// come later. Start the program with LD_PRELOAD=.../libptyserial.so so it can open the port.
+// Stand-in instrument program: plays the analyser (Instrument) on a pseudo-terminal that the program
+// finds as a serial port, prints the port's name, and prints each command the program sends until
+// stopped (Ctrl+C). Start the program with LD_PRELOAD=.../libptyserial.so so it can open the port.
 using System;
 using System.Threading;
 
@@ -8,17 +8,19 @@ public static class StandInDevice
 {
     public static void Main()
     {
-        using (var line = new PseudoTerminal())
+        using (var instrument = new Instrument("061", "03.31"))
         {
             var stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-            Console.WriteLine(line.PortName);
-            var buffer = new byte[4096];
-            while (!stop.WaitOne(0))
+            Console.WriteLine(instrument.PortName);
+            int shown = 0;
+            while (!stop.WaitOne(200))
             {
-                int count = line.Read(buffer, 200);
-                if (count > 0)
-                    Console.WriteLine("< " + BitConverter.ToString(buffer, 0, count).Replace('-', ' '));
+                string[] commands = instrument.GetCommands();
+                for (; shown < commands.Length; shown++)
+                {
+                    Console.WriteLine("< " + commands[shown]);
+                }
             }
         }
     }
