@@ -2,7 +2,8 @@
  * The members of the instrument controller that its other rendering (DeviceController) holds and
  * this one calls: the framed command send, the hex dump, the power-meter and zero-span
  * configuration senders, stop and disconnect, the port list, the link mode, and the event
- * raisers. They keep DeviceController's bodies, under the names and fields MountController uses.
+ * raisers. They keep DeviceController's bodies, under the names and fields MountController uses;
+ * its strings go through MountController's decoder where the two renderings' ids are known to pair.
  */
 using System;
 using System.Threading;
@@ -87,7 +88,7 @@ internal sealed partial class MountController
 		int offset = 0;
 		foreach (char character in data)
 		{
-			dump = dump + Convert.ToByte(character).ToString(StringTable.Get(429728803)) + StringTable.Get(429746501);
+			dump = dump + Convert.ToByte(character).ToString(StringTable.Get(429728803)) + ObfuscatedStringCache.GetString(667408865);
 			if (character >= ' ' && character < 127)
 			{
 				ascii += character.ToString();
@@ -142,13 +143,13 @@ internal sealed partial class MountController
 	/// <summary>The power-meter configuration: mode, step, frequency in kHz, flag, points and offset.</summary>
 	public void ConfigureSweep(TraceData.MotionMode mode, double level, ushort points, short offset, ushort step, bool enabled)
 	{
-		this.SendCommand(StringTable.Get(429681509) + ((ushort)mode).ToString() + StringTable.Get(429732689) + step.ToString(StringTable.Get(429728162)) + StringTable.Get(429732689) + ((uint)(level * 1000.0)).ToString(StringTable.Get(429686494)) + StringTable.Get(429732689) + Convert.ToByte(enabled).ToString() + StringTable.Get(429732689) + points.ToString(StringTable.Get(429728162)) + StringTable.Get(429732689) + offset.ToString(StringTable.Get(429681297)));
+		this.SendCommand(StringTable.Get(429681509) + ((ushort)mode).ToString() + ObfuscatedStringCache.GetString(667406277) + step.ToString(ObfuscatedStringCache.GetString(667396838)) + ObfuscatedStringCache.GetString(667406277) + ((uint)(level * 1000.0)).ToString(ObfuscatedStringCache.GetString(667343033)) + ObfuscatedStringCache.GetString(667406277) + Convert.ToByte(enabled).ToString() + ObfuscatedStringCache.GetString(667406277) + points.ToString(ObfuscatedStringCache.GetString(667396838)) + ObfuscatedStringCache.GetString(667406277) + offset.ToString(StringTable.Get(429681297)));
 	}
 
 	/// <summary>The zero-span configuration: as ConfigureSweep's, followed by the average level.</summary>
 	public void ConfigureTimedSweep(TraceData.DirectionMode mode, double level, ushort points, short offset, ushort step, bool inverted, double average)
 	{
-		this.SendCommand(StringTable.Get(429681281) + ((ushort)mode).ToString() + StringTable.Get(429732689) + step.ToString(StringTable.Get(429728162)) + StringTable.Get(429732689) + ((uint)(level * 1000.0)).ToString(StringTable.Get(429686494)) + StringTable.Get(429732689) + Convert.ToByte(inverted).ToString() + StringTable.Get(429732689) + points.ToString(StringTable.Get(429728162)) + StringTable.Get(429732689) + offset.ToString(StringTable.Get(429681297)) + StringTable.Get(429732689) + ((uint)(average * 1000.0)).ToString(StringTable.Get(429686494)));
+		this.SendCommand(StringTable.Get(429681281) + ((ushort)mode).ToString() + ObfuscatedStringCache.GetString(667406277) + step.ToString(ObfuscatedStringCache.GetString(667396838)) + ObfuscatedStringCache.GetString(667406277) + ((uint)(level * 1000.0)).ToString(ObfuscatedStringCache.GetString(667343033)) + ObfuscatedStringCache.GetString(667406277) + Convert.ToByte(inverted).ToString() + ObfuscatedStringCache.GetString(667406277) + points.ToString(ObfuscatedStringCache.GetString(667396838)) + ObfuscatedStringCache.GetString(667406277) + offset.ToString(StringTable.Get(429681297)) + ObfuscatedStringCache.GetString(667406277) + ((uint)(average * 1000.0)).ToString(ObfuscatedStringCache.GetString(667343033)));
 	}
 
 	/// <summary>
