@@ -15,9 +15,9 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 	/// </summary>
 	/// <remarks></remarks>
 
-	private DeviceController _EFM;
+	private MountController _EFM;
 
-	private DeviceController.DeviceKind _cpuTypeSelected = DeviceController.DeviceKind.UNKNOWN;
+	private MountController.FirmwareKind _cpuTypeSelected = MountController.FirmwareKind.UNKNOWN;
 
 	string _messageEnduranceMode = string.Empty;
 	string _messageSgen = string.Empty;
@@ -306,7 +306,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 			{
 				Log(" -> Sending data to charger", true);
 
-				bool isEFR32 = _cpuTypeSelected == DeviceController.DeviceKind.APP_EFR32 | _cpuTypeSelected == DeviceController.DeviceKind.BOOT_EFR32;
+				bool isEFR32 = _cpuTypeSelected == MountController.FirmwareKind.APP_EFR32 | _cpuTypeSelected == MountController.FirmwareKind.BOOT_EFR32;
 				System.Threading.Thread.Sleep(1000);
 
 				System.Windows.Forms.Application.DoEvents();
@@ -486,7 +486,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 		{
 			Log("Connecting to Charger", true);
 			Log(" -> <capo." + Environment.MachineName + ">" + SystemInfo.f_enPcId() + "<user." + Environment.UserName, false);
-			_EFM = new DeviceController(true, false, false);
+			_EFM = new MountController(true, false, false);
 			_EFM.AddNotifyHandler(new System.EventHandler(_f_evtMessageReceived));
 			_EFM.SetFlagD(false);
 			_EFM.SetLogging(false);
@@ -496,7 +496,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 			{
 				string COMName = _EFM.GetPortList()[0];
 				Log("Found USB serial port(s). USB serial port:" + COMName + ".", false);
-				DeviceController.ConfigureDeviceFile(false, COMName);
+				MountController.ConfigureDeviceFile(false, COMName);
 				_EFM.Connect(COMName);
 				Timer1.Enabled = true;
 				Timer1.Interval = 100;
@@ -627,7 +627,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 			System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
 			_EFM.SetTracking(true);
 			_EFM.ClosePort();
-			DeviceController.ConfigureDeviceFile(true, _EFM.GetPortList()[0]);
+			MountController.ConfigureDeviceFile(true, _EFM.GetPortList()[0]);
 
 			_EFM.OpenPort();
 			System.Threading.Thread.Sleep(3000);
@@ -666,7 +666,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 				var version = System.Text.Encoding.ASCII.GetString(_bufferOut, 0, CharIndex);
 				Log("----> SPH File Parameters" + version, false);
 				if (version.Contains("APP_DSPIC") && version.Contains("STARTFIRM"))
-					_cpuTypeSelected = DeviceController.DeviceKind.APP_DSPIC;
+					_cpuTypeSelected = MountController.FirmwareKind.APP_DSPIC;
 				else
 					_success = false;
 			}
@@ -747,7 +747,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 					Log("----> SPH File Parameters" + version, false);
 					if (version.Contains("APP_DSPIC") && version.Contains("ENDMODFIRM"))
 					{
-						_cpuTypeSelected = DeviceController.DeviceKind.APP_EFR32;
+						_cpuTypeSelected = MountController.FirmwareKind.APP_EFR32;
 						_success = _f_enLoadSPHFile(ref _bufferOut, CharIndex);
 					}
 					else
