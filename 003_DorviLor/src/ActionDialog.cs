@@ -43,7 +43,7 @@ internal sealed class ActionDialog : System.Windows.Forms.Form
 		subject = subjectText;
 		InitializeComponent();
 		log += StringTable.nlv(429724756) + System.Environment.NewLine;
-		Localizer.dei(this);
+		Localizer.ApplyLocalization(this, new System.Windows.Forms.ToolTip());
 	}
 
 	public void SetController(DialogController value)
@@ -80,7 +80,7 @@ internal sealed class ActionDialog : System.Windows.Forms.Form
 		// edge of the key box.
 		idTextBox.Left = idLabel.Right + 5;
 		idTextBox.Width = keyTextBox.Right - idLabel.Right - 5;
-		if (Localizer.dec() != default(Localizer.hfe))
+		if (Localizer.GetLanguage() != default(CodeImageRenderer.Language))
 		{
 			switchModeButton.Font = new System.Drawing.Font(switchModeButton.Font.FontFamily, 7f);
 		}
@@ -112,7 +112,7 @@ internal sealed class ActionDialog : System.Windows.Forms.Form
 			else
 			{
 				log += StringTable.nlv(429725506) + System.Environment.NewLine;
-				MessageBoxHelper.ohk(Localizer.deg(StringTable.nlv(429725551)), this, default(MessageBoxHelper.MessageBoxOwner), Localizer.deg(StringTable.nlv(429725340)), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.None, false, System.Windows.Forms.MessageBoxDefaultButton.Button2);
+				MessageBoxHelper.ohk(Localizer.GetLocalizedText(StringTable.nlv(429725551)), this, default(MessageBoxHelper.MessageBoxOwner), Localizer.GetLocalizedText(StringTable.nlv(429725340)), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.None, false, System.Windows.Forms.MessageBoxDefaultButton.Button2);
 			}
 		}
 		catch (System.Exception ex)
@@ -133,14 +133,14 @@ internal sealed class ActionDialog : System.Windows.Forms.Form
 		}
 		catch (System.Exception)
 		{
-			MessageBoxHelper.ohk(Localizer.deg(StringTable.nlv(429725234)), this, default(MessageBoxHelper.MessageBoxOwner), Localizer.deg(StringTable.nlv(429725340)), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.None, false, System.Windows.Forms.MessageBoxDefaultButton.Button2);
+			MessageBoxHelper.ohk(Localizer.GetLocalizedText(StringTable.nlv(429725234)), this, default(MessageBoxHelper.MessageBoxOwner), Localizer.GetLocalizedText(StringTable.nlv(429725340)), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.None, false, System.Windows.Forms.MessageBoxDefaultButton.Button2);
 		}
 	}
 
 	private void RetryButton_Click(object sender, System.EventArgs e)
 	{
 		log += StringTable.nlv(429725278) + System.Environment.NewLine;
-		if (MessageBoxHelper.ohk(Localizer.deg(StringTable.nlv(429725310)) + controller.lax() + Localizer.deg(StringTable.nlv(429725293)), this, default(MessageBoxHelper.MessageBoxOwner), Localizer.deg(StringTable.nlv(429725340)), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question, false, System.Windows.Forms.MessageBoxDefaultButton.Button2))
+		if (MessageBoxHelper.ohk(Localizer.GetLocalizedText(StringTable.nlv(429725310)) + controller.lax() + Localizer.GetLocalizedText(StringTable.nlv(429725293)), this, default(MessageBoxHelper.MessageBoxOwner), Localizer.GetLocalizedText(StringTable.nlv(429725340)), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question, false, System.Windows.Forms.MessageBoxDefaultButton.Button2))
 		{
 			log += StringTable.nlv(429724049) + System.Environment.NewLine;
 			DialogResult = System.Windows.Forms.DialogResult.Retry;
@@ -157,7 +157,7 @@ internal sealed class ActionDialog : System.Windows.Forms.Form
 		}
 		catch (System.Exception)
 		{
-			MessageBoxHelper.ohk(Localizer.deg(StringTable.nlv(429724125)), this, default(MessageBoxHelper.MessageBoxOwner), StringTable.nlv(429724158) + Localizer.deg(StringTable.nlv(429724141)), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.None, false, System.Windows.Forms.MessageBoxDefaultButton.Button2);
+			MessageBoxHelper.ohk(Localizer.GetLocalizedText(StringTable.nlv(429724125)), this, default(MessageBoxHelper.MessageBoxOwner), StringTable.nlv(429724158) + Localizer.GetLocalizedText(StringTable.nlv(429724141)), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.None, false, System.Windows.Forms.MessageBoxDefaultButton.Button2);
 		}
 	}
 
@@ -167,14 +167,14 @@ internal sealed class ActionDialog : System.Windows.Forms.Form
 		if (controller.laz())
 		{
 			controller.lci(this, true);
-			MessageBoxHelper.ohk(Localizer.deg(StringTable.nlv(429723938)), this, default(MessageBoxHelper.MessageBoxOwner), Localizer.deg(StringTable.nlv(429723991)), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.None, false, System.Windows.Forms.MessageBoxDefaultButton.Button2);
+			MessageBoxHelper.ohk(Localizer.GetLocalizedText(StringTable.nlv(429723938)), this, default(MessageBoxHelper.MessageBoxOwner), Localizer.GetLocalizedText(StringTable.nlv(429723991)), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.None, false, System.Windows.Forms.MessageBoxDefaultButton.Button2);
 			log += StringTable.nlv(429724025) + System.Environment.NewLine;
 		}
 		else
 		{
 			try
 			{
-				if (!MessageBoxHelper.ohk(Localizer.deg(StringTable.nlv(429723812)), this, default(MessageBoxHelper.MessageBoxOwner), Localizer.deg(StringTable.nlv(429723991)), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.None, false, System.Windows.Forms.MessageBoxDefaultButton.Button2))
+				if (!MessageBoxHelper.ohk(Localizer.GetLocalizedText(StringTable.nlv(429723812)), this, default(MessageBoxHelper.MessageBoxOwner), Localizer.GetLocalizedText(StringTable.nlv(429723991)), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.None, false, System.Windows.Forms.MessageBoxDefaultButton.Button2))
 				{
 					log += StringTable.nlv(429723854) + System.Environment.NewLine;
 					return;
@@ -193,7 +193,7 @@ internal sealed class ActionDialog : System.Windows.Forms.Form
 					else if (!flag)
 					{
 						log += StringTable.nlv(429723655) + System.Environment.NewLine;
-						MessageBoxHelper.ohk(Localizer.deg(StringTable.nlv(429723769)), this, default(MessageBoxHelper.MessageBoxOwner), Localizer.deg(StringTable.nlv(429723991)), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.None, false, System.Windows.Forms.MessageBoxDefaultButton.Button2);
+						MessageBoxHelper.ohk(Localizer.GetLocalizedText(StringTable.nlv(429723769)), this, default(MessageBoxHelper.MessageBoxOwner), Localizer.GetLocalizedText(StringTable.nlv(429723991)), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.None, false, System.Windows.Forms.MessageBoxDefaultButton.Button2);
 					}
 				}
 			}

@@ -57,7 +57,7 @@ internal sealed class SoftwareUpdateForm : Form
         {
             case AppEnvironment.SoftwareKind.RFETOUCH_SOFTWARE:
             case AppEnvironment.SoftwareKind.RFEWIN_SOFTWARE:
-                titleLabel.Text = AppResources.meg();
+                titleLabel.Text = LocalizedResources.meg();
                 detailsPath = StringTable.gso(-188879364);
                 break;
             default:
@@ -94,34 +94,34 @@ internal sealed class SoftwareUpdateForm : Form
         detailsRadioButton.Size = updateButton.Size;
         helpButton.Size = updateButton.Size;
 
-        updateButton.Image = (Image)AppResources.lxm();
+        updateButton.Image = (Image)LocalizedResources.lxm();
         updateButton.Text = string.Empty;
         updateButton.FlatStyle = FlatStyle.Flat;
         updateButton.FlatAppearance.BorderSize = 0;
 
-        cancelButton.Image = (Image)AppResources.lxh();
+        cancelButton.Image = (Image)LocalizedResources.lxh();
         cancelButton.FlatStyle = updateButton.FlatStyle;
         cancelButton.FlatAppearance.BorderSize = updateButton.FlatAppearance.BorderSize;
         cancelButton.Text = string.Empty;
 
-        helpButton.Image = (Image)AppResources.lxi();
+        helpButton.Image = (Image)LocalizedResources.lxi();
         helpButton.FlatStyle = updateButton.FlatStyle;
         helpButton.FlatAppearance.BorderSize = updateButton.FlatAppearance.BorderSize;
         helpButton.Text = string.Empty;
 
-        primaryNotesRadioButton.Image = (Image)AppResources.lxj();
+        primaryNotesRadioButton.Image = (Image)LocalizedResources.lxj();
         primaryNotesRadioButton.FlatStyle = updateButton.FlatStyle;
         primaryNotesRadioButton.Text = string.Empty;
         primaryNotesRadioButton.FlatAppearance.CheckedBackColor = SystemColors.Control;
         primaryNotesRadioButton.FlatAppearance.BorderSize = updateButton.FlatAppearance.BorderSize;
 
-        secondaryNotesRadioButton.Image = (Image)AppResources.lxg();
+        secondaryNotesRadioButton.Image = (Image)LocalizedResources.lxg();
         secondaryNotesRadioButton.FlatStyle = updateButton.FlatStyle;
         secondaryNotesRadioButton.FlatAppearance.BorderSize = updateButton.FlatAppearance.BorderSize;
         secondaryNotesRadioButton.Text = string.Empty;
         secondaryNotesRadioButton.FlatAppearance.CheckedBackColor = SystemColors.Control;
 
-        detailsRadioButton.Image = (Image)AppResources.lxl();
+        detailsRadioButton.Image = (Image)LocalizedResources.lxl();
         detailsRadioButton.FlatStyle = updateButton.FlatStyle;
         detailsRadioButton.FlatAppearance.BorderSize = updateButton.FlatAppearance.BorderSize;
         detailsRadioButton.Text = string.Empty;
@@ -258,7 +258,7 @@ internal sealed class SoftwareUpdateForm : Form
             }
             else
             {
-                IconLoader.oke(AppResources.meq(), this, StringTable.gso(-188880234));
+                CodeImageRenderer.pty(LocalizedResources.meq(), this, StringTable.gso(-188880234));
             }
         }
         catch (Win32Exception win32Exception)
@@ -272,14 +272,14 @@ internal sealed class SoftwareUpdateForm : Form
             else
             {
                 Log(StringTable.gso(-188880139) + fileName + StringTable.gso(-188954798) + win32Exception.ToString());
-                IconLoader.oke(AppResources.met() + win32Exception.Message, this, StringTable.gso(-188880234));
+                CodeImageRenderer.pty(LocalizedResources.met() + win32Exception.Message, this, StringTable.gso(-188880234));
             }
         }
         catch (Exception ex)
         {
             success = false;
             Log(StringTable.gso(-188880139) + fileName + StringTable.gso(-188954798) + ex.ToString());
-            IconLoader.oke(AppResources.met() + ex.Message, this, StringTable.gso(-188880234));
+            CodeImageRenderer.pty(LocalizedResources.met() + ex.Message, this, StringTable.gso(-188880234));
         }
 
         return success;
@@ -301,14 +301,14 @@ internal sealed class SoftwareUpdateForm : Form
         if (primaryNotesRadioButton.Checked)
         {
             notesTextBox.Text = primaryNotes;
-            primaryNotesRadioButton.Image = (Image)AppResources.lxj();
-            secondaryNotesRadioButton.Image = (Image)AppResources.lxg();
+            primaryNotesRadioButton.Image = (Image)LocalizedResources.lxj();
+            secondaryNotesRadioButton.Image = (Image)LocalizedResources.lxg();
         }
         else
         {
             notesTextBox.Text = secondaryNotes;
-            primaryNotesRadioButton.Image = (Image)AppResources.lxk();
-            secondaryNotesRadioButton.Image = (Image)AppResources.lxf();
+            primaryNotesRadioButton.Image = (Image)LocalizedResources.lxk();
+            secondaryNotesRadioButton.Image = (Image)LocalizedResources.lxf();
         }
     }
 
@@ -359,12 +359,12 @@ internal sealed class SoftwareUpdateForm : Form
 
     private void HelpButton_Click(object? sender, EventArgs e)
     {
-        IconLoader.ojq(StringTable.gso(-188880185), this, AppResources.men(), true);
+        CodeImageRenderer.OpenLink(StringTable.gso(-188880185), this, LocalizedResources.men(), true);
     }
 
     private void DetailsRadioButton_Click(object? sender, EventArgs e)
     {
-        IconLoader.ojq(StringTable.gso(-188880286) + detailsPath, this, AppResources.men(), false);
+        CodeImageRenderer.OpenLink(StringTable.gso(-188880286) + detailsPath, this, LocalizedResources.men(), false);
     }
 
     protected override void Dispose(bool disposing)
@@ -400,7 +400,7 @@ internal sealed class SoftwareUpdateForm : Form
         titleLabel.Name = StringTable.gso(-188880303);
         titleLabel.Size = new Size(187, 36);
         titleLabel.TabIndex = 0;
-        titleLabel.Text = AppResources.meh();
+        titleLabel.Text = LocalizedResources.meh();
         titleLabel.TextAlign = ContentAlignment.MiddleCenter;
 
         updateButton.AutoSize = true;
@@ -409,7 +409,7 @@ internal sealed class SoftwareUpdateForm : Form
         updateButton.Name = StringTable.gso(-188880312);
         updateButton.Size = new Size(135, 44);
         updateButton.TabIndex = 1;
-        updateButton.Text = AppResources.mer();
+        updateButton.Text = LocalizedResources.mer();
         updateButton.UseVisualStyleBackColor = true;
         updateButton.Click += new EventHandler(UpdateButton_Click);
 
@@ -420,7 +420,7 @@ internal sealed class SoftwareUpdateForm : Form
         cancelButton.Name = StringTable.gso(-188902052);
         cancelButton.Size = new Size(135, 44);
         cancelButton.TabIndex = 2;
-        cancelButton.Text = AppResources.lxn();
+        cancelButton.Text = LocalizedResources.GetStringResource1();
         cancelButton.UseVisualStyleBackColor = true;
 
         previewPictureBox.Location = new Point(17, 64);
@@ -441,7 +441,7 @@ internal sealed class SoftwareUpdateForm : Form
         primaryNotesRadioButton.Size = new Size(135, 33);
         primaryNotesRadioButton.TabIndex = 119;
         primaryNotesRadioButton.TabStop = true;
-        primaryNotesRadioButton.Text = AppResources.mef();
+        primaryNotesRadioButton.Text = LocalizedResources.mef();
         primaryNotesRadioButton.TextAlign = ContentAlignment.MiddleCenter;
         primaryNotesRadioButton.UseVisualStyleBackColor = false;
         primaryNotesRadioButton.Click += new EventHandler(NotesRadioButton_Click);
@@ -454,7 +454,7 @@ internal sealed class SoftwareUpdateForm : Form
         secondaryNotesRadioButton.Name = StringTable.gso(-188880501);
         secondaryNotesRadioButton.Size = new Size(100, 33);
         secondaryNotesRadioButton.TabIndex = 120;
-        secondaryNotesRadioButton.Text = AppResources.med();
+        secondaryNotesRadioButton.Text = LocalizedResources.med();
         secondaryNotesRadioButton.TextAlign = ContentAlignment.MiddleCenter;
         secondaryNotesRadioButton.UseVisualStyleBackColor = false;
         secondaryNotesRadioButton.Click += new EventHandler(NotesRadioButton_Click);
@@ -467,7 +467,7 @@ internal sealed class SoftwareUpdateForm : Form
         detailsRadioButton.Name = StringTable.gso(-188880415);
         detailsRadioButton.Size = new Size(137, 33);
         detailsRadioButton.TabIndex = 121;
-        detailsRadioButton.Text = AppResources.mek();
+        detailsRadioButton.Text = LocalizedResources.mek();
         detailsRadioButton.TextAlign = ContentAlignment.MiddleCenter;
         detailsRadioButton.UseVisualStyleBackColor = false;
         detailsRadioButton.Click += new EventHandler(DetailsRadioButton_Click);
@@ -501,7 +501,7 @@ internal sealed class SoftwareUpdateForm : Form
         helpButton.Name = StringTable.gso(-188902278);
         helpButton.Size = new Size(135, 44);
         helpButton.TabIndex = 123;
-        helpButton.Text = AppResources.mee();
+        helpButton.Text = LocalizedResources.mee();
         helpButton.UseVisualStyleBackColor = true;
         helpButton.Click += new EventHandler(HelpButton_Click);
 

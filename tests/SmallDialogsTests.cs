@@ -1,0 +1,256 @@
+using System;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Resources;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+public class SmallDialogsTests
+{
+    private static string K(int id) => ObfuscatedStringCache.GetString(id);
+
+    private static object Field(object target, string name) =>
+        target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
+
+    private static object StaticField(Type type, string name) =>
+        type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+    // Runs the step once the modal form of that type is up, from the form's own message loop.
+    private static void WhenShown<T>(Action<T> step) where T : Form
+    {
+        EventHandler idle = null;
+        idle = (s, e) =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+            if (form == null || !form.Visible)
+                return;
+            Application.Idle -= idle;
+            step(form);
+        };
+        Application.Idle += idle;
+    }
+
+    private static void Click(Control control) =>
+        typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
+
+    [Fact]
+    public void CodeEntryReturnsTheTrimmedTextOnOkAndAnEmptyTextOnCancel()
+    {
+        using (var form = new CodeEntryForm())
+        {
+            WhenShown<CodeEntryForm>(f => { ((TextBox)Field(f, "inputTextBox")).Text = "  K3Y-42  "; ((Button)Field(f, "okButton")).PerformClick(); });
+            Assert.Equal(DialogResult.OK, form.ShowDialog());
+            Assert.Equal("K3Y-42", form.GetEnteredText());
+        }
+        using (var form = new CodeEntryForm())
+        {
+            WhenShown<CodeEntryForm>(f => { ((TextBox)Field(f, "inputTextBox")).Text = "typed"; ((Button)Field(f, "cancelButton")).PerformClick(); });
+            Assert.Equal(DialogResult.Cancel, form.ShowDialog());
+            Assert.Equal(string.Empty, form.GetEnteredText());
+        }
+    }
+
+    [Fact]
+    public void MessageDialogShowsItsMessageAndClosesOnOk()
+    {
+        using (var dialog = new MessageDialog())
+        {
+            dialog.SetMessage("Saved to disk");
+            string shown = null;
+            WhenShown<MessageDialog>(f => { shown = f.messageLabel.Visible ? f.messageLabel.Text : null; ((Button)Field(f, "okButton")).PerformClick(); });
+            Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+            Assert.Equal("Saved to disk", shown);
+        }
+    }
+
+    [Fact]
+    public void ImagePreviewShowsTheImageAndClosesOnAClick()
+    {
+        using (var image = new Bitmap(30, 20))
+        using (var preview = new ImagePreviewForm(image))
+        {
+            Image shown = null;
+            WhenShown<ImagePreviewForm>(f => { var box = (PictureBox)Field(f, "pictureBox"); shown = box.Image; Click(box); });
+            preview.ShowDialog();
+            Assert.Same(image, shown);
+            Assert.False(preview.Visible);
+        }
+    }
+
+    [Fact]
+    public void CodeLinkDialogDrawsTheCodeImageOfItsLink()
+    {
+        const string link = "https://example.org/activate?id=42";
+        using (var dialog = new ImagePreviewForm2())
+        {
+            dialog.SetImagePath(link);
+            Bitmap drawn = null;
+            string label = null;
+            WhenShown<ImagePreviewForm2>(f =>
+            {
+                drawn = new Bitmap(((PictureBox)Field(f, "codePictureBox")).Image);
+                label = ((Label)Field(f, "linkLabel")).Text;
+                ((Button)Field(f, "okButton")).PerformClick();
+            });
+            Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+            Assert.Equal(link, label);
+            using (Bitmap expected = CodeImageRenderer.Render(link, link, drawn.Width, true))
+            {
+                Assert.True(drawn.Width >= 100 && drawn.Width == drawn.Height);
+                for (int y = 0; y < drawn.Height; y += 3)
+                    for (int x = 0; x < drawn.Width; x += 3)
+                        Assert.Equal(expected.GetPixel(x, y).ToArgb(), drawn.GetPixel(x, y).ToArgb());
+            }
+        }
+    }
+
+    [Fact]
+    public void GroupBoxFoldsToAStripAndOpensAgain()
+    {
+        using (var form = new Form())
+        {
+            var box = new GroupBox { Text = "Options", Size = new Size(200, 150) };
+            var child = new Button { Location = new Point(20, 30) };
+            box.Controls.Add(child);
+            form.Controls.Add(box);
+            form.Show();
+            var folding = new CollapsibleGroupBox(box);
+            int changes = 0;
+            folding.AddCollapsedChangedHandler((s, e) => changes++);
+
+            folding.SetCollapsed(true);
+            Assert.Equal(25, box.Width);
+            Assert.False(child.Visible);
+
+            folding.SetCollapsed(false);
+            Assert.Equal(200, box.Width);
+            Assert.True(child.Visible);
+            Assert.Equal(2, changes);
+        }
+    }
+
+    [Fact]
+    public void WaitWindowShowsPostedTextAndHidesAgain()
+    {
+        WaitWindowManager.Start(null, false);
+        Func<Form> waitForm = () => (Form)StaticField(typeof(WaitWindowManager), "waitForm");
+        try
+        {
+            WaitWindowManager.SetBusy(true);
+            WaitWindowManager.SetText("Reading sweep");
+            Assert.True(SpinWait.SpinUntil(() => waitForm().Visible && waitForm().Text == "Reading sweep", 5000));
+
+            WaitWindowManager.SetBusy(false);
+            Assert.True(SpinWait.SpinUntil(() => !waitForm().Visible, 5000));
+            Assert.Equal(string.Empty, waitForm().Text);
+        }
+        finally
+        {
+            WaitWindowManager.Reset();
+        }
+    }
+
+    [Fact]
+    public void ActivationDialogShowsTheMachineIdAndRefusesAKeyItCannotVerify()
+    {
+        // Accept shows the refusal in a system message box, which cannot be closed here: the test
+        // drives the controller's key check that Accept hands the key to, then cancels.
+        var controller = new DialogController();
+        using (var dialog = new ActionDialog("Pro"))
+        {
+            dialog.SetController(controller);
+            string id = null;
+            bool accepted = true;
+            WhenShown<ActionDialog>(f =>
+            {
+                id = ((TextBox)Field(f, "idTextBox")).Text;
+                accepted = controller.lbh("AAAA-BBBB-CCCC-DDDD", "Pro") || controller.lbv();
+                ((Button)Field(f, "cancelButton")).PerformClick();
+            });
+            Assert.Equal(DialogResult.Cancel, dialog.ShowDialog());
+            Assert.Equal(MachineIdentity.GetMachineId(), id);
+            Assert.False(accepted);
+            Assert.False(controller.lbz(string.Empty, out bool handled) || handled);
+            Assert.Contains(StringTable.nlv(429725388), dialog.GetLog());
+        }
+    }
+
+    private sealed class TranslationTable : ResourceManager
+    {
+        public override string GetString(string name, CultureInfo culture) =>
+            name == K(667375775) ? "Enter code" : name == K(667375741) ? "Accept" : null;
+    }
+
+    [Fact]
+    public void LanguageIsSavedAndReadBackAndAFormsCaptionsAreTranslated()
+    {
+        Directory.CreateDirectory(AppEnvironment.GetAppDataFolder());
+        string file = Path.Combine(AppEnvironment.GetAppDataFolder(), K(667376186));
+        FieldInfo manager = typeof(LocalizedResources).GetField("resourceManager", BindingFlags.NonPublic | BindingFlags.Static);
+        try
+        {
+            Localizer.SetLanguage(CodeImageRenderer.Language.German);
+            Localizer.SaveLanguage();
+            Localizer.SetLanguage(CodeImageRenderer.Language.English);
+            Localizer.InitializeLanguage();
+            Assert.Equal(CodeImageRenderer.Language.German, Localizer.GetLanguage());
+
+            // The program's translations are not in the sources: the test hands in a table for
+            // the form's keys.
+            manager.SetValue(null, new TranslationTable());
+            using (var form = new CodeEntryForm())
+            {
+                Localizer.ApplyLocalization(form, new ToolTip());
+                Assert.Equal("Enter code", form.Text);
+                Assert.Equal("Accept", ((Button)Field(form, "okButton")).Text);
+                Assert.Equal(LocalizedResources.GetStringResource1(), ((Button)Field(form, "cancelButton")).Text);
+            }
+        }
+        finally
+        {
+            manager.SetValue(null, null);
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void MachineIdIsBuiltFromTheFallbackWhenWmiIsMissing()
+    {
+        string id = MachineIdentity.GetMachineId();
+        var crc = new Crc32Calculator();
+        string format = K(667406066);
+        string hashed = crc.ComputeHash(Encoding.ASCII.GetBytes(Environment.MachineName)).ToString(format)
+            + crc.ComputeHash(Encoding.ASCII.GetBytes(K(667414609))).ToString(format);
+
+        Assert.Equal(hashed, MachineIdentity.GetHashedIdentity());
+        Assert.Equal(MachineIdentity.EncodeAlphabet(hashed), id);
+        Assert.StartsWith(AppEnvironment.XorEncodeText(hashed), MachineIdentity.GetSignedIdentity());
+    }
+
+    [Fact]
+    public void NetworkHelperLogsItsFailure()
+    {
+        Assert.False(WmiNetworkHelper.SetDefaultGateway(IPAddress.Loopback));
+        string log = WmiNetworkHelper.ReadAndClearLog();
+        Assert.Contains(StringTable.gso(-188890476), log);
+        Assert.Contains(nameof(WmiQuery), log);
+    }
+
+    [Fact]
+    public void EachMessageKindGetsItsOwnLogLinePrefix()
+    {
+        var kinds = Enum.GetValues(typeof(MessageKind)).Cast<MessageKind>().Where(k => k != MessageKind.Unknown).ToList();
+        var lines = kinds.Select(LogMessageFormatter.FormatMessage).ToList();
+
+        Assert.Equal(kinds.Count, lines.Distinct().Count());
+        Assert.Equal(K(667395378) + DateTime.Now.ToString(K(667395208)) + K(667395309), LogMessageFormatter.FormatMessage(MessageKind.Error));
+        Assert.Equal(LogMessageFormatter.FormatMessage(MessageKind.General), LogMessageFormatter.FormatMessage(MessageKind.Unknown));
+        Assert.Equal(LogMessageFormatter.FormatMessage(MessageKind.General), LogMessageFormatter.FormatMessage((MessageKind)12));
+    }
+}
