@@ -11,6 +11,8 @@ using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
+// Shares the wait window with the update window's tests, so the two do not run at once.
+[Collection("Wait window")]
 public class SmallDialogsTests
 {
     private static string K(int id) => ObfuscatedStringCache.GetString(id);
@@ -142,13 +144,14 @@ public class SmallDialogsTests
         Func<Form> waitForm = () => (Form)StaticField(typeof(WaitWindowManager), "waitForm");
         try
         {
+            // A Reset made before (the markup dialog makes one) drops busy calls until a tick takes it.
+            SpinWait.SpinUntil(() => !(bool)StaticField(typeof(WaitWindowManager), "resetRequested"), 5000);
             WaitWindowManager.SetBusy(true);
             WaitWindowManager.SetText("Reading sweep");
             Assert.True(SpinWait.SpinUntil(() => waitForm().Visible && waitForm().Text == "Reading sweep", 5000));
 
             WaitWindowManager.SetBusy(false);
-            Assert.True(SpinWait.SpinUntil(() => !waitForm().Visible, 5000));
-            Assert.Equal(string.Empty, waitForm().Text);
+            Assert.True(SpinWait.SpinUntil(() => !waitForm().Visible && waitForm().Text.Length == 0, 5000));
         }
         finally
         {
@@ -217,6 +220,36 @@ public class SmallDialogsTests
             manager.SetValue(null, null);
             File.Delete(file);
         }
+    }
+
+    [Fact]
+    public void ASavedLanguageOutOfRangeFallsBackToTheCulture()
+    {
+        Directory.CreateDirectory(AppEnvironment.GetAppDataFolder());
+        string file = Path.Combine(AppEnvironment.GetAppDataFolder(), K(667376186));
+        CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
+        try
+        {
+            File.WriteAllText(file, "6");
+            Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
+            Localizer.SetLanguage(CodeImageRenderer.Language.UNKNOWN);
+            Localizer.InitializeLanguage();
+            Assert.Equal(CodeImageRenderer.Language.English, Localizer.GetLanguage());
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentUICulture = culture;
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void MachineIdLettersDecodeBackToTheHashedIdentity()
+    {
+        MachineIdentity.GetMachineId();
+        Assert.Equal(MachineIdentity.GetHashedIdentity(), MachineIdentity.DecodeAlphabet(MachineIdentity.GetMachineId()));
+        Assert.Equal(new byte[] { 0x0A, 0xFF }, MachineIdentity.HexToBytes("0AFF"));
+        Assert.Null(MachineIdentity.HexToBytes("0AF"));
     }
 
     [Fact]

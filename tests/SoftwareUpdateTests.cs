@@ -9,6 +9,7 @@ using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
+[Collection("Wait window")]
 public class SoftwareUpdateTests
 {
     private static T Field<T>(object owner, string name) =>
