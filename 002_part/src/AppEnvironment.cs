@@ -52,6 +52,10 @@ internal static class AppEnvironment
 
 	private static bool recheckNeeded = false;
 
+	private static bool noAppFirmware = false;
+
+	private static bool updateSyncRunning = false;
+
 	private static bool downloadSucceeded = false;
 
 	private static bool bitmapLoaded = false;
@@ -741,6 +745,24 @@ internal static class AppEnvironment
 	public static bool IsBelowMaximum()
 	{
 		return AppEnvironment.belowMaximum;
+	}
+
+	/// <summary>Whether there is no application firmware to upload (end mode); nothing in the sources sets it.</summary>
+	public static bool IsNoAppFirmware()
+	{
+		return AppEnvironment.noAppFirmware;
+	}
+
+	/// <summary>True while a mandatory software update is still running; nothing in the sources sets it.</summary>
+	public static bool IsUpdateSyncRunning()
+	{
+		return AppEnvironment.updateSyncRunning;
+	}
+
+	/// <summary>Appends a run's outcome, with its time, to the named file in the temp folder.</summary>
+	public static void AddResultLine(string fileName, bool result)
+	{
+		File.AppendAllText(Path.Combine(AppEnvironment.GetTempFolder(), fileName), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + result.ToString() + Environment.NewLine);
 	}
 
 	public static string ReadAndClearMessage()

@@ -66,7 +66,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 		if (string.IsNullOrEmpty(_logFilePath))
 		{
 			_constructing = true;
-			_logFilePath = System.IO.Path.Combine(MessageBoxHelper.f_enTempDir(), "FormMain_" + SystemInfo.f_enPcId() + "_" + System.DateTime.Now.ToString("yyyyMMdd_HH_mm_ss") + ".log");
+			_logFilePath = System.IO.Path.Combine(AppEnvironment.GetTempFolder(), "FormMain_" + MachineIdentity.GetMachineId() + "_" + System.DateTime.Now.ToString("yyyyMMdd_HH_mm_ss") + ".log");
 		}
 
 		Log = Environment.NewLine + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - " + pmessage;
@@ -124,9 +124,9 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 						_constructing = false;
 
 						// HEADER
-						MessageBoxHelper.f_LogGetVersion();
+						AppEnvironment.GetAssemblyVersion();
 						_LogFilePath.WriteLine(Environment.NewLine + "**********************************************");
-						_LogFilePath.WriteLine(MessageBoxHelper.f_LogGetVersion("Firmware Uploader"));
+						_LogFilePath.WriteLine("Firmware Uploader " + AppEnvironment.GetAssemblyVersion());
 						_LogFilePath.WriteLine(" MachineName: " + Environment.MachineName);
 						_LogFilePath.WriteLine(" UserName: " + Environment.UserName);
 						_LogFilePath.WriteLine(" OSVersion: " + Environment.OSVersion.ToString());
@@ -136,7 +136,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 						_LogFilePath.WriteLine("**********************************************");
 					}
 
-					_LogFilePath.Write(MessageBoxHelper.f_LogFormat(Log.Replace("\r\n", "\n")));
+					_LogFilePath.Write(Log.Replace("\r\n", "\n"));
 
 					_done = true;
 				}
@@ -319,7 +319,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 
 				if (isEFR32)
 				{
-					_EFM.WriteCommand("M" + _strCpuType);
+					_EFM.SendCommand("M" + _strCpuType);
 				}
 
 				uint Counter = 0;
@@ -420,7 +420,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 					Log("About to send. Data Length: " + uiRepeat.ToString() + " bytes", false);
 					if (isEFR32)
 					{
-						_EFM.WriteCommand("E" + _strCpuType);
+						_EFM.SendCommand("E" + _strCpuType);
 
 					}
 				}
@@ -451,9 +451,9 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 			System.Threading.Thread.Sleep(100);
 			delay -= 1;
 		}
-		while (!(_EFM.IsConnected() || delay <= 0));
+		while (!(_EFM.IsConnected2() || delay <= 0));
 
-		return _EFM.IsConnected();
+		return _EFM.IsConnected2();
 	}
 
 	/// <summary>
@@ -471,7 +471,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 			System.Threading.Thread.Sleep(100);
 			delay -= 1;
 		}
-		while (!(_EFM.IsConnectedAndReady() || delay <= 0));
+		while (!(_EFM.IsModelReady() || delay <= 0));
 		return delay > 0;
 	}
 
@@ -485,18 +485,18 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 		try
 		{
 			Log("Connecting to Charger", true);
-			Log(" -> <capo." + Environment.MachineName + ">" + SystemInfo.f_enPcId() + "<user." + Environment.UserName, false);
+			Log(" -> <capo." + Environment.MachineName + ">" + MachineIdentity.GetMachineId() + "<user." + Environment.UserName, false);
 			_EFM = new MountController(true, false, false);
 			_EFM.AddNotifyHandler(new System.EventHandler(_f_evtMessageReceived));
-			_EFM.SetFlagD(false);
-			_EFM.SetLogging(false);
-			_EFM.SetPortLogging(false);
+			_EFM.SetIsVerbose(false);
+			_EFM.SetLoggingEnabled(false);
+			_EFM.SetLoggingEnabled2(false);
 
-			if (_EFM.ScanPorts(true) == true)
+			if (_EFM.RefreshPorts(true) == true)
 			{
-				string COMName = _EFM.GetPortList()[0];
+				string COMName = _EFM.GetAvailablePorts()[0];
 				Log("Found USB serial port(s). USB serial port:" + COMName + ".", false);
-				MountController.ConfigureDeviceFile(false, COMName);
+				MountController.PulseLine(false, COMName);
 				_EFM.Connect(COMName);
 				Timer1.Enabled = true;
 				Timer1.Interval = 100;
@@ -519,7 +519,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 					_success = false;
 					Log("COM Port search failed.", false);
 				}
-				Log("Connected: " + _EFM.IsConnected().ToString() + " Ready: " + _EFM.IsReady().ToString(), false);
+				Log("Connected: " + _EFM.IsConnected2().ToString() + " Ready: " + _EFM.IsModelReady().ToString(), false);
 			}
 			else
 			{
@@ -544,14 +544,14 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 		try
 		{
 			string Message = string.Empty;
-			if (e is MessageEventArgs)
+			if (e is TextEventArgs)
 			{
-				Message = ((MessageEventArgs)(object)e).f_evn_enMessageText();
+				Message = ((TextEventArgs)(object)e).GetText();
 
 			}
-			else if ((object)e is ChannelSlot)
+			else if ((object)e is TextEventArgs)
 			{
-				Message = ((ChannelSlot)(object)e).f_evtMessage();
+				Message = ((TextEventArgs)(object)e).GetText();
 
 			}
 			else
@@ -627,9 +627,9 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 			System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
 			_EFM.SetTracking(true);
 			_EFM.ClosePort();
-			MountController.ConfigureDeviceFile(true, _EFM.GetPortList()[0]);
+			MountController.PulseLine(true, _EFM.GetAvailablePorts()[0]);
 
-			_EFM.OpenPort();
+			_EFM.ReopenPort();
 			System.Threading.Thread.Sleep(3000);
 			System.Windows.Forms.Application.DoEvents();
 
@@ -651,7 +651,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 
             if (_success)
 			{
-				_success = MessageBoxHelper.f_enBLGetNextBLBLock("", "*SP2", out _bufferOut);
+				_success = AppEnvironment.TryGetArchiveEntry("", "*SP2", out _bufferOut);
 			}
 			else
 			{
@@ -681,7 +681,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 			if (_success)
 			{
 				Log("About to clean dsPIC startup", false);
-				_EFM.SendHandshake(true);
+				_EFM.SendModeCommand(true);
 
 				int _replyWait = 100;
 				string _reply;
@@ -700,9 +700,9 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 					_ProgramMemBlockSize = _iImagebufferSize + 10;
 					Log("Image buffer size: " + _iImagebufferSize.ToString() + " Block size: " + _ProgramMemBlockSize.ToString() + " bytes", false);
 					Log("Device reply: " + _reply.Substring(5), false);
-					Log("Device version: " + _EFM.GetStatusText() + "!=" + _GstrSysSphVersion, false);
+					Log("Device version: " + _EFM.GetFirmwareVersion() + "!=" + _GstrSysSphVersion, false);
 				}
-				_success = _replyWait > 0 && !string.IsNullOrEmpty(_reply) && _EFM.GetStatusText() == _GstrSysSphVersion;
+				_success = _replyWait > 0 && !string.IsNullOrEmpty(_reply) && _EFM.GetFirmwareVersion() == _GstrSysSphVersion;
 			}
 
 			System.Windows.Forms.Application.DoEvents();
@@ -712,7 +712,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 
 				if (_success)
 				{
-					_EFM.ResetSampleState(false);
+					_EFM.ResetFrameState(false);
 					_success = _f_isFinishProgramming();
 
 					if (_success)
@@ -738,7 +738,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 			System.Windows.Forms.Application.DoEvents();
 			if (_success)
 			{
-				_success = MessageBoxHelper.f_enBLGetNextBLBLock("", "*SP3", out _bufferOut);
+				_success = AppEnvironment.TryGetArchiveEntry("", "*SP3", out _bufferOut);
 
 				if (_success)
 				{
@@ -761,7 +761,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 					_EFM.ConsumeFlagB();
 					_success = _fUploadFirmWareFile();
 
-					_EFM.ResetSampleState(true);
+					_EFM.ResetFrameState(true);
 
 					if (_success)
 					{
@@ -781,7 +781,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 						else
 						{
 							_f_svdStartProgramming(1);
-							_EFM.WriteCommand("R");
+							_EFM.SendCommand("R");
 							_success = _f_isStartProgramming();
 
 							if (!_success)
@@ -837,25 +837,25 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 		Log("Firmware Uploader v2.11.2412", false);
 		Log("Starting execution", true);
 
-		MessageBoxHelper.AddMessageHandler(new System.EventHandler(_f_evtMessageReceived));
-		LogTransformSimple(MessageBoxHelper.f_enLogGetHeader());
-		LogTransformSimple(MessageBoxHelper.f_enLogGetPCParameters());
+		AppEnvironment.AddLogListener(new System.EventHandler(_f_evtMessageReceived));
+		LogTransformSimple(AppEnvironment.GetWindowsVersionReport());
+		LogTransformSimple(AppEnvironment.GetPowerReport());
 
 		bool result;
 
-		bool _bEndMode = MessageBoxHelper.f_isNoAppFirmware();
+		bool _bEndMode = AppEnvironment.IsNoAppFirmware();
 		_isEnduranceMode = SystemInfo.f_isEnduranceMode();
 		LogTransformSimple("Target firware want is Endurance: " + _isEnduranceMode.ToString());
-		WaitDialog frmMessageSimple = null;
+		MessageDialog frmMessageSimple = null;
 
 		bool _wait = false;
 		while (!_wait && !_bEndMode )
 		{
-			_wait = !MessageBoxHelper.f_isBLGetDataSyncDone();
+			_wait = !AppEnvironment.IsUpdateSyncRunning();
 			if (frmMessageSimple == null  && !_wait)
 			{
-				frmMessageSimple = new WaitDialog();
-				frmMessageSimple.SetControlBox(false);
+				frmMessageSimple = new MessageDialog();
+				frmMessageSimple.ControlBox = false;
 				frmMessageSimple.Text = "Please Wait";
 				frmMessageSimple.SetMessage("Software update required" + Environment.NewLine + "This software update is mandatory, please wait until the uploading process terminates." + Environment.NewLine + "You will be prompted when this update is complete and you are ready to upload firmware again.");
 				frmMessageSimple.Show();
@@ -887,19 +887,19 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 			return;
 		}
 
-		if (MessageBoxHelper.f_isDebugModTool())
+		if (System.Diagnostics.Debugger.IsAttached)
 		{
 			Log("This application is running in Debug mode", false);
 		}
 
 		result = _f_isSyncProgMode();
-		MessageBoxHelper.f_ssEraseCustomerCodeON(true);
+		AppEnvironment.SetRecheckNeeded(true);
 		string _messageEnduranceModeFilePath = string.Empty;
 		if (result)
 		{
 			Log("Searching for firmware", false);
-			result = MessageBoxHelper.f_isAccessConfig(_sgenDir);
-			_messageEnduranceModeFilePath = MessageBoxHelper.f_enDecodeProdIdFile();
+			result = AppEnvironment.TryLoadLocalPayload(_sgenDir);
+			_messageEnduranceModeFilePath = AppEnvironment.ReadAndClearMessage();
 			if (!string.IsNullOrEmpty(_messageEnduranceModeFilePath))
 			{
 				Log(_messageEnduranceModeFilePath, false);
@@ -915,11 +915,11 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 		if (result)
 		{
 			Log("Loading Firmware File", false);
-			result = MessageBoxHelper.f_enBLGetNextBLBLock(string.Empty, "*SP1", out _bufferSPH);
-			_messageEnduranceModeFilePath = MessageBoxHelper.f_enDecodeProdIdFile();
+			result = AppEnvironment.TryGetArchiveEntry(string.Empty, "*SP1", out _bufferSPH);
+			_messageEnduranceModeFilePath = AppEnvironment.ReadAndClearMessage();
 			if (!string.IsNullOrEmpty(_messageEnduranceModeFilePath))
 			{
-				Log(MessageBoxHelper.f_enDecodeProdIdFile(), false);
+				Log(AppEnvironment.ReadAndClearMessage(), false);
 			}
 		}
 
@@ -971,7 +971,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 
 		if (result)
 		{
-			result = _EFM.MatchesCode(true, BottomBound) && _EFM.MatchesCode(false, TopBound);
+			result = _EFM.MatchesFrame(true, BottomBound) && _EFM.MatchesFrame(false, TopBound);
 
 			if (!result)
 			{
@@ -988,7 +988,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 			Log("Sending Firmware - Failed!", true);
 		}
 
-		MessageBoxHelper.f_ssAddLine("Default.bl9", result);
+		AppEnvironment.AddResultLine("Default.bl9", result);
 
 		if (_EFM != null)
 		{
@@ -1082,10 +1082,10 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 
 	private void _f_evtOnTimerTick(object sender, System.EventArgs e)
 	{
-		if (_EFM != null && _EFM.f_ispIsCom())
+		if (_EFM != null && _EFM.IsPortOpen())
 		{
 			string ResultInString;
-			_EFM.f_ispReceiveData(true, out ResultInString);
+			_EFM.ProcessQueuedResponses(true, out ResultInString);
 		}
 	}
 	/// <summary>
@@ -1096,7 +1096,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 		bool result = false;
 
 		LogTransformSimple("Checking AuthorizedSource");
-		string _fulluploaderDir = System.IO.Path.Combine(MessageBoxHelper.f_enTempDir(), SystemInfo.f_enAuthorizationFileName());
+		string _fulluploaderDir = System.IO.Path.Combine(AppEnvironment.GetTempFolder(), SystemInfo.f_enAuthorizationFileName());
 
 		if (System.IO.File.Exists(_fulluploaderDir))
 		{

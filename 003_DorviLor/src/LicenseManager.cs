@@ -100,6 +100,11 @@ internal static class LicenseManager
         tertiaryRate = value;
     }
 
+    public static bool IsVerified()
+    {
+        return verified;
+    }
+
     public static void SetVerified(bool value)
     {
         verified = value;

@@ -37,4 +37,19 @@ internal static class LocalizedResources
     {
         return (Bitmap)GetResourceManager().GetObject("BitmapResource51");
     }
+
+    public static string GetStringResource43()
+    {
+        return GetResourceManager().GetString("StringResource43");
+    }
+
+    public static string GetStringResource44()
+    {
+        return GetResourceManager().GetString("StringResource44");
+    }
+
+    public static string GetStringResource45()
+    {
+        return GetResourceManager().GetString("StringResource45");
+    }
 }

@@ -485,4 +485,45 @@ internal sealed partial class MountController
 	{
 		this.TriggerHandler?.Invoke(this, new TextEventArgs(command.ToString() + " " + text));
 	}
+
+	/// <summary>Adds a listener for the controller's log lines (the lines buffered so far reach it first).</summary>
+	public void AddNotifyHandler(EventHandler handler)
+	{
+		this.DisconnectedHandler += handler;
+	}
+
+	/// <summary>Read-and-clear: whether the instrument's "ODP" header arrived since the last call.</summary>
+	public bool ConsumeFlagA()
+	{
+		bool value = this.flagA;
+		this.flagA = false;
+		return value;
+	}
+
+	/// <summary>Read-and-clear: whether the instrument's "!OP" header arrived since the last call.</summary>
+	public bool ConsumeFlagB()
+	{
+		bool value = this.flagB;
+		this.flagB = false;
+		return value;
+	}
+
+	/// <summary>Whether the instrument's key exchange is verified (cleared on every connect).</summary>
+	public bool IsLockedState()
+	{
+		return LicenseManager.IsVerified();
+	}
+
+	/// <summary>The instrument's identity bytes; nothing in the sources fills them.</summary>
+	public byte[] GetPrimaryBuffer()
+	{
+		return this.bufferByteA.ToArray();
+	}
+
+	public byte[] GetSecondaryBuffer()
+	{
+		return this.bufferByteB.ToArray();
+	}
+
+	private readonly System.Collections.Generic.List<byte> bufferByteA = new System.Collections.Generic.List<byte>(), bufferByteB = new System.Collections.Generic.List<byte>();
 }

@@ -1,5 +1,5 @@
 /* Stand-in (native library): the two P/Invoke targets of the instrument's connect path that Mono
- * lacks, loaded in their place through the dllmap in DorviLor.dll.config.
+ * lacks, loaded in their place through the dllmap in DorviLor.exe.config.
  * - kernel32 CreateFile (CharSet.Unicode, so Mono finds it as CreateFileW): opens the USB bridge
  *   for its GPIO latch. The name it is given starts with a hidden-string prefix, so it is not used.
  *   The handle is a descriptor on /dev/null. Mono's SafeFileHandle closes only descriptors Mono
