@@ -124,9 +124,8 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 						_constructing = false;
 
 						// HEADER
-						AppEnvironment.GetAssemblyVersion();
 						_LogFilePath.WriteLine(Environment.NewLine + "**********************************************");
-						_LogFilePath.WriteLine("Firmware Uploader " + AppEnvironment.GetAssemblyVersion());
+						_LogFilePath.WriteLine("Firmware Uploader " + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString());
 						_LogFilePath.WriteLine(" MachineName: " + Environment.MachineName);
 						_LogFilePath.WriteLine(" UserName: " + Environment.UserName);
 						_LogFilePath.WriteLine(" OSVersion: " + Environment.OSVersion.ToString());
@@ -839,7 +838,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 
 		AppEnvironment.AddLogListener(new System.EventHandler(_f_evtMessageReceived));
 		LogTransformSimple(AppEnvironment.GetWindowsVersionReport());
-		LogTransformSimple(AppEnvironment.GetPowerReport());
+		LogTransformSimple(AppEnvironment.GetRegionReport());
 
 		bool result;
 
