@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
+[Collection("Windows")]
 public class LayoutFormTests
 {
     // Markup keywords and option names are hidden strings: written through the program's own decoder.

@@ -11,8 +11,9 @@ using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
-// Shares the wait window with the update window's tests, so the two do not run at once.
-[Collection("Wait window")]
+// The tests that open windows share one collection, so they do not run at once: they share the
+// wait window, and the uploader window's test closes every other window it finds.
+[Collection("Windows")]
 public class SmallDialogsTests
 {
     private static string K(int id) => ObfuscatedStringCache.GetString(id);

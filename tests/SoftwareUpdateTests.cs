@@ -9,7 +9,7 @@ using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
-[Collection("Wait window")]
+[Collection("Windows")]
 public class SoftwareUpdateTests
 {
     private static T Field<T>(object owner, string name) =>
