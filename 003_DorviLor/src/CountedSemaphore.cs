@@ -120,9 +120,9 @@ internal sealed class CountedSemaphore : IDisposable
 		bool result;
 		lock (syncRoot)
 		{
-			// A timeout equal to MessageVisitor.sov waits with no limit. Any other value is
+			// A timeout equal to Timeout.Infinite waits with no limit. Any other value is
 			// treated as a bounded wait.
-			if (millisecondsTimeout == MessageVisitor.sov)
+			if (millisecondsTimeout == Timeout.Infinite)
 			{
 				while (count < 1)
 				{
