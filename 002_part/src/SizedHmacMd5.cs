@@ -26,11 +26,11 @@ internal sealed class SizedHmacMd5 : HMACMD5
 	}
 
 	/// <summary>
-	/// Passes the full digest and HashSize / 8 bytes to HashHelper.qfa. Bits beyond a multiple of 8
-	/// are dropped: a size of 84 gives 10.
+	/// Keeps the first HashSize / 8 bytes of the full digest. Bits beyond a multiple of 8 are
+	/// dropped: a size of 84 gives 10.
 	/// </summary>
 	protected override byte[] HashFinal()
 	{
-		return HashHelper.qfa(base.HashFinal(), HashSize / 8);
+		return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Take(base.HashFinal(), HashSize / 8));
 	}
 }

@@ -28,7 +28,7 @@ using System.Security.Cryptography;internal sealed class TruncatedHmacSha1 : HMA
 
 	protected override byte[] HashFinal()
 	{
-		// With 80 bits, ety receives the full 20-byte HMAC and the number 10.
-		return ArgumentValidator.ety(base.HashFinal(), HashSize / 8);
+		// With 80 bits, the first 10 bytes of the full 20-byte HMAC are kept.
+		return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Take(base.HashFinal(), HashSize / 8));
 	}
 }
