@@ -1,0 +1,55 @@
+/*
+ * The base FtpUploadLauncher builds on (cko), and the FTP settings it reads (aeoc). aeop tells
+ * whether an FTP server answers a login with the given user and password, aeol writes a log line,
+ * aeob holds the command-line arguments the external program is started with. The settings come
+ * from the program's configuration file (appSettings keys of the same names), empty when absent.
+ */
+using System;
+using System.Configuration;
+using System.Diagnostics;
+using System.Net;
+
+internal abstract class cko
+{
+    protected string aeob = string.Empty;
+
+    protected bool aeop(string server, string user, string password)
+    {
+        try
+        {
+            FtpWebRequest request = (FtpWebRequest)WebRequest.Create(server);
+            request.Method = WebRequestMethods.Ftp.PrintWorkingDirectory;
+            request.Credentials = new NetworkCredential(user, password);
+            request.Timeout = 5000;
+            using (request.GetResponse())
+            {
+                return true;
+            }
+        }
+        catch (Exception ex)
+        {
+            aeol(server + ": " + ex.Message);
+            return false;
+        }
+    }
+
+    protected void aeol(string message)
+    {
+        Trace.WriteLine(message);
+    }
+}
+
+internal static class aeoc
+{
+    public static string FTPServerName = Setting("FTPServerName");
+    public static string FTPUserName = Setting("FTPUserName");
+    public static string FTPServerName2 = Setting("FTPServerName2");
+    public static string FTPUserName2 = Setting("FTPUserName2");
+    public static string FTPServerIP = Setting("FTPServerIP");
+    public static string FTPServerIP2 = Setting("FTPServerIP2");
+
+    private static string Setting(string name)
+    {
+        return ConfigurationManager.AppSettings[name] ?? string.Empty;
+    }
+}
