@@ -1,8 +1,8 @@
 /*
  * Stand-in for the obfuscator's code-virtualisation engine that ran the bodies of
- * AppEnvironment.SendStatus, QueryRemoteFlag, KeyedEncoder.ifk and MountController.NotifyHostOpened
- * and NotifyHostClosed. Those bodies are not in the sources, so each call into the engine fails
- * with NotSupportedException.
+ * AppEnvironment.SendStatus, QueryRemoteFlag, KeyedEncoder.ifk, MountController.NotifyHostOpened
+ * and NotifyHostClosed, and ResourceCipher's Protect, Unprotect and GetResourceData. Those bodies
+ * are not in the sources, so each call into the engine fails with NotSupportedException.
  */
 using System;
 using System.IO;
