@@ -15,6 +15,11 @@ public class FirmwareUploaderTests
     /// </summary>
     private static string RunWindow(bool withAppData, out string messages)
     {
+        return RunWindow(withAppData, out messages, out string logFile);
+    }
+
+    private static string RunWindow(bool withAppData, out string messages, out string logFileText)
+    {
         string appData = Path.Combine(Path.GetTempPath(), "fwu-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(appData, "CPFWUploader"));
         if (withAppData)
@@ -55,7 +60,8 @@ public class FirmwareUploaderTests
         string logFile = new DirectoryInfo(Path.GetTempPath()).GetFiles("FormMain_*.log")
             .Where(f => f.LastWriteTime >= start).OrderBy(f => f.LastWriteTime).Last().FullName;
         Assert.Contains("Firmware Uploader", File.ReadAllText(logFile));
-        Assert.True(File.ReadAllText(logFile).Contains("End of run"), File.ReadAllText(logFile) + shown);
+        logFileText = File.ReadAllText(logFile);
+        Assert.True(logFileText.Contains("End of run"), logFileText + shown);
         return log;
     }
 
@@ -84,5 +90,18 @@ public class FirmwareUploaderTests
         Assert.Contains("Invalid AppData.", log);
         Assert.DoesNotContain("Connecting to Charger", log);
         Assert.Contains("CHARGER Firmware Uploader: Firmware Uploader has failed.", messages);
+    }
+
+    [Fact]
+    public void RunWithTheInstrumentConnectsAndStopsAtTheDeviceAcceptanceCheck()
+    {
+        using (var instrument = new Instrument("061", "03.31"))
+        {
+            string log = RunWindow(true, out string messages, out string logFile);
+            Assert.Contains("USB serial port:" + instrument.PortName, logFile);
+            Assert.Contains("Failed Authentication!", logFile);
+            Assert.Contains("Sending Firmware - Failed!", log);
+            Assert.Contains("Problem when Uploading: Firmware Uploader has failed.", messages);
+        }
     }
 }

@@ -2,12 +2,15 @@
 // controller sends (the frame prefix, one character holding the frame length, the command), keeps
 // each command, and answers the way the controller's reply parser reads an instrument: on start
 // and after the controller's stop command it reports its identity (model and firmware) and that
-// its analyser and generator are ready. The strings it shares with the program go through the
-// program's own placeholder class, as the controller's do.
+// its analyser and generator are ready. Like the system's driver for a USB serial device, it lists
+// its port among the machine's serial devices in the registry while it runs. The strings it shares
+// with the program (the registry's key and value names too) go through the program's own
+// placeholder class, as the controller's do.
 using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading;
+using Microsoft.Win32;
 
 public sealed class Instrument : IDisposable
 {
@@ -27,12 +30,23 @@ public sealed class Instrument : IDisposable
 
     private string pending = string.Empty;
 
+    private readonly string deviceKey;
+
     /// <param name="model">The model number as three digits, e.g. "061".</param>
     /// <param name="firmware">The firmware version as five characters, e.g. "03.31".</param>
     public Instrument(string model, string firmware)
     {
         this.model = model;
         this.firmware = firmware;
+        deviceKey = StringTable.nlv(429683585) + "\\" + System.IO.Path.GetFileName(line.PortName);
+        using (RegistryKey device = Registry.LocalMachine.CreateSubKey(deviceKey))
+        {
+            device.SetValue(StringTable.nlv(429683461), "Stand-in instrument");
+            using (RegistryKey settings = device.CreateSubKey(StringTable.nlv(429683536)))
+            {
+                settings.SetValue(StringTable.nlv(429683576), line.PortName);
+            }
+        }
         reader = new Thread(Run) { IsBackground = true };
         reader.Start();
         ReportIdentity();
@@ -63,6 +77,7 @@ public sealed class Instrument : IDisposable
     {
         running = false;
         reader.Join(1000);
+        Registry.LocalMachine.DeleteSubKeyTree(deviceKey, false);
         line.Dispose();
     }
 
