@@ -272,18 +272,17 @@ internal sealed class CircularBuffer
         {
             num = start;
         }
-        int index = -1;
-        // Offsets are relative to head and are tested in parallel. A match stores its offset and
-        // breaks; if nothing matches, -1 is returned.
-        System.Threading.Tasks.Parallel.For(0, num, delegate (int i, System.Threading.Tasks.ParallelLoopState loopState)
+        // Offsets are relative to head and are tested in parallel. A match breaks; the lowest
+        // offset that broke is the first CR LF (an offset stored by whichever match ran last could
+        // be a later one, merging two lines). If nothing matches, -1 is returned.
+        System.Threading.Tasks.ParallelLoopResult result = System.Threading.Tasks.Parallel.For(0, num, delegate (int i, System.Threading.Tasks.ParallelLoopState loopState)
         {
             if (MatchesAt(i, newline))
             {
-                System.Threading.Interlocked.Exchange(ref index, i);
                 loopState.Break();
             }
         });
-        return index;
+        return result.LowestBreakIteration.HasValue ? (int)result.LowestBreakIteration.Value : -1;
     }
 
     public bool TryStripByteOrderMark(int size, bool consume, int start)
