@@ -8,6 +8,8 @@ using System.Text;
 using System.Threading;
 using Xunit;
 
+// The uploader window's tests take the first serial port listed, so no two stand-in instruments run at once.
+[Collection("Windows")]
 public class InstrumentTests
 {
     [Fact]

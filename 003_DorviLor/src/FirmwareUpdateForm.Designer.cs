@@ -196,7 +196,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 			convertedString = System.Text.Encoding.ASCII.GetString(SPHFile, 0, lenght - 1);
 
 			SelectionSPH = convertedString.IndexOf("<Version>");
-			_GstrSysSphVersion = convertedString.Substring(SelectionSPH + 5, convertedString.IndexOf(';', SelectionSPH + 5) - (SelectionSPH + 5));
+			_GstrSysSphVersion = convertedString.Substring(SelectionSPH + 9, convertedString.IndexOf(';', SelectionSPH + 9) - (SelectionSPH + 9));
 			// After knowing the version, get the start and memory allocation and other APP parameters
 			_uiAllocatedMemStart = (uint)(SPHFile[lenght]) * 0x1000000U + (uint)(SPHFile[lenght + 1]) * 0x10000U + (uint)(SPHFile[lenght + 2]) * 0x100U + (uint)(SPHFile[lenght + 3]);
 			_uiAllocatedMemEnd = (uint)(SPHFile[lenght + 4]) * 0x1000000U + (uint)(SPHFile[lenght + 5]) * 0x10000U + (uint)(SPHFile[lenght + 6]) * 0x100U + (uint)(SPHFile[lenght + 7]);
