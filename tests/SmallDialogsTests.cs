@@ -24,13 +24,13 @@ public class SmallDialogsTests
     private static object StaticField(Type type, string name) =>
         type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
-    // Runs the step once the modal form of that type is up, from the form's own message loop.
-    private static void WhenShown<T>(Action<T> step) where T : Form
+    // Runs the step once a modal form of that type (and kind) is up, from the form's own message loop.
+    private static void WhenShown<T>(Action<T> step, Func<T, bool> kind = null) where T : Form
     {
         EventHandler idle = null;
         idle = (s, e) =>
         {
-            T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => kind == null || kind(f));
             if (form == null || !form.Visible)
                 return;
             Application.Idle -= idle;
@@ -95,14 +95,23 @@ public class SmallDialogsTests
             dialog.SetImagePath(link);
             Bitmap drawn = null;
             string label = null;
+            bool laidOut = false;
             WhenShown<ImagePreviewForm2>(f =>
             {
-                drawn = new Bitmap(((PictureBox)Field(f, "codePictureBox")).Image);
-                label = ((Label)Field(f, "linkLabel")).Text;
+                var box = (PictureBox)Field(f, "codePictureBox");
+                var linkLabel = (Label)Field(f, "linkLabel");
+                drawn = new Bitmap(box.Image);
+                label = linkLabel.Text;
+                // Each control within the window and clear of the others, the whole image and the whole link shown.
+                var controls = f.Controls.Cast<Control>().ToList();
+                laidOut = controls.All(c => f.ClientRectangle.Contains(c.Bounds) && controls.All(o => o == c || !o.Bounds.IntersectsWith(c.Bounds)))
+                    && box.ClientSize.Width >= drawn.Width && box.ClientSize.Height >= drawn.Height
+                    && TextRenderer.MeasureText(label, linkLabel.Font).Width <= linkLabel.Width;
                 ((Button)Field(f, "okButton")).PerformClick();
             });
             Assert.Equal(DialogResult.OK, dialog.ShowDialog());
             Assert.Equal(link, label);
+            Assert.True(laidOut);
             using (Bitmap expected = CodeImageRenderer.Render(link, link, drawn.Width, true))
             {
                 Assert.True(drawn.Width >= 100 && drawn.Width == drawn.Height);
@@ -163,25 +172,25 @@ public class SmallDialogsTests
     [Fact]
     public void ActivationDialogShowsTheMachineIdAndRefusesAKeyItCannotVerify()
     {
-        // Accept shows the refusal in a system message box, which cannot be closed here: the test
-        // drives the controller's key check that Accept hands the key to, then cancels.
+        // Accept shows the refusal in a system message box: Mono's box is a window in
+        // Application.OpenForms, closed here with its button as a user would.
         var controller = new DialogController();
         using (var dialog = new ActionDialog("Pro"))
         {
             dialog.SetController(controller);
-            string id = null;
-            bool accepted = true;
+            string id = null, refusal = null;
             WhenShown<ActionDialog>(f =>
             {
                 id = ((TextBox)Field(f, "idTextBox")).Text;
-                accepted = controller.lbh("AAAA-BBBB-CCCC-DDDD", "Pro") || controller.lbv();
-                ((Button)Field(f, "cancelButton")).PerformClick();
+                ((TextBox)Field(f, "keyTextBox")).Text = "AAAA-BBBB-CCCC-DDDD";
+                WhenShown<Form>(box => { refusal = box.Text; box.Controls.OfType<Button>().Single().PerformClick(); }, box => box != f);
+                ((Button)Field(f, "acceptButton")).PerformClick();
             });
             Assert.Equal(DialogResult.Cancel, dialog.ShowDialog());
             Assert.Equal(MachineIdentity.GetMachineId(), id);
-            Assert.False(accepted);
+            Assert.Equal(Localizer.GetLocalizedText(StringTable.nlv(429725340)), refusal);
             Assert.False(controller.lbz(string.Empty, out bool handled) || handled);
-            Assert.Contains(StringTable.nlv(429725388), dialog.GetLog());
+            Assert.Contains(StringTable.nlv(429725506), dialog.GetLog());
         }
     }
 
