@@ -3,7 +3,7 @@
  * on 127.0.0.1 that serves the files of one folder (update manifest, release-note preview image,
  * packages), each under its own file name; anything else is 404. The tests start it themselves;
  * alone it runs as
- *   csc -out:UpdateServer.exe stubs/UpdateServer.cs && mono UpdateServer.exe FOLDER [PORT]
+ *   mcs -out:UpdateServer.exe stubs/UpdateServer.cs && mono UpdateServer.exe FOLDER [PORT]
  * (port 8470 by default, the address that the UpdateServer setting in App.config names).
  */
 using System;
@@ -58,8 +58,8 @@ internal sealed class UpdateServer : IDisposable
     {
         using (new UpdateServer(args[0], args.Length > 1 ? int.Parse(args[1]) : 8470))
         {
-            Console.WriteLine("Serving " + args[0] + " on 127.0.0.1; Enter stops.");
-            Console.ReadLine();
+            Console.WriteLine("Serving " + args[0] + " on 127.0.0.1; Ctrl+C stops.");
+            Thread.Sleep(Timeout.Infinite);
         }
     }
 }
