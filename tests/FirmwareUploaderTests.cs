@@ -127,7 +127,7 @@ public class FirmwareUploaderTests
             string log = RunSteps(form =>
             {
                 Assert.False((bool)Step(form, "_f_isSyncProgMode"));
-                var controller = (MountController)Field(form, "_EFM");
+                var controller = (MountController)SmallDialogsTests.Field(form, "_EFM");
                 LicenseManager.SetVerified(true);
                 typeof(MountController).GetField("pendingMessage", BindingFlags.NonPublic | BindingFlags.Instance)
                     .SetValue(controller, "reply to the key exchange");
@@ -194,6 +194,9 @@ public class FirmwareUploaderTests
         return new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
     }
 
+    /// <summary>Where the package's unpacking leaves its archive.</summary>
+    private static readonly FieldInfo ArchiveBytes = typeof(AppEnvironment).GetField("archiveBytes", BindingFlags.NonPublic | BindingFlags.Static);
+
     /// <summary>Puts a zip of the entries where the package's unpacking leaves its archive.</summary>
     private static void SetArchive(params (string Name, byte[] Bytes)[] entries)
     {
@@ -208,7 +211,7 @@ public class FirmwareUploaderTests
                 }
             }
         }
-        typeof(AppEnvironment).GetField("archiveBytes", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, zip.ToArray());
+        ArchiveBytes.SetValue(null, zip.ToArray());
     }
 
     /// <summary>
@@ -235,8 +238,8 @@ public class FirmwareUploaderTests
             finally
             {
                 LicenseManager.SetVerified(false);
-                typeof(AppEnvironment).GetField("archiveBytes", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-                ((MountController)Field(form, "_EFM"))?.Dispose();
+                ArchiveBytes.SetValue(null, null);
+                ((MountController)SmallDialogsTests.Field(form, "_EFM"))?.Dispose();
                 log = form.Controls.OfType<TextBox>().First().Text;
                 form.Dispose();
             }
@@ -254,10 +257,5 @@ public class FirmwareUploaderTests
     private static object Step(FirmwareUpdateForm form, string name)
     {
         return typeof(FirmwareUpdateForm).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
-    }
-
-    private static object Field(object owner, string name)
-    {
-        return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
     }
 }

@@ -52,10 +52,10 @@ public class LayoutFormTests
             if (form == null || !form.Visible)
                 return;
             Application.Idle -= click;
-            var regions = (System.Collections.IList)Field(form, "hitRegions");
-            var bounds = (Rectangle)Field(regions.Cast<object>().Single(r => (string)Field(r, "Text") == key), "Bounds");
+            var regions = (System.Collections.IList)SmallDialogsTests.Field(form, "hitRegions");
+            var bounds = (Rectangle)SmallDialogsTests.Field(regions.Cast<object>().Single(r => (string)SmallDialogsTests.Field(r, "Text") == key), "Bounds");
             typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(Field(form, "canvas"), new object[] { new MouseEventArgs(MouseButtons.Left, 1, bounds.X + 5, bounds.Y + 5, 0) });
+                .Invoke(SmallDialogsTests.Field(form, "canvas"), new object[] { new MouseEventArgs(MouseButtons.Left, 1, bounds.X + 5, bounds.Y + 5, 0) });
         };
         Application.Idle += click;
     }
@@ -115,10 +115,5 @@ public class LayoutFormTests
         Assert.False(File.Exists(png));
         Assert.False(string.IsNullOrEmpty(error));
         Assert.Contains(markup + Environment.NewLine + K(667407858) + typeof(FormatException).FullName, log);
-    }
-
-    private static object Field(object target, string name)
-    {
-        return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
     }
 }

@@ -18,7 +18,7 @@ public class SmallDialogsTests
 {
     private static string K(int id) => ObfuscatedStringCache.GetString(id);
 
-    private static object Field(object target, string name) =>
+    internal static object Field(object target, string name) =>
         target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
 
     private static object StaticField(Type type, string name) =>
