@@ -59,8 +59,8 @@ internal sealed class PasswordProtectedFile
 		int saltLength = file.GetKeyLength() / 2;
 		file.Salt = new byte[saltLength];
 		file.verifier = new byte[2];
-		input.Read(file.Salt, 0, file.Salt.Length);
-		input.Read(file.verifier, 0, file.verifier.Length);
+		ReadFully(input, file.Salt);
+		ReadFully(input, file.verifier);
 		// The verifier is stored little-endian: low byte first.
 		file.storedVerifier = (short)(file.verifier[0] + (file.verifier[1] * 256));
 		// With a null password the check is skipped, so the password can be supplied later through
@@ -92,6 +92,21 @@ internal sealed class PasswordProtectedFile
 		return Salt;
 	}
 
+	private static void ReadFully(Stream input, byte[] buffer)
+	{
+		int offset = 0;
+		while (offset < buffer.Length)
+		{
+			int read = input.Read(buffer, offset, buffer.Length - offset);
+			if (read <= 0)
+			{
+				break;
+			}
+
+			offset += read;
+		}
+	}
+
 	private int GetKeyLength()
 	{
 		return keySize / 8;
@@ -107,6 +122,7 @@ internal sealed class PasswordProtectedFile
 	public void SetPassword(string value)
 	{
 		password = value;
+		keysDerived = false;
 		if (password != null)
 		{
 			computedVerifier = (short)(GetVerifier()[0] + (GetVerifier()[1] * 256));
@@ -155,7 +171,7 @@ internal sealed class PasswordProtectedFile
 	{
 		bool mismatch = false;
 		header = new byte[10];
-		input.Read(header, 0, header.Length);
+		ReadFully(input, header);
 		if (header.Length != expectedHeader.Length)
 		{
 			mismatch = true;
