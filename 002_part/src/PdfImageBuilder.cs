@@ -67,9 +67,10 @@ internal sealed class PdfImageBuilder : ContentEncoderBase, IDisposable
         using (MemoryStream stream = new MemoryStream())
         {
             stream.Write(png, 0, png.Length);
+            stream.Position = 0;
             // The decoded image reads from this stream, so it is saved while the stream is still
             // open.
-            System.Drawing.Image img = System.Drawing.Image.FromStream(stream);
+            using (System.Drawing.Image img = System.Drawing.Image.FromStream(stream))
             using (MemoryStream filtered_out = new MemoryStream())
             {
                 // First throws InvalidOperationException when no installed encoder has the MIME
