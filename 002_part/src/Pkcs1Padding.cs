@@ -1,4 +1,5 @@
 using System;
+using System.Security.Cryptography;
 
 internal sealed partial class Pkcs1Padding : PaddingScheme
 {
@@ -45,6 +46,10 @@ internal sealed partial class Pkcs1Padding : PaddingScheme
         int num;
         for (num = 1; num < array.Length && array[num] != 0; num++)
         {
+        }
+        if (num >= array.Length)
+        {
+            throw new CryptographicException();
         }
         num++;
         byte[] array2 = new byte[array.Length - num];
