@@ -269,6 +269,7 @@ internal sealed class SshNameAttribute : Attribute
 internal sealed class XmlMessageExchange : ExchangeBase, IExchangeable, IXmlExchange, IDisposable
 {
     private readonly StringBuilder pendingText = new StringBuilder();
+    private readonly Decoder utf8Decoder = Encoding.UTF8.GetDecoder();
     private bool chunkedFraming;
     private EventWaitHandle helloReceived = new AutoResetEvent(false);
     private EventWaitHandle replyReceived = new AutoResetEvent(false);
@@ -330,10 +331,10 @@ internal sealed class XmlMessageExchange : ExchangeBase, IExchangeable, IXmlExch
         // the flag is false and the end-marker framing is used.
         if (this.chunkedFraming)
         {
-            // The chunk header carries the character count of the inner XML, while the bytes sent
-            // are UTF-8. The two agree only while the XML stays in ASCII.
+            // The chunk header carries the UTF-8 byte count of the inner XML, matching the bytes
+            // sent.
             StringBuilder stringBuilder = new StringBuilder(rpcRequest.InnerXml.Length + 10);
-            stringBuilder.AppendFormat(ResourceStrings.jdc(211488021), rpcRequest.InnerXml.Length);
+            stringBuilder.AppendFormat(ResourceStrings.jdc(211488021), Encoding.UTF8.GetByteCount(rpcRequest.InnerXml));
             stringBuilder.Append(rpcRequest.InnerXml);
             stringBuilder.Append(ResourceStrings.jdc(211488000));
             this.dsp(Encoding.UTF8.GetBytes(stringBuilder.ToString()));
@@ -369,14 +370,15 @@ internal sealed class XmlMessageExchange : ExchangeBase, IExchangeable, IXmlExch
     /// </summary>
     protected override void ReceiveData(byte[] data)
     {
-        string text = Encoding.UTF8.GetString(data);
+        char[] chars = new char[this.utf8Decoder.GetCharCount(data, 0, data.Length)];
+        int charCount = this.utf8Decoder.GetChars(data, 0, data.Length, chars, 0);
+        string text = new string(chars, 0, charCount);
         if (this.GetReceivedDocument() == null)
         {
             this.pendingText.Append(text);
-            // Only the newest piece is searched for the end marker. If the marker is split across
-            // two pieces, it is not seen, and the text keeps gathering until a later piece
-            // contains the whole marker.
-            if (!text.Contains(ResourceStrings.jdc(211488061)))
+            // The whole gathered text is searched for the end marker, so a marker split across
+            // two pieces is still seen once its last part arrives.
+            if (!this.pendingText.ToString().Contains(ResourceStrings.jdc(211488061)))
             {
                 return;
             }
@@ -407,9 +409,11 @@ internal sealed class XmlMessageExchange : ExchangeBase, IExchangeable, IXmlExch
         {
             if (this.chunkedFraming)
             {
-                // Each pass reads one chunk header and copies the number of characters it gives
-                // into replyText. Example: a header of length 6 that says 12 at offset 0 copies
-                // characters 6 to 17, and the next search starts at 18.
+                // Each pass reads one chunk header and copies the characters that its UTF-8 byte
+                // count covers into replyText. Example (ASCII): a header of length 6 that says 12
+                // at offset 0 copies characters 6 to 17, and the next search starts at 18.
+                this.pendingText.Append(text);
+                text = this.pendingText.ToString();
                 int num = 0;
                 for (; ; )
                 {
@@ -421,23 +425,33 @@ internal sealed class XmlMessageExchange : ExchangeBase, IExchangeable, IXmlExch
                         break;
                     }
                     int count = Convert.ToInt32(match.Groups[ResourceStrings.jdc(211461666)].Value);
-                    // A chunk that runs past the end of this piece makes Append throw
-                    // ArgumentOutOfRangeException, so every chunk is expected to arrive whole
-                    // within one call.
-                    this.replyText.Append(text, num + match.Index + match.Length, count);
-                    num = num + match.Index + match.Length + count;
+                    int start = num + match.Index + match.Length;
+                    // count is in UTF-8 bytes, as the peer sends it. A chunk that runs past the end
+                    // of the gathered text is left in pendingText until the rest of it arrives.
+                    int charLength = CharsForUtf8Bytes(text, start, count);
+                    if (charLength < 0)
+                    {
+                        break;
+                    }
+                    this.replyText.Append(text, start, charLength);
+                    num = start + charLength;
                 }
-                // The end-of-message pattern is tested only on the text after the last chunk. The
-                // reply is released only when that pattern shows up in the same piece.
+                // The end-of-message pattern is tested only on the text after the last chunk.
+                // Text not yet consumed is kept for the next piece.
+                this.pendingText.Clear();
                 if (Regex.IsMatch(text.Substring(num), ResourceStrings.jdc(211488299)))
                 {
                     this.replyReceived.Set();
+                }
+                else
+                {
+                    this.pendingText.Append(text, num, text.Length - num);
                 }
             }
             else
             {
                 this.pendingText.Append(text);
-                if (!text.Contains(ResourceStrings.jdc(211488061)))
+                if (!this.pendingText.ToString().Contains(ResourceStrings.jdc(211488061)))
                 {
                     return;
                 }
@@ -450,6 +464,25 @@ internal sealed class XmlMessageExchange : ExchangeBase, IExchangeable, IXmlExch
             }
             return;
         }
+    }
+
+    /// <summary>
+    /// How many characters of text, from start, the next byteCount UTF-8 bytes decoded to, or -1
+    /// when text ends first. A surrogate pair counts 2 + 2 = 4 bytes.
+    /// </summary>
+    private static int CharsForUtf8Bytes(string text, int start, int byteCount)
+    {
+        int i = start;
+        for (int bytes = 0; bytes < byteCount; i++)
+        {
+            if (i >= text.Length)
+            {
+                return -1;
+            }
+            char c = text[i];
+            bytes += c < 0x80 ? 1 : (c < 0x800 || char.IsSurrogate(c)) ? 2 : 3;
+        }
+        return i - start;
     }
 
     /// <summary>
