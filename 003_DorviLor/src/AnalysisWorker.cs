@@ -26,6 +26,8 @@ internal sealed class AnalysisWorker
 
 	private Bitmap cachedBitmap;
 
+	private readonly object canvasLock = new object();
+
 	private volatile bool pendingReset;
 
 	private volatile bool enabled = true;
@@ -84,31 +86,39 @@ internal sealed class AnalysisWorker
 
 	private Bitmap GetCanvas(int width, int height, bool keepSize)
 	{
-		try
+		lock (canvasLock)
 		{
-			if (cachedBitmap == null || (!keepSize && width != cachedBitmap.Width))
+			try
 			{
-				cachedBitmap = new Bitmap(width, height);
+				if (cachedBitmap == null || (!keepSize && width != cachedBitmap.Width))
+				{
+					cachedBitmap?.Dispose();
+					cachedBitmap = new Bitmap(width, height);
+				}
 			}
+			catch
+			{
+				cachedBitmap = null;
+			}
+			// Callers get a clone, so drawing on it never changes the cached bitmap.
+			return (Bitmap)cachedBitmap?.Clone();
 		}
-		catch
-		{
-			cachedBitmap = null;
-		}
-		// Callers get a clone, so drawing on it never changes the cached bitmap.
-		return (Bitmap)cachedBitmap?.Clone();
 	}
 
 	private void StoreCanvas(Bitmap bitmap)
 	{
-		try
+		lock (canvasLock)
 		{
-			cachedBitmap = null;
-			cachedBitmap = (Bitmap)bitmap.Clone();
-		}
-		catch
-		{
-			cachedBitmap = null;
+			try
+			{
+				cachedBitmap?.Dispose();
+				cachedBitmap = null;
+				cachedBitmap = (Bitmap)bitmap.Clone();
+			}
+			catch
+			{
+				cachedBitmap = null;
+			}
 		}
 	}
 
@@ -181,8 +191,11 @@ internal sealed class AnalysisWorker
 	{
 		// Dropping the cached canvas makes the next waterfall start on a fresh bitmap. The series
 		// itself is cleared by the worker thread on the next dequeued item.
-		cachedBitmap?.Dispose();
-		cachedBitmap = null;
+		lock (canvasLock)
+		{
+			cachedBitmap?.Dispose();
+			cachedBitmap = null;
+		}
 		pendingReset = value;
 	}
 
