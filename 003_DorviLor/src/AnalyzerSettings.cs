@@ -198,6 +198,7 @@ internal sealed class AnalyzerSettings
         nZeroSpanSamples = source.nZeroSpanSamples;
         bZeroSpanTriggerPositive = source.bZeroSpanTriggerPositive;
         nZeroSpanSampleTimeUS = source.nZeroSpanSampleTimeUS;
+        nSweepIgnoreRegions = source.nSweepIgnoreRegions;
     }
 
     /// <summary>
