@@ -1,7 +1,7 @@
 /*
  * Keeps trace records in an array, with lastIndex pointing at the newest one; once the array is
- * full, Add shifts every record one slot left, dropping the oldest. The readers GetAt and GetLast
- * lock on the instance, but Add does not. The class also reads a saved file's version string and
+ * full, Add shifts every record one slot left, dropping the oldest. Add and the readers GetAt and
+ * GetLast lock on the instance. The class also reads a saved file's version string and
  * mode, and checks version tags made of a fixed prefix plus a number from 1 to 9. IntArrayKey
  * wraps an int array that is compared and hashed by content through ArrayHelper.
  */
@@ -98,6 +98,7 @@ internal partial class BoundedRecordList
         // throwing.
         try
         {
+            Monitor.Enter((object)this);
             if (IsFull())
             {
                 // Example with Items.Length 4 and lastIndex 3: lastIndex drops to 2, slots 1..3
@@ -111,6 +112,7 @@ internal partial class BoundedRecordList
             Items[GetLastIndex()] = record;
         }
         catch { return false; }
+        finally { Monitor.Exit((object)this); }
 
         return true;
     }
@@ -166,7 +168,7 @@ internal partial class BoundedRecordList
             FileStream fileStream = null;
             try
             {
-                fileStream = new FileStream(path, FileMode.Open);
+                fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
                 BinaryReader binaryReader = new BinaryReader((Stream)fileStream);
                 try
                 {
