@@ -61,12 +61,12 @@ internal sealed class CfbModeTransform : lq
 			}));
         }
         this.edy.__n7101a4cba39460a3ee0a3964(this.edz, 0, this.edz.Length, this.keystream, 0);
+        Buffer.BlockCopy(this.edz, this.eea, this.edz, 0, this.edz.Length - this.eea);
+        Buffer.BlockCopy(input, inputOffset, this.edz, this.edz.Length - this.eea, this.eea);
         for (int i = 0; i < this.eea; i++)
         {
             output[outputOffset + i] = (byte)(this.keystream[i] ^ input[inputOffset + i]);
         }
-        Buffer.BlockCopy(this.edz, this.eea, this.edz, 0, this.edz.Length - this.eea);
-        Buffer.BlockCopy(output, outputOffset, this.edz, this.edz.Length - this.eea, this.eea);
         return this.eea;
     }
 }
