@@ -580,9 +580,12 @@ internal sealed class ChartState
 	/// </summary>
 	public string TakeErrorLog()
 	{
-		string result = errorLog;
-		errorLog = string.Empty;
-		return result;
+		lock (syncRoot)
+		{
+			string result = errorLog;
+			errorLog = string.Empty;
+			return result;
+		}
 	}
 
 	/// <summary>
@@ -632,7 +635,10 @@ internal sealed class ChartState
 
 	private void AppendError(string message)
 	{
-		errorLog = errorLog + message + Environment.NewLine;
+		lock (syncRoot)
+		{
+			errorLog = errorLog + message + Environment.NewLine;
+		}
 	}
 
 	/// <summary>
@@ -682,7 +688,10 @@ internal sealed class ChartState
 			result = data != null;
 			if (!result)
 			{
-				counters.missCount++;
+				lock (syncRoot)
+				{
+					counters.missCount++;
+				}
 			}
 			return result;
 		}
@@ -788,7 +797,10 @@ internal sealed class ChartState
 			result = data != null;
 			if (!result)
 			{
-				counters.missCount++;
+				lock (syncRoot)
+				{
+					counters.missCount++;
+				}
 			}
 			return result;
 		}
