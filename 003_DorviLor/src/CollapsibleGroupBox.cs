@@ -137,6 +137,7 @@ internal sealed class CollapsibleGroupBox : IDisposable
 		if (foreColor != a)
 		{
 			foreColor = a;
+			captionBrush.Dispose();
 			captionBrush = new SolidBrush(foreColor);
 			if (collapsed)
 			{
@@ -157,6 +158,14 @@ internal sealed class CollapsibleGroupBox : IDisposable
 			arrowColor = a;
 			// Clearing both makes the next toggle paint rebuild the brush and pen in the new
 			// colour.
+			if (arrowBrush != null)
+			{
+				arrowBrush.Dispose();
+			}
+			if (arrowPen != null)
+			{
+				arrowPen.Dispose();
+			}
 			arrowBrush = null;
 			arrowPen = null;
 			toggleButton.Invalidate();
