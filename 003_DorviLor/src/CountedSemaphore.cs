@@ -145,10 +145,10 @@ internal sealed class CountedSemaphore : IDisposable
 						return false;
 					}
 					// Time is measured with Environment.TickCount from the start of the wait. The
-					// deduction from remaining is checked after each wake, and the wait gives up
-					// once remaining drops below zero.
+					// remaining time is worked out from the full timeout after each wake, and the
+					// wait gives up once remaining drops below zero.
 					int elapsed = Environment.TickCount - start;
-					remaining -= elapsed;
+					remaining = millisecondsTimeout - elapsed;
 					if (remaining < 0)
 					{
 						return false;
