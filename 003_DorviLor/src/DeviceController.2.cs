@@ -7,12 +7,16 @@ internal sealed partial class DeviceController : IDisposable {
 
 	public void LogInstalledPrograms() {
 		RegistryKey rkPorts = Registry.LocalMachine.OpenSubKey(StringTable.nlv(429682944), RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.QueryValues | System.Security.AccessControl.RegistryRights.EnumerateSubKeys);
+		if (rkPorts == null)
+			return;
 		String[] subKeyNames = rkPorts.GetSubKeyNames();
 		LogMessage(StringTable.nlv(429683060) + subKeyNames.Length, false);
+		using (rkPorts)
 		foreach (String subKeyName in subKeyNames) {
 			try {
 				RegistryKey rkPort = rkPorts.OpenSubKey(subKeyName, RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.QueryValues);
 				LogMessage(StringTable.nlv(429682834) + subKeyName, false);
+				using (rkPort)
 				if(rkPort != null) {
 					String portName = rkPort.GetValue(StringTable.nlv(429682821)).ToString();
 					LogMessage(StringTable.nlv(429682858) + portName, false);
@@ -71,7 +75,10 @@ internal sealed partial class DeviceController : IDisposable {
 		try {
 			rk = Registry.LocalMachine.OpenSubKey(StringTable.nlv(429683585), RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.QueryValues | System.Security.AccessControl.RegistryRights.EnumerateSubKeys);
 		} catch { }
-		return (rk != null);
+		if (rk == null)
+			return false;
+		rk.Close();
+		return true;
 	}
 	private void ScanRegistryPorts(bool bb) {
 		jdq = null;
@@ -84,15 +91,18 @@ internal sealed partial class DeviceController : IDisposable {
 		String[] subKeyNames = rkPorts.GetSubKeyNames();
 		if(jdr && bb)
 			LogMessage(StringTable.nlv(429683686) + subKeyNames.Length, false);
+		using (rkPorts)
 		foreach (String subKeyName in subKeyNames) {
 			try {
 				RegistryKey rkPort = rkPorts.OpenSubKey(subKeyName, RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.QueryValues | System.Security.AccessControl.RegistryRights.EnumerateSubKeys);
+				using (rkPort)
 				if(rkPort != null) {
 					Object keyNameObject = rkPort.GetValue(StringTable.nlv(429683461));
 					if(keyNameObject != null) {
 						if(jdr && bb)
 							LogMessage(StringTable.nlv(429683496) + keyNameObject, false);
 						RegistryKey rkPortSettings = rkPort.OpenSubKey(StringTable.nlv(429683536), RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.QueryValues);
+						using (rkPortSettings)
 						if(rkPortSettings != null) {
 							String portName = rkPortSettings.GetValue(StringTable.nlv(429683576)).ToString();
 							if (jdr && bb)
