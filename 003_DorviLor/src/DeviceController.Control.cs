@@ -81,8 +81,8 @@ internal sealed partial class DeviceController : IDisposable
 		// digits.
 		if (extendedDwell && dwellMs >= 10000000U)
 		{
-			dwellSeconds = 2500.0;
 			dwellMs = 9999999U;
+			dwellSeconds = dwellMs / 1000.0;
 		}
 		LogMessage(StringTable.nlv(429680064) + (extendedDwell ? StringTable.nlv(429680097) : StringTable.nlv(429680104)) + StringTable.nlv(429679902) + code.ToString() + StringTable.nlv(429679884) + dwellMs.ToString(StringTable.nlv(429686494)) + StringTable.nlv(429679921) + (running ? StringTable.nlv(429776133) : StringTable.nlv(429751753)) + StringTable.nlv(429732689) + channelNumber.ToString(), false);
 		isHoldEnabled = true;
