@@ -87,13 +87,12 @@ internal sealed partial class DeviceController : IDisposable
 		secondaryModel = Units.DeviceModel.MODEL_NONE;
 		activeModel = Units.DeviceModel.MODEL_NONE;
 		isAlternateMode = false;
-		// With two or fewer fields the model stays MODEL_NONE and the firmware string stays empty.
-		if (modelFields.Length <= 2)
+		// With five or fewer fields the model stays MODEL_NONE and the firmware string stays empty,
+		// as in MountController.ApplyTraceLabels.
+		if (modelFields.Length <= 5)
 		{
 			return;
 		}
-		// Fields 3, 4 and 5 are read without a length check; a header with three to five fields
-		// throws IndexOutOfRangeException here or in the parses below.
 		string mainModel = modelFields[2];
 		string expansionModel = modelFields[3];
 		isAlternateMode = false;
@@ -228,8 +227,7 @@ internal sealed partial class DeviceController : IDisposable
 		}
 		SpectrumSeries series = new SpectrumSeries(1);
 		series.AddTrace(activeTrace);
-		series.SaveBinary(fileName, BuildReportText(), BuildStatusText(), null, activeFilePath, activeFileName);
-		return true;
+		return series.SaveBinary(fileName, BuildReportText(), BuildStatusText(), null, activeFilePath, activeFileName);
 	}
 
 	private bool ParseTraceFile(string fileName)
@@ -267,9 +265,12 @@ internal sealed partial class DeviceController : IDisposable
 				}
 			}
 			// Step size assumes evenly spaced rows: e.g. 101 rows from 100 to 200 give
-			// (200-100)/100 = 1.0 per point. An empty list throws on rows[0] and a single row
-			// divides by zero, giving NaN; either way the catch or the NaN step decides the
-			// result.
+			// (200-100)/100 = 1.0 per point. Fewer than two rows give no step size, so the load
+			// fails.
+			if (rows.Count < 2)
+			{
+				return false;
+			}
 			double startFrequency = Convert.ToDouble(rows[0][0], CultureInfo.InvariantCulture);
 			double stepSize = (Convert.ToDouble(rows[rows.Count - 1][0], CultureInfo.InvariantCulture) - startFrequency) / (double)(rows.Count - 1);
 			// The point count is cast to ushort, so more than 65535 rows wrap around.
@@ -1045,12 +1046,14 @@ internal sealed partial class DeviceController : IDisposable
 			}
 			string arguments = string.Format(StringTable.Get(429684260), portName, baudRate);
 			LogMessage(StringTable.Get(429684303) + arguments, true);
-			Process process = new Process();
-			process.EnableRaisingEvents = false;
-			process.StartInfo.FileName = StringTable.Get(429684336);
-			process.StartInfo.Arguments = arguments;
-			process.Start();
-			process.WaitForExit();
+			using (Process process = new Process())
+			{
+				process.EnableRaisingEvents = false;
+				process.StartInfo.FileName = StringTable.Get(429684336);
+				process.StartInfo.Arguments = arguments;
+				process.Start();
+				process.WaitForExit();
+			}
 		}
 		catch (Exception ex)
 		{
