@@ -9,6 +9,7 @@ using Org.BouncyCastle.Crypto.Engines;
 using Org.BouncyCastle.Crypto.Parameters;
 using System.Data;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Runtime.Serialization;
 
 #nullable enable
 
@@ -42,6 +43,7 @@ internal sealed class EncryptedDataSetReader
                 using (var stream = new MemoryStream(Decompress(decrypted)))
                 {
                     var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                    formatter.Binder = new DataSetBinder();
                     dataSet = (DataSet)formatter.Deserialize(stream);
                 }
             }
@@ -74,6 +76,27 @@ internal sealed class EncryptedDataSetReader
         byte[] outs = new byte[encdata.Length];
         engine.ProcessBytes(encdata, 0, encdata.Length, outs, 0);
         return outs;
+    }
+
+    private sealed class DataSetBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type? t = Type.GetType(typeName + ", " + assemblyName);
+            Type? e = t;
+            while (e != null && e.IsArray) e = e.GetElementType();
+            if (e != null &&
+                ((e.Assembly == typeof(DataSet).Assembly && e.Namespace == "System.Data") ||
+                 typeof(DataSet).IsAssignableFrom(e) || typeof(DataTable).IsAssignableFrom(e) ||
+                 e.IsPrimitive || e.IsEnum || e == typeof(string) || e == typeof(decimal) ||
+                 e == typeof(DateTime) || e == typeof(TimeSpan) || e == typeof(Guid) ||
+                 e == typeof(DateTimeOffset) || e == typeof(DBNull) || e == typeof(Version) ||
+                 (e.Assembly == typeof(object).Assembly && e.Namespace == "System.Collections")))
+            {
+                return t!;
+            }
+            throw new SerializationException("Unexpected type in data file: " + typeName);
+        }
     }
 
     private byte[] Decompress(byte[] data)
