@@ -106,9 +106,10 @@ internal sealed class EventSource2 : CommandBase, IDisposable
 
 	private void OnChildCompleted(object sender, NamedEntryList entries)
 	{
-		if (statusChanged != null)
+		EventHandler<NamedEntryList> handler = statusChanged;
+		if (handler != null)
 		{
-			statusChanged(sender, entries);
+			handler(sender, entries);
 		}
 	}
 
