@@ -116,4 +116,21 @@ public class LayoutFormTests
         Assert.False(string.IsNullOrEmpty(error));
         Assert.Contains(markup + Environment.NewLine + K(667407858) + typeof(FormatException).FullName, log);
     }
+
+    [Fact]
+    public void ImageSourcesNamedAfterTheCodeAndAsmPrefixesLoad()
+    {
+        MethodInfo load = typeof(LayoutForm).GetMethod("LoadImage", BindingFlags.NonPublic | BindingFlags.Static);
+        Assert.NotNull(load.Invoke(null, new object[] { "code: TestSwatch" }));
+        Assert.NotNull(load.Invoke(null, new object[] { "asm:TestSwatch" }));
+    }
+}
+
+namespace LayoutFormFixtures
+{
+    /// <summary>A resource class with one image, found by name as the program's own is.</summary>
+    internal static class LocalizedResources
+    {
+        internal static Image TestSwatch => new Bitmap(3, 3);
+    }
 }

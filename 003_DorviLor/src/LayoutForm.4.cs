@@ -807,10 +807,10 @@ internal sealed partial class LayoutForm : System.Windows.Forms.Form
             }
 
             if (source.StartsWith("code:", System.StringComparison.OrdinalIgnoreCase))
-                return FindStaticImage(source.Substring(4).Trim());
+                return FindStaticImage(source.Substring(5).Trim());
 
             if (source.StartsWith("asm:", System.StringComparison.OrdinalIgnoreCase))
-                return FindStaticImage(source.Substring(10));
+                return FindStaticImage(source.Substring(4));
 
             // A file: prefix is removed, and a relative path that does not exist as given is tried
             // again beside the application executable.
