@@ -689,7 +689,7 @@ internal sealed partial class LayoutForm : Form {
             if (Headers != null && Headers.Length == ColumnCount) {
                 int headerHeight = 0;
                 for (int column = 0; column < ColumnCount; column++) {
-                    int columnWidth = ColumnWidths[column];
+                    int columnWidth = (ColumnWidths != null && ColumnWidths.Length >= ColumnCount) ? ColumnWidths[column] : 100;
                     Font columnFont = GetColumnFont(column).Font;
                     Font headerFont = columnFont;
                     // Headers are measured bold. A bold copy is made only when the column font is
@@ -719,7 +719,7 @@ internal sealed partial class LayoutForm : Form {
                 string[] cells = Rows[row];
                 int rowHeight = 0;
                 for (int column = 0; column < ColumnCount; column++) {
-                    int columnWidth = ColumnWidths[column];
+                    int columnWidth = (ColumnWidths != null && ColumnWidths.Length >= ColumnCount) ? ColumnWidths[column] : 100;
                     TextStyle columnStyle = GetColumnFont(column);
                     CellOverride cellOverride = null;
                     // An override cell is measured on a single line with no width limit. Its
