@@ -519,6 +519,11 @@ internal sealed partial class LayoutForm : Form
         {
             // The keys are copied to a list first, because assigning through the indexer while
             // enumerating the dictionary's Keys would invalidate the enumerator.
+            if (CellLayouts == null)
+            {
+                return;
+            }
+
             foreach (ValueTuple<int, int> key in CellLayouts.Keys.ToList())
             {
                 CellOverride cell = CellLayouts[key];
@@ -530,8 +535,8 @@ internal sealed partial class LayoutForm : Form
         /// <summary>
         /// Computes pill rectangles without drawing by repeating the header and row height
         /// measurements, and returns at once when there are no pill cells. Rows start at the inner
-        /// top plus the header height, with no caption band, and the pills use this method's own
-        /// sizing constants.
+        /// top plus the caption and header heights, and the pills use the same sizing constants
+        /// as Draw.
         /// </summary>
         public void LayoutCells(Graphics graphics)
         {
@@ -543,7 +548,7 @@ internal sealed partial class LayoutForm : Form
             int innerLeft = Bounds.Left + 1;
             int innerTop = Bounds.Top + 1;
             int headerHeight = 0;
-            // Header height here is the tallest bold header plus 6 pixels, without the 18 pixel
+            // Header height here is the tallest bold header plus 6 pixels, with the same 18 pixel
             // floor that Draw applies.
             if (Headers != null && Headers.Length == ColumnCount)
             {
@@ -563,7 +568,7 @@ internal sealed partial class LayoutForm : Form
                     try
                     {
                         Size textSize = TextRenderer.MeasureText(graphics, Headers[column] ?? string.Empty, headerFont, proposedSize, flags);
-                        headerHeight = Math.Max(headerHeight, textSize.Height + 6);
+                        headerHeight = Math.Max(headerHeight, Math.Max(18, textSize.Height + 6));
                     }
                     finally
                     {
@@ -575,7 +580,33 @@ internal sealed partial class LayoutForm : Form
                 }
             }
 
-            int rowsTop = innerTop + headerHeight;
+            int captionHeight = 0;
+            if (!string.IsNullOrEmpty(Caption))
+            {
+                TextFormatFlags captionFlags = TextFormatFlags.NoPrefix | TextFormatFlags.TextBoxControl | TextFormatFlags.WordBreak | TextFormatFlags.HorizontalCenter;
+                Font baseFont = Style.Font;
+                Font captionFont = baseFont;
+                if ((baseFont.Style & FontStyle.Bold) == 0)
+                {
+                    captionFont = new Font(baseFont, baseFont.Style | FontStyle.Bold);
+                }
+
+                try
+                {
+                    int tableWidth = ColumnWidths.Sum() + (ColumnCount + 1);
+                    Size captionSize = TextRenderer.MeasureText(graphics, Caption, captionFont, new Size(tableWidth - 8, int.MaxValue), captionFlags);
+                    captionHeight = Math.Max(18, captionSize.Height + 6);
+                }
+                finally
+                {
+                    if (!object.ReferenceEquals(captionFont, baseFont))
+                    {
+                        captionFont.Dispose();
+                    }
+                }
+            }
+
+            int rowsTop = innerTop + captionHeight + headerHeight;
             int[] rowHeights = new int[(Rows != null) ? Rows.Count : 0];
             // The first pass gathers each row's height using the same rules as Draw: pill rows are
             // at least 30 pixels, and plain cells take their wrapped text height plus 6, with a
@@ -622,13 +653,13 @@ internal sealed partial class LayoutForm : Form
                         Rectangle cellArea = new Rectangle(columnLeft, rowTop, columnWidth, rowHeight);
                         TextFormatFlags flags = TextFormatFlags.NoPrefix | TextFormatFlags.TextBoxControl;
                         Size textSize = TextRenderer.MeasureText(graphics, cell.Text ?? string.Empty, cellStyle.Font, new Size(int.MaxValue, int.MaxValue), flags);
-                        // Pill width is the text width plus 16, at least 64, and pill height is
-                        // the text height plus 8, at least 24. They are capped at max(48, cell
-                        // width - 8) by max(20, cell height - 6) and then centred in the cell.
-                        int buttonWidth = Math.Max(cell.MinWidth, Math.Max(64, textSize.Width + 16));
-                        int buttonHeight = Math.Max(cell.MinHeight, Math.Max(24, textSize.Height + 8));
+                        // Pill width is the text width plus 24, at least 64, and pill height is
+                        // the text height plus 10, at least 28. They are capped at max(48, cell
+                        // width - 8) by max(22, cell height - 6) and then centred in the cell.
+                        int buttonWidth = Math.Max(cell.MinWidth, Math.Max(64, textSize.Width + 24));
+                        int buttonHeight = Math.Max(cell.MinHeight, Math.Max(28, textSize.Height + 10));
                         buttonWidth = Math.Min(buttonWidth, Math.Max(48, cellArea.Width - 8));
-                        buttonHeight = Math.Min(buttonHeight, Math.Max(20, cellArea.Height - 6));
+                        buttonHeight = Math.Min(buttonHeight, Math.Max(22, cellArea.Height - 6));
                         int buttonLeft = cellArea.Left + (cellArea.Width - buttonWidth) / 2;
                         int buttonTop = cellArea.Top + (cellArea.Height - buttonHeight) / 2;
                         // Only pill cells get a rectangle; plain cells just advance columnLeft by
