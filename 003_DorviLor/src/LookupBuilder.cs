@@ -110,8 +110,6 @@ internal sealed partial class LookupBuilder
         dictionary.Add(sources.cud.cix(), new LookupBuilder.Binding(sources.cud, new LookupBuilder.Handler(brw)));
         dictionary.Add(sources.cyb.cix(), new LookupBuilder.Binding(sources.cyb, new LookupBuilder.Handler(bwa)));
         dictionary.Add(sources.ctr.cix(), new LookupBuilder.Binding(sources.ctr, new LookupBuilder.Handler(bub)));
-        // The Binding on this line pairs czg with bix. Any change to czg's entry should also be
-        // checked against every other entry that stores czg.
         dictionary.Add(sources.czg.cix(), new LookupBuilder.Binding(sources.czg, new LookupBuilder.Handler(bix)));
         dictionary.Add(sources.cwf.cix(), new LookupBuilder.Binding(sources.cwf, new LookupBuilder.Handler(bnh)));
         dictionary.Add(sources.dab.cix(), new LookupBuilder.Binding(sources.dab, new LookupBuilder.Handler(bvm)));
@@ -127,7 +125,7 @@ internal sealed partial class LookupBuilder
         dictionary.Add(sources.daf.cix(), new LookupBuilder.Binding(sources.daf, new LookupBuilder.Handler(bmm)));
         dictionary.Add(sources.cvf.cix(), new LookupBuilder.Binding(sources.cvf, new LookupBuilder.Handler(bij)));
         dictionary.Add(sources.cxe.cix(), new LookupBuilder.Binding(sources.cxe, new LookupBuilder.Handler(bmg)));
-        dictionary.Add(sources.cwg.cix(), new LookupBuilder.Binding(sources.czg, new LookupBuilder.Handler(bji)));
+        dictionary.Add(sources.cwg.cix(), new LookupBuilder.Binding(sources.cwg, new LookupBuilder.Handler(bji)));
         dictionary.Add(sources.ctx.cix(), new LookupBuilder.Binding(sources.ctx, new LookupBuilder.Handler(ble)));
         dictionary.Add(sources.csv.cix(), new LookupBuilder.Binding(sources.csv, new LookupBuilder.Handler(bug)));
         dictionary.Add(sources.cts.cix(), new LookupBuilder.Binding(sources.cts, new LookupBuilder.Handler(bog)));
