@@ -39,8 +39,9 @@ internal sealed class MessageDialog : Form
         // Right-aligns the button 20 pixels below the label. For example, a label ending at x 300
         // and y 50 with a 75x37 button places the button at (225, 70) and makes the client area
         // 310 by 127.
-        this.okButton.Location = new Point(this.messageLabel.Right - this.okButton.Width, this.messageLabel.Bottom + 20);
-        this.ClientSize = new Size(this.messageLabel.Right + 10, this.okButton.Bottom + 20);
+        int right = Math.Max(this.messageLabel.Right, this.messageLabel.Left + this.okButton.Width);
+        this.okButton.Location = new Point(right - this.okButton.Width, this.messageLabel.Bottom + 20);
+        this.ClientSize = new Size(right + 10, this.okButton.Bottom + 20);
     }
 
     private void MessageDialog_Shown(object sender, EventArgs e)
