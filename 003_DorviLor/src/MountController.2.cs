@@ -87,6 +87,9 @@ internal sealed partial class MountController : IDisposable
 		{
 			// Uses the same mixed live/stored walk as the average branch, but returns the watt sum
 			// without converting it to a log unit.
+			try
+			{
+			Monitor.Enter(this.resultQueue);
 			if (mode == TraceData.Mode.REALTIME)
 			{
 				SignalProfile profile = this.resultQueue.GetTrace(traceIndex);
@@ -113,6 +116,11 @@ internal sealed partial class MountController : IDisposable
 					Monitor.Exit(this.eventLog);
 				}
 			}
+			}
+			finally
+			{
+				Monitor.Exit(this.resultQueue);
+			}
 			if (sum > 0.0)
 			{
 				result = sum;
@@ -121,7 +129,7 @@ internal sealed partial class MountController : IDisposable
 			{
 				// The fallback converts the noise floor to linear so it matches the unit of a
 				// non-zero sum.
-				result = TraceData.DbToLinear(this.GetNoiseFloor());
+				result = TraceData.DbmToWatts(this.GetNoiseFloor());
 			}
 		}
 		return result;
@@ -175,7 +183,7 @@ internal sealed partial class MountController : IDisposable
 						Monitor.Exit(this.eventLog);
 					}
 				}
-				else
+				else if (profile != null)
 				{
 					for (ushort j = 0; j < profile.GetLength(); j++)
 					{
@@ -1915,7 +1923,7 @@ internal sealed partial class MountController : IDisposable
 			// Field 3 is parsed only so that bad text throws; its value is not stored.
 			double.Parse(fields[3], CultureInfo.InvariantCulture);
 			this.parentDevice.SetDeviceType(Convert.ToByte(fields[4]));
-			this.parentDevice.SetHasExtendedData(fields[5] == "Manual");
+			this.parentDevice.SetHasExtendedData(fields[5] == "manual");
 			this.parentDevice.SetSampleCount(Convert.ToUInt16(fields[6]));
 			this.parentDevice.SetDataLength(Convert.ToUInt16(fields[7]));
 			// Clears both offsets and sets isFixedSpan before the optional fields, so a record
@@ -1935,7 +1943,7 @@ internal sealed partial class MountController : IDisposable
 				}
 				if (fields.Length >= 10)
 				{
-					this.isFixedSpan = fields[9].Equals("True");
+					this.isFixedSpan = fields[9].Equals("true");
 				}
 				if (this.isFixedSpan)
 				{
