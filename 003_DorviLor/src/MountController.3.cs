@@ -315,7 +315,7 @@ internal sealed partial class MountController : IDisposable
     /// Reads a CSV file into a single profile. Blank lines and lines starting with a fixed prefix
     /// are skipped. Each remaining line is split by a regular expression, and only rows with at
     /// least two columns are kept. Column 0 is the frequency and column 1 the level. Any failure,
-    /// such as an empty file reaching rows[0] or an unparsable number, returns false and leaves
+    /// such as fewer than two kept rows or an unparsable number, returns false and leaves
     /// activeDevice unchanged.
     /// </summary>
     public bool LoadCsvTrace(string path)
@@ -336,6 +336,9 @@ internal sealed partial class MountController : IDisposable
                         rows.Add(parts);
                 }
             }
+
+            if (rows.Count < 2)
+                return false;
 
             double startFrequencyMhz = Convert.ToDouble(rows[0][0], CultureInfo.InvariantCulture);
             // Only the first and last frequencies are used, so rows are assumed to be evenly
