@@ -55,9 +55,10 @@ internal sealed partial class MountController : IDisposable
     /// </summary>
     protected void OnStatusChanged(EventArgs e)
     {
-        if (SampleHandler != null)
+        EventHandler handler = SampleHandler;
+        if (handler != null)
         {
-            SampleHandler(this, e);
+            handler(this, e);
         }
     }
 
@@ -99,9 +100,10 @@ internal sealed partial class MountController : IDisposable
     /// </summary>
     protected void OnModeChanged(EventArgs e)
     {
-        if (FrameHandler != null)
+        EventHandler handler = FrameHandler;
+        if (handler != null)
         {
-            FrameHandler(this, e);
+            handler(this, e);
         }
     }
 
@@ -142,9 +144,10 @@ internal sealed partial class MountController : IDisposable
     /// </summary>
     protected void OnTrackingChanged(EventArgs e)
     {
-        if (PairingHandler != null)
+        EventHandler handler = PairingHandler;
+        if (handler != null)
         {
-            PairingHandler(this, e);
+            handler(this, e);
         }
     }
 
@@ -185,9 +188,10 @@ internal sealed partial class MountController : IDisposable
 	/// </summary>
 	private void OnSlewCompleted(EventArgs e)
     {
-        if (LinkHandler != null)
+        EventHandler handler = LinkHandler;
+        if (handler != null)
         {
-            LinkHandler(this, e);
+            handler(this, e);
         }
     }
 
@@ -228,9 +232,10 @@ internal sealed partial class MountController : IDisposable
 	/// </summary>
 	private void OnGuideStarted(EventArgs e)
     {
-        if (PowerHandler != null)
+        EventHandler handler = PowerHandler;
+        if (handler != null)
         {
-            PowerHandler(this, e);
+            handler(this, e);
         }
     }
 
@@ -271,9 +276,10 @@ internal sealed partial class MountController : IDisposable
 	/// </summary>
 	private void RaiseMessageLogged(TextEventArgs e)
     {
-        if (ErrorRaisedHandler != null)
+        EventHandler handler = ErrorRaisedHandler;
+        if (handler != null)
         {
-            ErrorRaisedHandler(this, e);
+            handler(this, e);
         }
     }
 
@@ -323,9 +329,10 @@ internal sealed partial class MountController : IDisposable
     /// </summary>
     private void OnProgressChanged(EventArgs e)
     {
-        if (WarningHandler != null)
+        EventHandler handler = WarningHandler;
+        if (handler != null)
         {
-            WarningHandler(this, e);
+            handler(this, e);
         }
     }
 
