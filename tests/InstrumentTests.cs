@@ -113,6 +113,20 @@ public class InstrumentTests
     }
 
     [Fact]
+    public void GpsPositionSentenceIsRead()
+    {
+        using (var instrument = new Instrument("061", "03.31"))
+        using (var controller = new MountController(true, false, true))
+        {
+            Assert.True(controller.Connect(instrument.PortName));
+            instrument.Send("#GNRMC,123519.00,4807.038N01131.000E,07,12000,5,5");
+            Assert.True(WaitUntil(() => { controller.ProcessQueuedResponses(true, out string last); return controller.GetModelName() == "12:35:19.00"; }));
+            Assert.Equal(7, controller.GetSiteElevation());
+            Assert.Equal(12f, controller.GetTemperature());
+        }
+    }
+
+    [Fact]
     public void ConnectingWhereNothingAnswersFails()
     {
         using (var silent = new PseudoTerminal())

@@ -1495,9 +1495,9 @@ internal sealed partial class MountController : IDisposable
                             // this sentence changes it.
                             string previousSatellites = deviceModel2;
 
-                            // Any sentence starting "#G", or shorter than 7 characters, clears the
-                            // site information.
-                            if (response.StartsWith("#G") ||
+                            // Any sentence starting "#G" other than an RMC sentence, or shorter
+                            // than 7 characters, clears the site information.
+                            if ((response.StartsWith("#G") && !response.StartsWith("#GNRMC") && !response.StartsWith("#GPRMC")) ||
                                 response.Length < 7)
                             {
                                 ClearSiteInfo();
@@ -1519,13 +1519,13 @@ internal sealed partial class MountController : IDisposable
                                 try
                                 {
                                     // Fields are split on commas. fields[1] is formatted as
-                                    // hh:mm:ss plus a 6-character remainder, so "123519.00"
+                                    // hh:mm:ss plus the remainder, so "123519.00"
                                     // becomes "12:35:19.00".
                                     string[] fields = response.Split(',');
 
                                     if (fields.Length > 3)
                                     {
-                                        lastSerial = fields[1].Substring(0, 2) + ":" + fields[1].Substring(2, 2) + ":" + fields[1].Substring(4, 6);
+                                        lastSerial = fields[1].Substring(0, 2) + ":" + fields[1].Substring(2, 2) + ":" + fields[1].Substring(4);
                                         string position = fields[2];
                                         // The position field is split on its N or S letter.
                                         // "4807N01131" gives "4807N" and "01131", which
@@ -1607,7 +1607,7 @@ internal sealed partial class MountController : IDisposable
                                             // Each of bits 1, 2, 4 and 8 adds one label. A value
                                             // of 5 sets bits 1 and 4, which gives two labels
                                             // joined by ", ".
-                                            int flags = Int32.Parse(fields[6]);
+                                            int flags = fields.Length > 6 ? Int32.Parse(fields[6]) : 0;
 
                                             var flagTexts = new List<string>();
 
