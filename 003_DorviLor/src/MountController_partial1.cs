@@ -33,7 +33,10 @@ internal sealed partial class MountController : IDisposable
     public bool ConsumeStopPending()
     {
 		bool flag = this.isStreaming;
-		this.isStreaming = false;
+		if (flag)
+		{
+			this.isStreaming = false;
+		}
 		return flag;
 	}
 
@@ -249,7 +252,7 @@ internal sealed partial class MountController : IDisposable
 			else if (this.StartsWithAscii(line, ObfuscatedStringCache.GetString(667351135)))
 			{
 				previous = input;
-				code = Convert.ToByte(line[2] - 48);
+				code = unchecked((byte)(line[2] - 48));
 				if (code < Convert.ToByte(TraceData.InputAttenuation.Total_Inputs))
 				{
 					input = (TraceData.InputAttenuation)code;
@@ -305,7 +308,7 @@ internal sealed partial class MountController : IDisposable
 					}
 					else if (kind == 99 || kind == 100)
 					{
-						num = (ushort)(num + (byte)(Convert.ToByte(header[3]) + 4));
+						num = (ushort)(num + (ushort)(Convert.ToByte(header[3]) + 4));
 					}
 					if (num > 2 && buffer.GetCount() >= num)
 					{
@@ -712,7 +715,7 @@ internal sealed partial class MountController : IDisposable
 						string str = string.Concat(strArrays);
 						if (this.isPortClosed)
 						{
-							string str1 = buffer.ReadString(num9, false);
+							string str1 = buffer.ReadString(num9, true);
 							str = string.Concat(str, this.FormatHexDump(str1));
 						}
 						this.commandQueue.Enqueue(str);
