@@ -254,8 +254,7 @@ internal sealed class SensorLog : SeriesBase
 					}
 					// Reset is called only after all validation has passed. A rejected file leaves
 					// the current series untouched.
-					Reset();
-					klv = new Trace[(int)traceCount];
+					System.Collections.Generic.List<Trace> loaded = new System.Collections.Generic.List<Trace>();
 					for (uint index = 0u; index < traceCount; index += 1u)
 					{
 						ushort points = pointCount;
@@ -281,7 +280,13 @@ internal sealed class SensorLog : SeriesBase
 							value = (float)dataReader.ReadDouble();
 							trace.hex(point, value);
 						}
-						kmf(trace);
+						loaded.Add(trace);
+					}
+					Reset();
+					klv = new Trace[(int)traceCount];
+					foreach (Trace loadedTrace in loaded)
+					{
+						kmf(loadedTrace);
 					}
 					if (dataReader != binaryReader)
 					{
@@ -321,6 +326,7 @@ internal sealed class SensorLog : SeriesBase
 			return;
 		}
 		System.UInt32 index = System.Convert.ToUInt32(lastOnly ? ((int)kma()) : 0);
+		bool seen = false;
 		while ((ulong)index <= (ulong)kma())
 		{
 			// The point count is always taken from the first trace, so every trace is assumed to
@@ -328,14 +334,15 @@ internal sealed class SensorLog : SeriesBase
 			for (ushort point = 0; point < klv[0].hep(); point += 1)
 			{
 				double value = ((Trace)klv[(int)index]).dwn(point, assembler, assembler != null);
-				if (max < value)
+				if (!seen || max < value)
 				{
 					max = value;
 				}
-				if (min > value)
+				if (!seen || min > value)
 				{
 					min = value;
 				}
+				seen = true;
 			}
 			index += 1u;
 		}
