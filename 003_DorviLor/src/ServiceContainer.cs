@@ -82,7 +82,7 @@ internal sealed class ServiceContainer : ComArrayBase
 			this.services.Add(GuidHelper.GetGuid(current), entry);
 			foreach (Type inherited in current.GetTypeInfo().ImplementedInterfaces)
 			{
-				if (InterfaceLookup.Find(inherited) != null)
+				if (InterfaceLookup.Find(inherited) != null && !this.services.ContainsKey(GuidHelper.GetGuid(inherited)))
 				{
 					this.services.Add(GuidHelper.GetGuid(inherited), entry);
 				}
