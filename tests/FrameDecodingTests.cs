@@ -19,6 +19,18 @@ public class FrameDecodingTests
     }
 
     [Fact]
+    public void PairFrameAbove6GHzCorrectsEachSampleAtItsOwnFrequency()
+    {
+        var profile = new SignalProfile(7000.0, 40.0, 13);
+        byte[] frame = new byte[26];
+        for (int i = 0; i < frame.Length; i++) frame[i] = 40;
+        Assert.True(profile.TryReadFrame(frame, null, 0f, out string message, false, false, TraceData.InputAttenuation.Direct), message);
+        // -20 dBm read, corrected by the steps' own frequencies (7040 and 7480 MHz).
+        Assert.Equal(-3f, profile.GetValueAt(1));
+        Assert.Equal(-1f, profile.GetValueAt(12));
+    }
+
+    [Fact]
     public void TextFramesWithoutTheirPrefixAreRefused()
     {
         // A valid frame starts with a two-character prefix that is a hidden string; the

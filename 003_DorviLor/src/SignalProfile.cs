@@ -521,7 +521,7 @@ internal class SignalProfile : TraceData
                 byte first = state.Frame.Span[firstIndex];
                 byte second = state.Frame.Span[secondIndex];
                 byte strongest = first > second ? first : second;
-                short value = ComputeSample(firstIndex, strongest, offset, state.Strict, state.Scheme);
+                short value = ComputeSample(index, strongest, offset, state.Strict, state.Scheme);
                 SetSampleRaw(index, value);
             }
             return;
