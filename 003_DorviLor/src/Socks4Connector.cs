@@ -28,7 +28,14 @@ internal sealed class Socks4Connector : ConnectorBase
     {
       // The socket is closed here on any failure, so Connect only returns a socket whose request
       // was granted.
-      socket.Shutdown(SocketShutdown.Both);
+      try
+      {
+        socket.Shutdown(SocketShutdown.Both);
+      }
+      catch (SocketException)
+      {
+        // An already broken connection cannot be shut down; the socket is still disposed below.
+      }
       socket.Dispose();
       throw;
     }
