@@ -246,7 +246,7 @@ internal sealed class SpectrumPlotter {
             nint scan0;
             float topLevel, bottomLevel, level;
             System.Drawing.Rectangle area = new System.Drawing.Rectangle(0, 0, width, height);
-            data = canvas.LockBits(area, System.Drawing.Imaging.ImageLockMode.ReadWrite, canvas.PixelFormat);
+            data = canvas.LockBits(area, System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             scan0 = data.Scan0;
             size = System.Math.Abs(data.Stride) * height;
             pixels = new byte[size];
