@@ -139,7 +139,7 @@ internal sealed class SpectrumSeries : SeriesBase
     public void TrimOlderThan(int hours)
     {
         var num = (int)IndexSince(new TimeSpan(hours, 1, 0));
-        if (num <= 0 || num >= kma() || klv == null)
+        if (num <= 0 || num > kma() || klv == null)
         {
             return;
         }
@@ -989,7 +989,14 @@ internal sealed class SpectrumSeries : SeriesBase
                     // non-zero length. Otherwise the sweep keeps its default time.
                     if (text2.Length == num10 && num10 > 0)
                     {
-                        val.her(DateTime.Parse(text2));
+                        if (!DateTime.TryParseExact(text2, "dd.MM.yyyy HH:mm:ss.fffffff",
+                                System.Globalization.CultureInfo.CurrentCulture,
+                                System.Globalization.DateTimeStyles.None, out var stamp))
+                        {
+                            stamp = DateTime.Parse(text2);
+                        }
+
+                        val.her(stamp);
                     }
                 }
 
