@@ -203,12 +203,15 @@ internal partial class TraceData
   public void AddOffset(short value)
   {
     short[] values = this.GetSamples();
-    // The value is scaled to hundredths, so adding 3 raises every sample and the stored offset by
-    // 300. The results are cast back to short.
+    // The value is scaled to hundredths, so adding 3 raises every set sample and the stored offset
+    // by 300. Unset samples are skipped, and results are clamped to the short range.
     int delta = (int) value * 100;
     for (int index = 0; index < values.Length; ++index)
-      values[index] = (short) (values[index] + delta);
-    this.offset = (short) (this.offset + delta);
+    {
+      if (values[index] != short.MinValue)
+        values[index] = (short) Math.Max((int) short.MinValue + 1, Math.Min((int) short.MaxValue, values[index] + delta));
+    }
+    this.offset = (short) Math.Max((int) short.MinValue, Math.Min((int) short.MaxValue, this.offset + delta));
   }
 
   public void SetSample(ushort index, float value)
