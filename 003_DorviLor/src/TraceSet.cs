@@ -711,8 +711,8 @@ internal sealed class TraceSet : BoundedRecordList
                     {
                         report.AppendLine(string.Format(ObfuscatedStringCache.GetString(667392077), addedBlocks));
                     }
-                    this.createdBlocks += addedBlocks;
-                    this.compressMicros += deflateMicros;
+                    this.createdBlocks++;
+                    this.compressMicros += TicksToMicros(deflateWatch.ElapsedTicks);
                     compressedTotal += (long)compressed.Length;
                     rawTotal += rawLength;
                     if (addedBlocks > 0)
@@ -1699,9 +1699,10 @@ internal sealed class TraceSet : BoundedRecordList
                             lastIndex = -1;
                             return;
                         }
-                        // Dropped traces are detached from their blocks, and the block list is
-                        // cleared before the shift.
-                        for (int index = 0; index < dropCount; index++)
+                        // Samples are restored from the blocks, every trace is detached from its
+                        // block, and the block list is cleared before the shift.
+                        this.DecompressAll(false, out string decompressLog);
+                        for (int index = 0; index <= last; index++)
                         {
                             SignalProfile trace = (Items[index] as SignalProfile);
                             if (trace != null)
@@ -1844,13 +1845,13 @@ internal sealed class TraceSet : BoundedRecordList
     public uint FindIndexOlderThan(TimeSpan age)
     {
         // Returns the index of the first trace whose timestamp is later than now minus age, so the
-        // traces before it are the older ones. It returns 0 for an empty set and also when no
-        // trace is later than the cutoff.
+        // traces before it are the older ones. It returns 0 for an empty set and the trace count
+        // when no trace is later than the cutoff.
         if (this.GetLastIndex() < 0)
         {
             return 0U;
         }
-        uint result = 0U;
+        uint result = (uint)(this.GetLastIndex() + 1);
         DateTime threshold = DateTime.Now - age;
         for (int index = 0; index <= this.GetLastIndex(); index++)
         {
