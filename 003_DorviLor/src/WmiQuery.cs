@@ -19,7 +19,7 @@ internal static class WmiQuery
 	public static System.Management.ManagementObject QueryFirst(string queryText)
 	{
 		System.Management.SelectQuery query = new System.Management.SelectQuery(queryText);
-		System.Management.ManagementObjectSearcher managementObjectSearcher = new System.Management.ManagementObjectSearcher(scope, query);
+		using (System.Management.ManagementObjectSearcher managementObjectSearcher = new System.Management.ManagementObjectSearcher(scope, query))
 		using (System.Management.ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get())
 		{
 			if (managementObjectCollection.Count >= 1)
@@ -40,8 +40,8 @@ internal static class WmiQuery
 	internal static System.Collections.Generic.List<System.Management.ManagementObject> QueryAll(string queryText)
 	{
 		System.Management.SelectQuery query = new System.Management.SelectQuery(queryText);
-		System.Management.ManagementObjectSearcher managementObjectSearcher = new System.Management.ManagementObjectSearcher(scope, query);
 		System.Collections.Generic.List<System.Management.ManagementObject> result = new System.Collections.Generic.List<System.Management.ManagementObject>();
+		using (System.Management.ManagementObjectSearcher managementObjectSearcher = new System.Management.ManagementObjectSearcher(scope, query))
 		using (System.Management.ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get())
 		{
 			foreach (System.Management.ManagementBaseObject managementBaseObject in managementObjectCollection)
