@@ -550,7 +550,7 @@ internal sealed partial class CellGridForm : global::System.Windows.Forms.Form
 				int headerHeight = 0;
 				for (int column = 0; column < ColumnCount; column++)
 				{
-					int columnWidth = ColumnWidths[column];
+					int columnWidth = ((ColumnWidths != null && ColumnWidths.Length >= ColumnCount) ? ColumnWidths[column] : 100);
 					global::System.Drawing.Font baseFont = GetHeaderStyle(column).Font;
 					global::System.Drawing.Font headerFont = baseFont;
 					// Headers are measured in bold, because bold text can wrap onto more lines
@@ -590,7 +590,7 @@ internal sealed partial class CellGridForm : global::System.Windows.Forms.Form
 				int rowHeight = 0;
 				for (int column = 0; column < ColumnCount; column++)
 				{
-					int columnWidth = ColumnWidths[column];
+					int columnWidth = ((ColumnWidths != null && ColumnWidths.Length >= ColumnCount) ? ColumnWidths[column] : 100);
 					global::CellGridForm.TextStyle cellStyle = GetHeaderStyle(column);
 					global::CellGridForm.GridRenderer.CellInfo layout = null;
 					// Layout cells are measured without wrapping. Their content is at least 24
