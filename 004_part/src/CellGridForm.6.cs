@@ -362,6 +362,10 @@ internal sealed partial class CellGridForm : Form
         {
             // The keys are copied to a list first, because writing to the dictionary while
             // enumerating its live key collection would throw.
+            if (CellLayouts == null)
+            {
+                return;
+            }
             foreach ((int, int) key in CellLayouts.Keys.ToList())
             {
                 CellInfo cell = CellLayouts[key];
@@ -383,6 +387,26 @@ internal sealed partial class CellGridForm : Form
 
             int contentLeft = Bounds.Left + 1;
             int contentTop = Bounds.Top + 1;
+            int captionHeight = 0;
+            if (!string.IsNullOrEmpty(Footer))
+            {
+                TextFormatFlags flags = TextFormatFlags.WordBreak | TextFormatFlags.NoPrefix | TextFormatFlags.TextBoxControl | TextFormatFlags.HorizontalCenter;
+                int tableWidth = ColumnWidths.Sum() + (ColumnCount + 1);
+                Font baseFont = Style.Font;
+                Font boldFont = baseFont.Bold ? baseFont : new Font(baseFont, baseFont.Style | FontStyle.Bold);
+                try
+                {
+                    Size textSize = TextRenderer.MeasureText(g, Footer, boldFont, new Size(tableWidth - 8, int.MaxValue), flags);
+                    captionHeight = Math.Max(18, textSize.Height + 6);
+                }
+                finally
+                {
+                    if (boldFont != baseFont)
+                    {
+                        boldFont.Dispose();
+                    }
+                }
+            }
             int headerHeight = 0;
             if (ColumnHeaders != null && ColumnHeaders.Length == ColumnCount)
             {
@@ -395,7 +419,7 @@ internal sealed partial class CellGridForm : Form
                     try
                     {
                         Size textSize = TextRenderer.MeasureText(g, ColumnHeaders[column] ?? string.Empty, boldFont, new Size(ColumnWidths[column] - 8, int.MaxValue), flags);
-                        headerHeight = Math.Max(headerHeight, textSize.Height + 6);
+                        headerHeight = Math.Max(headerHeight, Math.Max(18, textSize.Height + 6));
                     }
                     finally
                     {
@@ -407,8 +431,8 @@ internal sealed partial class CellGridForm : Form
                 }
             }
 
-            // Data rows begin directly below the header height measured above.
-            int rowsTop = contentTop + headerHeight;
+            // Data rows begin directly below the caption and header heights measured above.
+            int rowsTop = contentTop + captionHeight + headerHeight;
             // All row heights are stored first, so the second loop can walk y downward row by row.
             int[] rowHeights = new int[Rows != null ? Rows.Count : 0];
             for (int row = 0; row < rowHeights.Length; row++)
@@ -447,12 +471,12 @@ internal sealed partial class CellGridForm : Form
                     {
                         Rectangle cellRect = new Rectangle(x, y, width, rowHeight);
                         Size textSize = TextRenderer.MeasureText(g, cell.Text ?? string.Empty, style.Font, new Size(int.MaxValue, int.MaxValue), TextFormatFlags.NoPrefix | TextFormatFlags.TextBoxControl);
-                        // Here sizing uses text + 16 across and text + 8 down with a 24 minimum,
-                        // and a 20-pixel floor after clamping.
-                        int buttonWidth = Math.Max(cell.MinWidth, Math.Max(64, textSize.Width + 16));
-                        int buttonHeight = Math.Max(cell.MinHeight, Math.Max(24, textSize.Height + 8));
+                        // Sizing matches Paint: text + 24 across and text + 10 down with a 28
+                        // minimum, and a 22-pixel floor after clamping.
+                        int buttonWidth = Math.Max(cell.MinWidth, Math.Max(64, textSize.Width + 24));
+                        int buttonHeight = Math.Max(cell.MinHeight, Math.Max(28, textSize.Height + 10));
                         buttonWidth = Math.Min(buttonWidth, Math.Max(48, cellRect.Width - 8));
-                        buttonHeight = Math.Min(buttonHeight, Math.Max(20, cellRect.Height - 6));
+                        buttonHeight = Math.Min(buttonHeight, Math.Max(22, cellRect.Height - 6));
                         cell.Bounds = new Rectangle(
                             cellRect.Left + (cellRect.Width - buttonWidth) / 2,
                             cellRect.Top + (cellRect.Height - buttonHeight) / 2,
