@@ -265,7 +265,7 @@ internal sealed class SoftwareUpdateForm : Form
         {
             success = false;
 
-            if (win32Exception.ErrorCode == -2147467259)
+            if (win32Exception.NativeErrorCode == 1223)
             {
                 Log(StringTable.gso(-188880248) + win32Exception.ToString());
             }
