@@ -154,7 +154,7 @@ public class SmallDialogsTests
         Func<Form> waitForm = () => (Form)StaticField(typeof(WaitWindowManager), "waitForm");
         try
         {
-            // A Reset made before (the markup dialog makes one) drops busy calls until a tick takes it.
+            // Lets a tick take a Reset made before (the markup dialog makes one).
             SpinWait.SpinUntil(() => !(bool)StaticField(typeof(WaitWindowManager), "resetRequested"), 5000);
             WaitWindowManager.SetBusy(true);
             WaitWindowManager.SetText("Reading sweep");
@@ -162,6 +162,24 @@ public class SmallDialogsTests
 
             WaitWindowManager.SetBusy(false);
             Assert.True(SpinWait.SpinUntil(() => !waitForm().Visible && waitForm().Text.Length == 0, 5000));
+        }
+        finally
+        {
+            WaitWindowManager.Reset();
+        }
+    }
+
+    [Fact]
+    public void WaitWindowShowsWorkBegunRightAfterAReset()
+    {
+        WaitWindowManager.Start(null, false);
+        Func<Form> waitForm = () => (Form)StaticField(typeof(WaitWindowManager), "waitForm");
+        try
+        {
+            WaitWindowManager.Reset();
+            WaitWindowManager.SetBusy(true);
+            WaitWindowManager.SetText("Saving");
+            Assert.True(SpinWait.SpinUntil(() => waitForm().Visible && waitForm().Text == "Saving", 5000));
         }
         finally
         {

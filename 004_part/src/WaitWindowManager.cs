@@ -198,24 +198,20 @@ internal static class WaitWindowManager
             return;
         }
 
-        bool busy;
         if (resetRequested)
         {
             resetRequested = false;
-            // The count is zeroed again here, so a SetBusy(true) made between Reset and this tick
-            // is dropped, and this tick treats the form as idle.
-            Interlocked.Exchange(ref busyCount, 0);
-            busy = false;
-            lock (textLock)
+            // Reset has already zeroed the count and the text state, so a SetBusy(true) or SetText
+            // made between Reset and this tick is kept. The form shown before Reset is hidden
+            // here; the code below shows it again at once if new work has begun.
+            if (waitForm.Visible)
             {
-                isShown = false;
-                shownWithText = false;
-                requestedText = string.Empty;
-                shownText = string.Empty;
+                waitForm.TopMost = false;
+                waitForm.Hide();
+                waitForm.fqz(string.Empty);
             }
         }
-        else
-            busy = busyCount > 0;
+        bool busy = busyCount > 0;
 
         Color color = Color.Empty;
         bool hasColor = false;
