@@ -32,10 +32,12 @@ internal sealed class XmlChannel : ChannelBase, IXmlSink, IResourceOwner, IDispo
   private XmlDocument outputXML;
 
   /// <summary>
-  /// Collects received chunks until one contains the end marker; it is cleared at the start of each
-  /// send.
+  /// Collects received chunks until the gathered text contains the end marker, and keeps an
+  /// unfinished frame for the next chunk; it is cleared at the start of each send.
   /// </summary>
   private readonly System.Text.StringBuilder responseBuilder = new System.Text.StringBuilder();
+
+  private readonly System.Text.Decoder utf8Decoder = System.Text.Encoding.UTF8.GetDecoder();
 
   /// <summary>
   /// Auto-reset handles: each Set releases one wait. This one is set when the handshake reply has
@@ -105,11 +107,10 @@ internal sealed class XmlChannel : ChannelBase, IXmlSink, IResourceOwner, IDispo
 
     if (this.applyChanges)
     {
-      // Framed form: the format string is filled with the inner XML's character count, then the
-      // XML follows, then a closing string. The extra 10 is only initial capacity. The count is in
-      // characters, which is also how OnDataReceived reads lengths back.
+      // Framed form: the format string is filled with the inner XML's UTF-8 byte count, then the
+      // XML follows, then a closing string. The extra 10 is only initial capacity.
       var innerXml = new System.Text.StringBuilder(xmlDocument.InnerXml.Length + 10);
-      innerXml.AppendFormat(ObfuscatedStringCache.GetString(667332707), xmlDocument.InnerXml.Length);
+      innerXml.AppendFormat(ObfuscatedStringCache.GetString(667332707), System.Text.Encoding.UTF8.GetByteCount(xmlDocument.InnerXml));
       innerXml.Append(xmlDocument.InnerXml);
       innerXml.Append(ObfuscatedStringCache.GetString(667332720));
 
@@ -157,15 +158,16 @@ internal sealed class XmlChannel : ChannelBase, IXmlSink, IResourceOwner, IDispo
 
   protected override void OnDataReceived(Byte[] bytes)
   {
-    String rawResponse = System.Text.Encoding.UTF8.GetString(bytes);
+    Char[] chars = new Char[utf8Decoder.GetCharCount(bytes, 0, bytes.Length)];
+    String rawResponse = new String(chars, 0, utf8Decoder.GetChars(bytes, 0, bytes.Length, chars, 0));
 
     if (GetIncomingDocument() == null)
     {
       responseBuilder.Append(rawResponse);
 
-      // Only a chunk that contains the end marker triggers parsing; earlier chunks wait in
-      // responseBuilder.
-      if (rawResponse.Contains(ObfuscatedStringCache.GetString(667332731)) == false)
+      // Only gathered text that contains the end marker triggers parsing, so a marker split across
+      // two chunks is still seen; earlier chunks wait in responseBuilder.
+      if (responseBuilder.ToString().Contains(ObfuscatedStringCache.GetString(667332731)) == false)
       {
         return;
       }
@@ -197,24 +199,38 @@ internal sealed class XmlChannel : ChannelBase, IXmlSink, IResourceOwner, IDispo
     {
       if (this.applyChanges)
       {
+        // Text left over from the previous chunk (an unfinished frame) comes first.
+        responseBuilder.Append(rawResponse);
+        rawResponse = responseBuilder.ToString();
+        responseBuilder.Clear();
         int index = 0;
 
-        // Each pass matches the header pattern in the unread part of the chunk, copies the Length
-        // characters that follow the header into response, and moves index past them. For example,
-        // a 6-character header at offset 0 with Length 4 appends characters 6 to 9 and sets index
-        // to 10.
+        // Each pass matches the header pattern in the unread text, copies the characters that the
+        // Length UTF-8 bytes after the header decode to into response, and moves index past them.
+        // For example (ASCII), a 6-character header at offset 0 with Length 4 appends characters 6
+        // to 9 and sets index to 10. A frame that runs past the end of the text waits for the rest.
         for (System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(rawResponse.Substring(index), ObfuscatedStringCache.GetString(667332966)); match.Success; match = System.Text.RegularExpressions.Regex.Match(rawResponse.Substring(index), ObfuscatedStringCache.GetString(667332966)))
         {
           Int32 length = Convert.ToInt32(match.Groups["Length"].Value);
-          this.response.Append(rawResponse, index + match.Index + match.Length, length);
-          index += match.Index + match.Length + length;
+          Int32 start = index + match.Index + match.Length;
+          Int32 taken = CharsForUtf8Bytes(rawResponse, start, length);
+          if (taken < 0)
+          {
+            break;
+          }
+          this.response.Append(rawResponse, start, taken);
+          index = start + taken;
         }
 
         // The reply counts as complete only when the text after the last frame matches the closing
-        // pattern. Otherwise later chunks keep appending to response.
+        // pattern. Otherwise the unread text is kept for the next chunk.
         if (System.Text.RegularExpressions.Regex.IsMatch(rawResponse.Substring(index), ObfuscatedStringCache.GetString(667333005)))
         {
           responseComplete.Set();
+        }
+        else
+        {
+          responseBuilder.Append(rawResponse, index, rawResponse.Length - index);
         }
       }
       else
@@ -223,7 +239,7 @@ internal sealed class XmlChannel : ChannelBase, IXmlSink, IResourceOwner, IDispo
         // and the text is appended to response.
         responseBuilder.Append(rawResponse);
 
-        if (rawResponse.Contains(ObfuscatedStringCache.GetString(667332731)) == false)
+        if (responseBuilder.ToString().Contains(ObfuscatedStringCache.GetString(667332731)) == false)
         {
           return;
         }
@@ -236,6 +252,25 @@ internal sealed class XmlChannel : ChannelBase, IXmlSink, IResourceOwner, IDispo
         responseComplete.Set();
       }
     }
+  }
+
+  /// <summary>
+  /// How many characters of text, from start, the next byteCount UTF-8 bytes decoded to, or -1 when
+  /// text ends first.
+  /// </summary>
+  private static Int32 CharsForUtf8Bytes(String text, Int32 start, Int32 byteCount)
+  {
+    Int32 i = start;
+    for (Int32 count = 0; count < byteCount; i++)
+    {
+      if (i >= text.Length)
+      {
+        return -1;
+      }
+      Char c = text[i];
+      count += c < 0x80 ? 1 : (c < 0x800 || Char.IsSurrogate(c)) ? 2 : 3;
+    }
+    return i - start;
   }
 
   protected override void DisposeObject(Boolean fromDisposeMethod)
