@@ -145,7 +145,7 @@ internal sealed class SensorLog : SeriesBase
 		bool result;
 		try
 		{
-			fileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Open);
+			fileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 			System.IO.BinaryReader binaryReader = new System.IO.BinaryReader(fileStream);
 			try
 			{

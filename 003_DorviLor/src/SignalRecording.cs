@@ -156,7 +156,7 @@ internal sealed class SignalRecording : BoundedRecordList
 		FileStream fileStream = null;
 		try
 		{
-			fileStream = new FileStream (fileName, FileMode.Open);
+			fileStream = new FileStream (fileName, FileMode.Open, FileAccess.Read);
 			BinaryReader binaryReader = new BinaryReader (fileStream);
 			try
 			{

@@ -823,7 +823,7 @@ internal sealed class SpectrumSeries : SeriesBase
         System.IO.FileStream fileStream = null;
         try
         {
-            fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open);
+            fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             using var binaryReader = new System.IO.BinaryReader(fileStream);
             // The reader now owns the stream, so it is nulled to stop finally from disposing it
             // twice.
