@@ -208,7 +208,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	private void RaiseStatusChanged(ChannelSlot e) {
-		if(jds != null) jds(this, e);
+		jds?.Invoke(this, e);
 	}
 	public void AddItemLogged(EventHandler handler) {
 		EventHandler current;
@@ -230,18 +230,19 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	private void RaiseItemLogged(ChannelSlot e) {
-		if(jdt != null) {
+		EventHandler handler = jdt;
+		if(handler != null) {
 			if (jdu != null) {
 				for (int i = 0; i <= jdv; i++) {
 					ChannelSlot t = jdu[i];
 					if (t != null)
-						jdt(this, t);
+						handler(this, t);
 					jdu[i] = null;
 				}
 				jdu = null;
 				jdv = 0;
 			}
-			jdt(this, e);
+			handler(this, e);
 		}
 		else {
 			if (jdu != null && jdv < jdu.Length - 1) {
@@ -271,7 +272,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	private void RaiseKeyFound(EventArgs e) {
-		if(jdw != null) jdw(this, e);
+		jdw?.Invoke(this, e);
 	}
 
 	public void AddValueFound(EventHandler handler) {
@@ -294,7 +295,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	private void RaiseValueFound(EventArgs e) {
-		if(jdx != null) jdx(this, e);
+		jdx?.Invoke(this, e);
 	}
 
 	public void AddSubKeyScanned(EventHandler handler) {
@@ -317,7 +318,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	private void RaiseSubKeyScanned(EventArgs e) {
-		if(jdy != null) jdy(this, e);
+		jdy?.Invoke(this, e);
 	}
 
 	public void AddScanFinished(EventHandler handler) {
@@ -344,7 +345,7 @@ internal sealed partial class DeviceController : IDisposable {
 			WriteCommand(StringTable.nlv(429682066));
 			this.izm = false;
 		}
-		if(jdz != null) jdz(this, e);
+		jdz?.Invoke(this, e);
 	}
 
 	public void AddScanStarted(EventHandler handler) {
@@ -367,7 +368,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	private void RaiseScanStarted(EventArgs e) {
-		if(jea != null) jea(this, e);
+		jea?.Invoke(this, e);
 	}
 
 	public void AddScanProgressed(EventHandler handler) {
@@ -390,7 +391,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	private void RaiseScanProgressed(EventArgs e) {
-		if (jeb != null) jeb(this, e);
+		jeb?.Invoke(this, e);
 	}
 
 	public void AddErrorRaised(EventHandler handler) {
@@ -413,7 +414,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	private void RaiseError(EventArgs e) {
-		if (jec != null) jec(this, e);
+		jec?.Invoke(this, e);
 	}
 
 	public void AddWarningRaised(EventHandler handler) {
@@ -436,7 +437,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	private void RaiseWarning(EventArgs e) {
-		if (jed != null) jed(this, e);
+		jed?.Invoke(this, e);
 	}
 
 	public void AddModeChanged(EventHandler handler) {
@@ -459,7 +460,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	private void RaiseModeChanged(EventArgs e) {
-		if (jee != null) jee(this, e);
+		jee?.Invoke(this, e);
 	}
 
 	public void AddDisposing(EventHandler handler) {
@@ -482,7 +483,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	protected void OnDisposing(EventArgs e) {
-		if(jef != null) jef(this, e);
+		jef?.Invoke(this, e);
 	}
 
 	public SpectrumSeries GetContext() {
@@ -544,7 +545,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	protected void OnOpened(EventArgs e) {
-		if(jej != null) jej(this, e);
+		jej?.Invoke(this, e);
 	}
 	public void AddClosed(EventHandler handler) {
 		EventHandler current;
@@ -566,7 +567,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	protected void OnClosed(EventArgs e) {
-		if(jek != null) jek(this, e);
+		jek?.Invoke(this, e);
 	}
 	public void AddRenamed(EventHandler handler) {
 		EventHandler current;
@@ -588,7 +589,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	protected void OnRenamed(EventArgs e) {
-		if(jel != null) jel(this, e);
+		jel?.Invoke(this, e);
 	}
 	public void AddLoaded(EventHandler handler) {
 		EventHandler current;
@@ -610,7 +611,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	protected void OnLoaded(EventArgs e) {
-		if(jem != null) jem(this, e);
+		jem?.Invoke(this, e);
 	}
 	public void AddReset(EventHandler handler) {
 		EventHandler current;
@@ -632,7 +633,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	protected void OnReset(EventArgs e) {
-		if(jen != null) jen(this, e);
+		jen?.Invoke(this, e);
 	}
 	public void AddSaved(EventHandler handler) {
 		EventHandler current;
@@ -654,7 +655,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	protected void OnSaved(EventArgs e) {
-		if(jeo != null) jeo(this, e);
+		jeo?.Invoke(this, e);
 	}
 	public void AddRefreshed(EventHandler handler) {
 		EventHandler current;
@@ -676,7 +677,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	protected void OnRefreshed(EventArgs e) {
-		if(jep != null) jep(this, e);
+		jep?.Invoke(this, e);
 	}
 	public void AddValidated(EventHandler handler) {
 		EventHandler current;
@@ -698,7 +699,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	protected void OnValidated(EventArgs e) {
-		if(jeq != null) jeq(this, e);
+		jeq?.Invoke(this, e);
 	}
 	public void AddConnected(EventHandler handler) {
 		EventHandler current;
@@ -720,7 +721,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	protected void OnConnected(EventArgs e) {
-		if(jer != null) jer(this, e);
+		jer?.Invoke(this, e);
 	}
 
 	public void AddDisconnected(EventHandler handler) {
@@ -743,7 +744,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	private void RaiseDisconnected(EventArgs e) {
-		if(jes != null) jes(this, e);
+		jes?.Invoke(this, e);
 	}
 
 	public void AddPaused(EventHandler handler) {
@@ -766,7 +767,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	private void RaisePaused(EventArgs e) {
-		if(jet != null) jet(this, e);
+		jet?.Invoke(this, e);
 	}
 
 	public void AddResumed(EventHandler handler) {
@@ -789,7 +790,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	private void RaiseResumed(ChannelSlot e) {
-		if (jeu != null) jeu(this, e);
+		jeu?.Invoke(this, e);
 	}
 	private void RaiseResumedMessage(string message) {
 		RaiseResumed(new ChannelSlot(message));
@@ -815,7 +816,7 @@ internal sealed partial class DeviceController : IDisposable {
 		} while (current != expected);
 	}
 	private void RaiseFailed(EventArgs e) {
-		if (jev != null) jev(this, e);
+		jev?.Invoke(this, e);
 	}
 
 	public string TakeMessage() {

@@ -374,7 +374,8 @@ internal sealed partial class MountController
 	/// </summary>
 	private void RaisePacketDelivered(TextEventArgs e)
 	{
-		if (this.DisconnectedHandler != null)
+		EventHandler handler = this.DisconnectedHandler;
+		if (handler != null)
 		{
 			if (this.markerEntries != null)
 			{
@@ -383,14 +384,14 @@ internal sealed partial class MountController
 					TextEventArgs entry = this.markerEntries[i];
 					if (entry != null)
 					{
-						this.DisconnectedHandler(this, entry);
+						handler(this, entry);
 					}
 					this.markerEntries[i] = null;
 				}
 				this.markerEntries = null;
 				this.bufferedPacketCount = 0;
 			}
-			this.DisconnectedHandler(this, e);
+			handler(this, e);
 		}
 		else if (this.markerEntries != null && this.bufferedPacketCount < this.markerEntries.Length - 1)
 		{
