@@ -273,8 +273,7 @@ internal sealed partial class MountController : IDisposable
 
     /// <summary>
     /// Refuses with false unless HasStrongSignal passes. Otherwise it wraps activeDevice in a
-    /// one-trace set and writes it without calibration, and returns true once the write has been
-    /// called.
+    /// one-trace set and writes it without calibration, and returns whether the write succeeded.
     /// </summary>
     public bool SaveRecord(string path)
     {
@@ -282,8 +281,7 @@ internal sealed partial class MountController : IDisposable
             return false;
         TraceSet traceSet = new TraceSet((ushort)1);
         traceSet.Add(this.activeDevice);
-        traceSet.SaveBinary(path, this.BuildReport(), this.BuildStatusText(), null, this.deviceFirmware, this.deviceModel2);
-        return true;
+        return traceSet.SaveBinary(path, this.BuildReport(), this.BuildStatusText(), null, this.deviceFirmware, this.deviceModel2);
     }
 
     /// <summary>
