@@ -134,12 +134,12 @@ internal sealed class SpectrumSeries : SeriesBase
 
     /// <summary>
     /// Drops sweeps older than the given hours plus one minute by shifting the rest down. Nothing
-    /// happens when the first kept index is 0 or when no sweep is newer than the cutoff.
+    /// happens when the first kept index is 0; when no sweep is newer than the cutoff, all go.
     /// </summary>
     public void TrimOlderThan(int hours)
     {
         var num = (int)IndexSince(new TimeSpan(hours, 1, 0));
-        if (num <= 0 || num > kma() || klv == null)
+        if (num <= 0 || klv == null)
         {
             return;
         }
@@ -244,8 +244,8 @@ internal sealed class SpectrumSeries : SeriesBase
     }
 
     /// <summary>
-    /// Returns the index of the first sweep newer than now minus inter. Returns 0 when none qualify
-    /// or the history is empty, so 0 also means "keep everything".
+    /// Returns the index of the first sweep newer than now minus inter, the sweep count when none
+    /// qualify, and 0 when the history is empty.
     /// </summary>
     public uint IndexSince(TimeSpan inter)
     {
@@ -254,7 +254,7 @@ internal sealed class SpectrumSeries : SeriesBase
             return 0u;
         }
 
-        uint result = 0u;
+        uint result = (uint)(kma() + 1);
         var dateTime = DateTime.Now - inter;
         for (var i = 0; i <= kma(); i++)
         {
