@@ -893,9 +893,9 @@ internal sealed partial class CellGridForm : Form
                 return SystemIcons.Application.ToBitmap();
             }
             if (source.StartsWith(StringTable.gso(-188932380), StringComparison.OrdinalIgnoreCase))
-                return FindStaticImage(source.Substring(4).Trim());
+                return FindStaticImage(source.Substring(5).Trim());
             if (source.StartsWith(StringTable.gso(-188932369), StringComparison.OrdinalIgnoreCase))
-                return FindStaticImage(source.Substring(10));
+                return FindStaticImage(source.Substring(4));
 
             // Image.FromFile keeps the file open for the image's lifetime, so a loaded file stays
             // locked until the image is disposed.
