@@ -272,7 +272,12 @@ internal sealed class SensorLog : SeriesBase
 						// string leaves the trace without a time.
 						if (timeText.Length == textLength && textLength > 0)
 						{
-							trace.her(System.DateTime.Parse(timeText));
+							System.DateTime stamp;
+							if (!System.DateTime.TryParseExact(timeText, StringTable.nlv(429730257), System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out stamp))
+							{
+								stamp = System.DateTime.Parse(timeText);
+							}
+							trace.her(stamp);
 						}
 						float value = 0f;
 						for (ushort point = 0; point < points; point += 1)

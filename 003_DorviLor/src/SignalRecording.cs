@@ -201,7 +201,6 @@ internal sealed class SignalRecording : BoundedRecordList
 					comment = binaryReader.ReadString ();
 					patientID = binaryReader.ReadString ();
 				}
-				ResetState ();
 				MemoryStream memoryStream = new MemoryStream ();
 				try
 				{
@@ -259,7 +258,7 @@ internal sealed class SignalRecording : BoundedRecordList
 					{
 						return false;
 					}
-					Items = new ChannelData[num2];
+					System.Collections.Generic.List<ChannelData> loaded = new System.Collections.Generic.List<ChannelData> ();
 					ChannelData frame = null;
 					for (uint num5 = 0u; num5 < num2; num5 += 1u)
 					{
@@ -283,10 +282,16 @@ internal sealed class SignalRecording : BoundedRecordList
 						byte[] bytes = binaryReader2.ReadBytes (num4);
 						text = System.Text.Encoding.ASCII.GetString (bytes);
 						// The timestamp is set only when it is non-empty and decodes to one
-						// character per byte; DateTime.Parse throws on text it cannot read.
+						// character per byte. It is read in the format it was written in, else by
+						// DateTime.Parse, which throws on text it cannot read.
 						if (text.Length == num4 && num4 > 0)
 						{
-							frame.SetTimestamp (DateTime.Parse (text));
+							DateTime stamp;
+							if (!DateTime.TryParseExact (text, ObfuscatedStringCache.GetString (667413252), System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out stamp))
+							{
+								stamp = DateTime.Parse (text);
+							}
+							frame.SetTimestamp (stamp);
 						}
 						float num6 = 0f;
 						for (ushort num7 = 0; num7 < channel_count2; num7 += 1)
@@ -294,7 +299,15 @@ internal sealed class SignalRecording : BoundedRecordList
 							num6 = (float)binaryReader2.ReadDouble ();
 							frame.SetSample (num7, num6);
 						}
-						Add (frame);
+						loaded.Add (frame);
+					}
+					// The recording is replaced only once every frame has been read, so a
+					// rejected file leaves it as it was.
+					ResetState ();
+					Items = new ChannelData[num2];
+					foreach (ChannelData loadedFrame in loaded)
+					{
+						Add (loadedFrame);
 					}
 					if (binaryReader2 != binaryReader)
 					{
@@ -340,19 +353,21 @@ internal sealed class SignalRecording : BoundedRecordList
 		{
 			return;
 		}
+		bool seen = false;
 		for (uint num = System.Convert.ToUInt32 (bandSwitched ? (long)GetLastIndex () : 0L); (long)((ulong)num) <= (long)GetLastIndex (); num += 1u)
 		{
 			for (ushort num2 = 0; num2 < Items[0].GetLength(); num2 += 1)
 			{
 				double num3 = ((ChannelData)Items[(int)num]).ReadSample (num2, instrument, instrument != null);
-				if (minScanFrame < num3)
+				if (!seen || minScanFrame < num3)
 				{
 					minScanFrame = num3;
 				}
-				if (maxScanFrame > num3)
+				if (!seen || maxScanFrame > num3)
 				{
 					maxScanFrame = num3;
 				}
+				seen = true;
 			}
 		}
 	}

@@ -2623,9 +2623,13 @@ internal sealed class TraceSet : BoundedRecordList
                             string timestampText = TraceSet.ReadTimestampText(ref state);
                             if (!string.IsNullOrEmpty(timestampText))
                             {
-                                // DateTime.Parse follows the current culture's rules; an empty
-                                // field leaves the timestamp unset.
-                                trace.SetTimestamp(DateTime.Parse(timestampText));
+                                // The text is read in the format it was written in, else by
+                                // DateTime.Parse; an empty field leaves the timestamp unset.
+                                if (!DateTime.TryParseExact(timestampText, ObfuscatedStringCache.GetString(667413252), CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime stamp))
+                                {
+                                    stamp = DateTime.Parse(timestampText);
+                                }
+                                trace.SetTimestamp(stamp);
                             }
                         }
                         if (hasMetadata || state.FormatLevel >= 8)
