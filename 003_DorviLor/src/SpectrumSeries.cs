@@ -900,7 +900,6 @@ internal sealed class SpectrumSeries : SeriesBase
                 }
             }
 
-            ResetStorage();
             using var memoryStream = new System.IO.MemoryStream();
             var num6 = 0;
             var binaryReader2 = binaryReader;
@@ -954,6 +953,9 @@ internal sealed class SpectrumSeries : SeriesBase
                 return false;
             }
 
+            // The series is cleared only after the size checks, so a rejected file leaves it as
+            // it was.
+            ResetStorage();
             klv = new TraceData[num4];
 
             for (uint num8 = 0u; num8 < num4; num8++)
