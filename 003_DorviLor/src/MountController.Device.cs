@@ -284,11 +284,14 @@ internal sealed partial class MountController
 		{
 			this.Log(StringTable.nlv(429683686) + subKeyNames.Length, false);
 		}
+		using (ports)
 		foreach (string subKeyName in subKeyNames)
 		{
+			RegistryKey port = null;
+			RegistryKey portSettings = null;
 			try
 			{
-				RegistryKey port = ports.OpenSubKey(subKeyName, RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.QueryValues | System.Security.AccessControl.RegistryRights.EnumerateSubKeys);
+				port = ports.OpenSubKey(subKeyName, RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.QueryValues | System.Security.AccessControl.RegistryRights.EnumerateSubKeys);
 				object keyName = port?.GetValue(StringTable.nlv(429683461));
 				if (keyName == null)
 				{
@@ -298,7 +301,7 @@ internal sealed partial class MountController
 				{
 					this.Log(StringTable.nlv(429683496) + keyName, false);
 				}
-				RegistryKey portSettings = port.OpenSubKey(StringTable.nlv(429683536), RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.QueryValues);
+				portSettings = port.OpenSubKey(StringTable.nlv(429683536), RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.QueryValues);
 				if (portSettings != null)
 				{
 					string portName = portSettings.GetValue(StringTable.nlv(429683576)).ToString();
@@ -330,6 +333,11 @@ internal sealed partial class MountController
 			catch (Exception ex)
 			{
 				this.Log(ex.ToString(), false);
+			}
+			finally
+			{
+				portSettings?.Close();
+				port?.Close();
 			}
 		}
 		if (verbose)
