@@ -1315,12 +1315,14 @@ internal sealed partial class MountController : IDisposable
                 return;
             string arguments = string.Format(ObfuscatedStringCache.GetString(667345436), (object)portName, (object)baudRate);
             Log(ObfuscatedStringCache.GetString(667345451) + arguments, true);
-            System.Diagnostics.Process process = new System.Diagnostics.Process();
-            process.EnableRaisingEvents = false;
-            process.StartInfo.FileName = ObfuscatedStringCache.GetString(667345472);
-            process.StartInfo.Arguments = arguments;
-            process.Start();
-            process.WaitForExit();
+            using (System.Diagnostics.Process process = new System.Diagnostics.Process())
+            {
+                process.EnableRaisingEvents = false;
+                process.StartInfo.FileName = ObfuscatedStringCache.GetString(667345472);
+                process.StartInfo.Arguments = arguments;
+                process.Start();
+                process.WaitForExit();
+            }
         }
         catch (Exception ex)
         {
