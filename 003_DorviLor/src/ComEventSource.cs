@@ -46,9 +46,10 @@ internal sealed partial class ComEventSource : ComObject4
 
   private void OnArrayReturned()
   {
-    if (this.ArrayReturnedEvent != null)
+    EventHandler<EventArgs> handler = this.ArrayReturnedEvent;
+    if (handler != null)
     {
-      this.ArrayReturnedEvent(this, EventArgs.Empty);
+      handler(this, EventArgs.Empty);
     }
   }
 
