@@ -273,8 +273,7 @@ internal sealed partial class MountController : IDisposable
 
     /// <summary>
     /// Refuses with false unless HasStrongSignal passes. Otherwise it wraps activeDevice in a
-    /// one-trace set and writes it without calibration, and returns true once the write has been
-    /// called.
+    /// one-trace set and writes it without calibration, and returns whether the write succeeded.
     /// </summary>
     public bool SaveRecord(string path)
     {
@@ -282,8 +281,7 @@ internal sealed partial class MountController : IDisposable
             return false;
         TraceSet traceSet = new TraceSet((ushort)1);
         traceSet.Add(this.activeDevice);
-        traceSet.SaveBinary(path, this.BuildReport(), this.BuildStatusText(), null, this.deviceFirmware, this.deviceModel2);
-        return true;
+        return traceSet.SaveBinary(path, this.BuildReport(), this.BuildStatusText(), null, this.deviceFirmware, this.deviceModel2);
     }
 
     /// <summary>
@@ -315,7 +313,7 @@ internal sealed partial class MountController : IDisposable
     /// Reads a CSV file into a single profile. Blank lines and lines starting with a fixed prefix
     /// are skipped. Each remaining line is split by a regular expression, and only rows with at
     /// least two columns are kept. Column 0 is the frequency and column 1 the level. Any failure,
-    /// such as an empty file reaching rows[0] or an unparsable number, returns false and leaves
+    /// such as fewer than two kept rows or an unparsable number, returns false and leaves
     /// activeDevice unchanged.
     /// </summary>
     public bool LoadCsvTrace(string path)
@@ -336,6 +334,9 @@ internal sealed partial class MountController : IDisposable
                         rows.Add(parts);
                 }
             }
+
+            if (rows.Count < 2)
+                return false;
 
             double startFrequencyMhz = Convert.ToDouble(rows[0][0], CultureInfo.InvariantCulture);
             // Only the first and last frequencies are used, so rows are assumed to be evenly
@@ -1314,12 +1315,14 @@ internal sealed partial class MountController : IDisposable
                 return;
             string arguments = string.Format(ObfuscatedStringCache.GetString(667345436), (object)portName, (object)baudRate);
             Log(ObfuscatedStringCache.GetString(667345451) + arguments, true);
-            System.Diagnostics.Process process = new System.Diagnostics.Process();
-            process.EnableRaisingEvents = false;
-            process.StartInfo.FileName = ObfuscatedStringCache.GetString(667345472);
-            process.StartInfo.Arguments = arguments;
-            process.Start();
-            process.WaitForExit();
+            using (System.Diagnostics.Process process = new System.Diagnostics.Process())
+            {
+                process.EnableRaisingEvents = false;
+                process.StartInfo.FileName = ObfuscatedStringCache.GetString(667345472);
+                process.StartInfo.Arguments = arguments;
+                process.Start();
+                process.WaitForExit();
+            }
         }
         catch (Exception ex)
         {

@@ -145,7 +145,7 @@ internal sealed class SensorLog : SeriesBase
 		bool result;
 		try
 		{
-			fileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Open);
+			fileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 			System.IO.BinaryReader binaryReader = new System.IO.BinaryReader(fileStream);
 			try
 			{
@@ -254,8 +254,7 @@ internal sealed class SensorLog : SeriesBase
 					}
 					// Reset is called only after all validation has passed. A rejected file leaves
 					// the current series untouched.
-					Reset();
-					klv = new Trace[(int)traceCount];
+					System.Collections.Generic.List<Trace> loaded = new System.Collections.Generic.List<Trace>();
 					for (uint index = 0u; index < traceCount; index += 1u)
 					{
 						ushort points = pointCount;
@@ -273,7 +272,12 @@ internal sealed class SensorLog : SeriesBase
 						// string leaves the trace without a time.
 						if (timeText.Length == textLength && textLength > 0)
 						{
-							trace.her(System.DateTime.Parse(timeText));
+							System.DateTime stamp;
+							if (!System.DateTime.TryParseExact(timeText, StringTable.nlv(429730257), System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out stamp))
+							{
+								stamp = System.DateTime.Parse(timeText);
+							}
+							trace.her(stamp);
 						}
 						float value = 0f;
 						for (ushort point = 0; point < points; point += 1)
@@ -281,7 +285,13 @@ internal sealed class SensorLog : SeriesBase
 							value = (float)dataReader.ReadDouble();
 							trace.hex(point, value);
 						}
-						kmf(trace);
+						loaded.Add(trace);
+					}
+					Reset();
+					klv = new Trace[(int)traceCount];
+					foreach (Trace loadedTrace in loaded)
+					{
+						kmf(loadedTrace);
 					}
 					if (dataReader != binaryReader)
 					{
@@ -321,6 +331,7 @@ internal sealed class SensorLog : SeriesBase
 			return;
 		}
 		System.UInt32 index = System.Convert.ToUInt32(lastOnly ? ((int)kma()) : 0);
+		bool seen = false;
 		while ((ulong)index <= (ulong)kma())
 		{
 			// The point count is always taken from the first trace, so every trace is assumed to
@@ -328,14 +339,15 @@ internal sealed class SensorLog : SeriesBase
 			for (ushort point = 0; point < klv[0].hep(); point += 1)
 			{
 				double value = ((Trace)klv[(int)index]).dwn(point, assembler, assembler != null);
-				if (max < value)
+				if (!seen || max < value)
 				{
 					max = value;
 				}
-				if (min > value)
+				if (!seen || min > value)
 				{
 					min = value;
 				}
+				seen = true;
 			}
 			index += 1u;
 		}

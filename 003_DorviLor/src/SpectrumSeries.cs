@@ -134,12 +134,12 @@ internal sealed class SpectrumSeries : SeriesBase
 
     /// <summary>
     /// Drops sweeps older than the given hours plus one minute by shifting the rest down. Nothing
-    /// happens when the first kept index is 0 or when no sweep is newer than the cutoff.
+    /// happens when the first kept index is 0; when no sweep is newer than the cutoff, all go.
     /// </summary>
     public void TrimOlderThan(int hours)
     {
         var num = (int)IndexSince(new TimeSpan(hours, 1, 0));
-        if (num <= 0 || num >= kma() || klv == null)
+        if (num <= 0 || klv == null)
         {
             return;
         }
@@ -244,8 +244,8 @@ internal sealed class SpectrumSeries : SeriesBase
     }
 
     /// <summary>
-    /// Returns the index of the first sweep newer than now minus inter. Returns 0 when none qualify
-    /// or the history is empty, so 0 also means "keep everything".
+    /// Returns the index of the first sweep newer than now minus inter, the sweep count when none
+    /// qualify, and 0 when the history is empty.
     /// </summary>
     public uint IndexSince(TimeSpan inter)
     {
@@ -254,7 +254,7 @@ internal sealed class SpectrumSeries : SeriesBase
             return 0u;
         }
 
-        uint result = 0u;
+        uint result = (uint)(kma() + 1);
         var dateTime = DateTime.Now - inter;
         for (var i = 0; i <= kma(); i++)
         {
@@ -823,7 +823,7 @@ internal sealed class SpectrumSeries : SeriesBase
         System.IO.FileStream fileStream = null;
         try
         {
-            fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open);
+            fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             using var binaryReader = new System.IO.BinaryReader(fileStream);
             // The reader now owns the stream, so it is nulled to stop finally from disposing it
             // twice.
@@ -900,7 +900,6 @@ internal sealed class SpectrumSeries : SeriesBase
                 }
             }
 
-            ResetStorage();
             using var memoryStream = new System.IO.MemoryStream();
             var num6 = 0;
             var binaryReader2 = binaryReader;
@@ -954,6 +953,9 @@ internal sealed class SpectrumSeries : SeriesBase
                 return false;
             }
 
+            // The series is cleared only after the size checks, so a rejected file leaves it as
+            // it was.
+            ResetStorage();
             klv = new TraceData[num4];
 
             for (uint num8 = 0u; num8 < num4; num8++)
@@ -989,7 +991,14 @@ internal sealed class SpectrumSeries : SeriesBase
                     // non-zero length. Otherwise the sweep keeps its default time.
                     if (text2.Length == num10 && num10 > 0)
                     {
-                        val.her(DateTime.Parse(text2));
+                        if (!DateTime.TryParseExact(text2, "dd.MM.yyyy HH:mm:ss.fffffff",
+                                System.Globalization.CultureInfo.CurrentCulture,
+                                System.Globalization.DateTimeStyles.None, out var stamp))
+                        {
+                            stamp = DateTime.Parse(text2);
+                        }
+
+                        val.her(stamp);
                     }
                 }
 
