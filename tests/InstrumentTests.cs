@@ -120,9 +120,9 @@ public class InstrumentTests
         {
             Assert.True(controller.Connect(instrument.PortName));
             instrument.Send("#GNRMC,123519.00,4807.038N01131.000E,07,12000,5,5");
-            Assert.True(WaitUntil(() => { controller.ProcessQueuedResponses(true, out string last); return controller.GetModelName() == "12:35:19.00"; }));
-            Assert.Equal(7, controller.GetSiteElevation());
-            Assert.Equal(12f, controller.GetTemperature());
+            Assert.True(WaitUntil(() => { controller.ProcessQueuedResponses(true, out string last); return controller.GetGpsTime() == "12:35:19.00"; }));
+            Assert.Equal(7, controller.GetGpsSatellites());
+            Assert.Equal(12f, controller.GetCalculatedSpeed());
         }
     }
 

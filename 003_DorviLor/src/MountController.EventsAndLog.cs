@@ -1017,30 +1017,30 @@ internal sealed partial class MountController : IDisposable
         return this.scanState;
     }
 
-	public string GetModelName()
+	public string GetGpsTime()
     {
-        return this.lastSerial;
+        return this.gpsTime;
     }
 
-	public string GetVersionName()
+	public string GetGpsLongitude()
     {
-        return this.lastLabel;
+        return this.gpsLongitude;
     }
 
-	public string GetHardwareId()
+	public string GetGpsLatitude()
     {
-        return this.lastSuffix;
+        return this.gpsLatitude;
     }
 
-	public ushort GetSiteElevation()
+	public ushort GetGpsSatellites()
     {
         // An empty value gives 0. Text that is not a number in the 0 to 65535 range makes
         // Convert.ToUInt16 throw.
-        if (string.IsNullOrEmpty(this.deviceModel2))
+        if (string.IsNullOrEmpty(this.gpsSatellites))
         {
             return 0;
         }
-        return Convert.ToUInt16(this.deviceModel2);
+        return Convert.ToUInt16(this.gpsSatellites);
     }
 
 	public ushort GetAxisCount()
@@ -1053,29 +1053,29 @@ internal sealed partial class MountController : IDisposable
         this.pollInterval = value;
     }
 
-	public string GetLatitudeText()
+	public string GetGpsPosition()
     {
-        return this.deviceFirmware;
+        return this.gpsPosition;
     }
 
-	public string GetLongitudeText()
+	public string GetGpsFlags()
     {
-        return this.modelCodeB;
+        return this.gpsFlags;
     }
 
-	public string GetTimeText()
+	public string GetGpsConditionAlert()
     {
-        return this.modelCodeC;
+        return this.gpsConditionAlert;
     }
 
-	public float GetPressure()
+	public float GetMeasuredSpeed()
     {
-        return this.pollDelay;
+        return this.measuredSpeed;
     }
 
-	public float GetTemperature()
+	public float GetCalculatedSpeed()
     {
-        return this.signalStrength;
+        return this.calculatedSpeed;
     }
 
 	private string ParseCoordinates(string latitude, string longitude)
@@ -1167,18 +1167,18 @@ internal sealed partial class MountController : IDisposable
 
 	public void ClearSiteInfo()
     {
-        this.deviceModel2 = string.Empty;
-        this.lastSuffix = string.Empty;
-        this.lastLabel = string.Empty;
-        this.lastSerial = string.Empty;
+        this.gpsSatellites = string.Empty;
+        this.gpsLatitude = string.Empty;
+        this.gpsLongitude = string.Empty;
+        this.gpsTime = string.Empty;
         // Latitude is reset to the same fallback text that ParseCoordinates returns on failure,
         // not to an empty string.
-        this.deviceFirmware = ObfuscatedStringCache.GetString(667413025);
-        this.modelCodeC = string.Empty;
-        this.modelCodeB = string.Empty;
+        this.gpsPosition = ObfuscatedStringCache.GetString(667413025);
+        this.gpsConditionAlert = string.Empty;
+        this.gpsFlags = string.Empty;
         // Pressure is reset to -1 and temperature to 0.
-        this.pollDelay = -1f;
-        this.signalStrength = 0f;
+        this.measuredSpeed = -1f;
+        this.calculatedSpeed = 0f;
     }
 
 	private static int WriteIoControl(SafeFileHandle handle, ushort code, ushort value)

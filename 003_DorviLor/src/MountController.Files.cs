@@ -244,7 +244,7 @@ internal sealed partial class MountController : IDisposable
         CalibrationTable calibrationTable = null;
         if (includeCalibration)
             calibrationTable = this.calibration;
-        return this.resultQueue.SaveToFile(path, this.BuildReport(), this.BuildStatusText(), calibrationTable, this.deviceFirmware, this.deviceModel2, this.altSerialCache, this.firmwareVersion);
+        return this.resultQueue.SaveToFile(path, this.BuildReport(), this.BuildStatusText(), calibrationTable, this.gpsPosition, this.gpsSatellites, this.altSerialCache, this.firmwareVersion);
     }
 
     /// <summary>
@@ -254,9 +254,9 @@ internal sealed partial class MountController : IDisposable
     public bool ExportWifiScan(string path, bool includeCalibration)
     {
         if (includeCalibration)
-            return this.GetLeftChannel().SaveRecording(BoundedRecordList.FileVersion.PowerMeter, path, this.BuildReport(), this.BuildStatusText(), this.calibration, this.deviceFirmware, this.deviceModel2);
+            return this.GetLeftChannel().SaveRecording(BoundedRecordList.FileVersion.PowerMeter, path, this.BuildReport(), this.BuildStatusText(), this.calibration, this.gpsPosition, this.gpsSatellites);
         else
-            return this.GetLeftChannel().SaveRecording(BoundedRecordList.FileVersion.PowerMeter, path, this.BuildReport(), this.BuildStatusText(), null, this.deviceFirmware, this.deviceModel2);
+            return this.GetLeftChannel().SaveRecording(BoundedRecordList.FileVersion.PowerMeter, path, this.BuildReport(), this.BuildStatusText(), null, this.gpsPosition, this.gpsSatellites);
     }
 
     /// <summary>
@@ -266,9 +266,9 @@ internal sealed partial class MountController : IDisposable
     public bool ExportPowerScan(string path, bool includeCalibration)
     {
         if (includeCalibration)
-            return this.GetRightChannel().SaveRecording(BoundedRecordList.FileVersion.ZeroSpan, path, this.BuildReport(), this.BuildStatusText(), this.calibration, this.deviceFirmware, this.deviceModel2);
+            return this.GetRightChannel().SaveRecording(BoundedRecordList.FileVersion.ZeroSpan, path, this.BuildReport(), this.BuildStatusText(), this.calibration, this.gpsPosition, this.gpsSatellites);
         else
-            return this.GetRightChannel().SaveRecording(BoundedRecordList.FileVersion.ZeroSpan, path, this.BuildReport(), this.BuildStatusText(), null, this.deviceFirmware, this.deviceModel2);
+            return this.GetRightChannel().SaveRecording(BoundedRecordList.FileVersion.ZeroSpan, path, this.BuildReport(), this.BuildStatusText(), null, this.gpsPosition, this.gpsSatellites);
     }
 
     /// <summary>
@@ -281,7 +281,7 @@ internal sealed partial class MountController : IDisposable
             return false;
         TraceSet traceSet = new TraceSet((ushort)1);
         traceSet.Add(this.activeDevice);
-        return traceSet.SaveBinary(path, this.BuildReport(), this.BuildStatusText(), null, this.deviceFirmware, this.deviceModel2);
+        return traceSet.SaveBinary(path, this.BuildReport(), this.BuildStatusText(), null, this.gpsPosition, this.gpsSatellites);
     }
 
     /// <summary>
@@ -510,28 +510,28 @@ internal sealed partial class MountController : IDisposable
 
     /// <summary>
     /// Accepts only the shared recording extension and loads it into leftChannel. Report and status
-    /// text are read but unused, while the file's firmware and model strings replace deviceFirmware
-    /// and deviceModel2 so that a later export writes them back. The first record is cast to
+    /// text are read but unused, while the file's position and satellite strings replace gpsPosition
+    /// and gpsSatellites so that a later export writes them back. The first record is cast to
     /// FieldPointMessage, and a record of another type throws out of this method. It sets
     /// powerReading, the power-meter mode and the same interval label as the trace loader.
     /// </summary>
     public bool LoadPowerMeterFile(string path)
     {
         FieldPointMessage point;
-        string firmwareText;
-        string modelText;
+        string positionText;
+        string satellitesText;
         string statusText = string.Empty;
         string reportText = string.Empty;
-        firmwareText = string.Empty;
-        modelText = string.Empty;
+        positionText = string.Empty;
+        satellitesText = string.Empty;
         if (EndsWithIgnoreCase(path, ObfuscatedStringCache.GetString(667395270)))
         {
             this.noiseOffset = 0.0D;
             this.attenuation = 0.0F;
-            if (this.leftChannel.LoadRecording(path, out reportText, out statusText, out firmwareText, out modelText))
+            if (this.leftChannel.LoadRecording(path, out reportText, out statusText, out positionText, out satellitesText))
             {
-                this.deviceFirmware = firmwareText;
-                this.deviceModel2 = modelText;
+                this.gpsPosition = positionText;
+                this.gpsSatellites = satellitesText;
                 this.autoStopFired = true;
                 this.isCaptureActive = true;
                 double minValue;
@@ -576,20 +576,20 @@ internal sealed partial class MountController : IDisposable
     public bool LoadZeroSpanFile(string path)
     {
         ValueStringParser point;
-        string firmwareText;
-        string modelText;
+        string positionText;
+        string satellitesText;
         string statusText = string.Empty;
         string reportText = string.Empty;
-        firmwareText = string.Empty;
-        modelText = string.Empty;
+        positionText = string.Empty;
+        satellitesText = string.Empty;
         if (EndsWithIgnoreCase(path, ObfuscatedStringCache.GetString(667395270)))
         {
             this.noiseOffset = 0.0D;
             this.attenuation = 0.0F;
-            if (this.rightChannel.LoadRecording(path, out reportText, out statusText, out firmwareText, out modelText))
+            if (this.rightChannel.LoadRecording(path, out reportText, out statusText, out positionText, out satellitesText))
             {
-                this.deviceFirmware = firmwareText;
-                this.deviceModel2 = modelText;
+                this.gpsPosition = positionText;
+                this.gpsSatellites = satellitesText;
                 this.autoStopFired = true;
                 this.isCaptureActive = true;
                 double minValue;

@@ -617,8 +617,8 @@ internal sealed partial class MountController : IDisposable
 								num6 = 13;
 							}
 							SignalProfile current = new SignalProfile(num7, settings.StepFrequencyMHz, num6);
-							current.ParseCoordinates(this.deviceFirmware);
-							current.ParseQuality(this.deviceModel2);
+							current.ParseCoordinates(this.gpsPosition);
+							current.ParseQuality(this.gpsSatellites);
 							int num8 = 0;
 							// Besides the conditions used for measurement frames, the input offset
 							// here also requires calibration not to be bypassed and a model other

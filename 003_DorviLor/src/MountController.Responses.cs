@@ -1493,7 +1493,7 @@ internal sealed partial class MountController : IDisposable
 
                             // The previous satellite text is kept so ErrorRaised fires only when
                             // this sentence changes it.
-                            string previousSatellites = deviceModel2;
+                            string previousSatellites = gpsSatellites;
 
                             // Any sentence starting "#G" other than an RMC sentence, or shorter
                             // than 7 characters, clears the site information.
@@ -1525,21 +1525,21 @@ internal sealed partial class MountController : IDisposable
 
                                     if (fields.Length > 3)
                                     {
-                                        lastSerial = fields[1].Substring(0, 2) + ":" + fields[1].Substring(2, 2) + ":" + fields[1].Substring(4);
+                                        gpsTime = fields[1].Substring(0, 2) + ":" + fields[1].Substring(2, 2) + ":" + fields[1].Substring(4);
                                         string position = fields[2];
                                         // The position field is split on its N or S letter.
                                         // "4807N01131" gives "4807N" and "01131", which
-                                        // ParseCoordinates turns into deviceFirmware.
+                                        // ParseCoordinates turns into gpsPosition.
                                         if(position.Contains('N') || position.Contains('S'))
                                         {
                                             char hemisphere = position.Contains('N') ? 'N' : 'S';
                                             string[] coordinates = position.Split(hemisphere);
                                             if (coordinates.Length == 2)
                                             {
-                                                lastSuffix = coordinates[0] + hemisphere;
-                                                lastLabel = coordinates[1];
+                                                gpsLatitude = coordinates[0] + hemisphere;
+                                                gpsLongitude = coordinates[1];
 
-                                                deviceFirmware = ParseCoordinates(lastSuffix, lastLabel);
+                                                gpsPosition = ParseCoordinates(gpsLatitude, gpsLongitude);
                                             }
                                             else {
                                                 Log("Invalid Lat Measurement", true);
@@ -1553,40 +1553,40 @@ internal sealed partial class MountController : IDisposable
                                         // their leading zeros, so "07" becomes "7".
                                         if(fields[3] == "0" || fields[3] == "M")
                                         {
-                                            deviceModel2 = "0";
+                                            gpsSatellites = "0";
                                         }
                                         else
                                         {
-                                            deviceModel2 = fields[3].TrimStart('0');
+                                            gpsSatellites = fields[3].TrimStart('0');
                                         }
-                                        var satellites = Convert.ToUInt16(deviceModel2);
+                                        var satellites = Convert.ToUInt16(gpsSatellites);
                                         if (satellites >= 20) 
                                         { 
-                                            if(deviceModel2[1] == 0)
+                                            if(gpsSatellites[1] == 0)
                                             { 
-                                                deviceModel2 = deviceModel2.ToCharArray()[0].ToString();
+                                                gpsSatellites = gpsSatellites.ToCharArray()[0].ToString();
                                             }
                                             else
                                             {
-                                                deviceModel2 = "2+"; 
+                                                gpsSatellites = "2+"; 
                                             }
                                         }
 
                                         // ParseCoordinates signals out-of-range positions with the
                                         // text "BOUND ERROR". The site information is then cleared
                                         // after logging.
-                                        if(deviceFirmware.Equals("BOUND ERROR"))
+                                        if(gpsPosition.Equals("BOUND ERROR"))
                                         {
-                                            Log("GPS OUTSIDE BOUNDS GEOFENCED SPECIFIED, " + deviceModel2 + " STATS INVALID, SELF LISTENING DISABLED!", true);
+                                            Log("GPS OUTSIDE BOUNDS GEOFENCED SPECIFIED, " + gpsSatellites + " STATS INVALID, SELF LISTENING DISABLED!", true);
                                             ClearSiteInfo();
                                         }
 
                                         if (hasPendingFrame)
                                         {
-                                            Log("Timestamp: " + lastSerial, true);
-                                            Log("Latitude: " + lastSuffix + " " + lastLabel, true);
-                                            Log("Distance traveled in meters: " + deviceFirmware, true);
-                                            Log("Satellites: " + deviceModel2, true);
+                                            Log("Timestamp: " + gpsTime, true);
+                                            Log("Latitude: " + gpsLatitude + " " + gpsLongitude, true);
+                                            Log("Distance traveled in meters: " + gpsPosition, true);
+                                            Log("Satellites: " + gpsSatellites, true);
                                         }
 
                                         if (fields.Length > 5)
@@ -1594,14 +1594,14 @@ internal sealed partial class MountController : IDisposable
                                             // fields[4] is divided by 1000, so "12000" gives 12.
                                             // fields[5] is used only with more than 3 satellites
                                             // and becomes -1 otherwise.
-                                            signalStrength = (float)(Double.Parse(fields[4], System.Globalization.CultureInfo.InvariantCulture) / 1000);
+                                            calculatedSpeed = (float)(Double.Parse(fields[4], System.Globalization.CultureInfo.InvariantCulture) / 1000);
                                             if(satellites > 3)
                                             {
-                                                pollDelay = (float)Double.Parse(fields[5], System.Globalization.CultureInfo.InvariantCulture);
+                                                measuredSpeed = (float)Double.Parse(fields[5], System.Globalization.CultureInfo.InvariantCulture);
                                             }
                                             else
                                             {
-                                                pollDelay = -1;
+                                                measuredSpeed = -1;
                                             }
 
                                             // Each of bits 1, 2, 4 and 8 adds one label. A value
@@ -1630,28 +1630,28 @@ internal sealed partial class MountController : IDisposable
                                                 flagTexts.Add("RSSI: Present");
                                             }
 
-                                            modelCodeB = string.Join(", ", flagTexts);
+                                            gpsFlags = string.Join(", ", flagTexts);
 
                                             // Later tests overwrite earlier ones. With
-                                            // signalStrength 4 and 10 satellites both conditions
+                                            // calculatedSpeed 4 and 10 satellites both conditions
                                             // hold, and the low-satellite alarm wins.
-                                            modelCodeC = DetectorTypeCatalog.GetNoAlarm();
-                                            if(signalStrength <= 5 && satellites >= 8) 
+                                            gpsConditionAlert = DetectorTypeCatalog.GetNoAlarm();
+                                            if(calculatedSpeed <= 5 && satellites >= 8) 
                                             { 
-                                                modelCodeC = DetectorTypeCatalog.GetLowSpeedAlarm();
+                                                gpsConditionAlert = DetectorTypeCatalog.GetLowSpeedAlarm();
                                             }
 
-                                            if(signalStrength <= 15 && satellites >= 4)
+                                            if(calculatedSpeed <= 15 && satellites >= 4)
                                             {
-                                                modelCodeC = DetectorTypeCatalog.GetLowSatelliteAlarm();
+                                                gpsConditionAlert = DetectorTypeCatalog.GetLowSatelliteAlarm();
                                             }
 
                                             if (hasPendingFrame)
                                             {
-                                                Log("Speed Calculated: " + signalStrength.ToString(), true);
-                                                Log("Speed Measured: " + pollDelay.ToString(), true);
-                                                Log("Flags: " + modelCodeB, true);
-                                                Log("Condition Alert: " + modelCodeC, true);
+                                                Log("Speed Calculated: " + calculatedSpeed.ToString(), true);
+                                                Log("Speed Measured: " + measuredSpeed.ToString(), true);
+                                                Log("Flags: " + gpsFlags, true);
+                                                Log("Condition Alert: " + gpsConditionAlert, true);
                                             }
                                         }
                                     }
@@ -1670,7 +1670,7 @@ internal sealed partial class MountController : IDisposable
                                 Log("UNKNOWN MSG TYPE " + response, true);
                             }
 
-                            if (!previousSatellites.Equals(deviceModel2))
+                            if (!previousSatellites.Equals(gpsSatellites))
                             {
                                 RaiseErrorRaised(new EventArgs());
                             }

@@ -526,13 +526,13 @@ internal sealed partial class MountController : IDisposable
 
 				private bool isDetected = true;
 
-				private string lastSerial = string.Empty;
+				private string gpsTime = string.Empty;
 
-				private string lastLabel = string.Empty;
+				private string gpsLongitude = string.Empty;
 
-				private string lastSuffix = string.Empty;
+				private string gpsLatitude = string.Empty;
 
-				private volatile string deviceModel2 = string.Empty;
+				private volatile string gpsSatellites = string.Empty;
 
 				private ushort pollInterval = 5;
 
@@ -540,17 +540,17 @@ internal sealed partial class MountController : IDisposable
 				/// These three strings start with the same looked-up text that
 				/// GetInputAttenuationText returns for an unlisted input.
 				/// </summary>
-				private volatile string deviceFirmware = ObfuscatedStringCache.GetString(667391009);
+				private volatile string gpsPosition = ObfuscatedStringCache.GetString(667391009);
 
-				private volatile string modelCodeB = ObfuscatedStringCache.GetString(667391009);
+				private volatile string gpsFlags = ObfuscatedStringCache.GetString(667391009);
 
-				private volatile string modelCodeC = ObfuscatedStringCache.GetString(667391009);
+				private volatile string gpsConditionAlert = ObfuscatedStringCache.GetString(667391009);
 
-				private volatile float pollDelay = -1;
+				private volatile float measuredSpeed = -1;
 
 				private volatile ScanState scanState;
 
-				private volatile float signalStrength;
+				private volatile float calculatedSpeed;
 
 				private bool isEnabled2;
 
