@@ -1110,8 +1110,8 @@ internal sealed class ChartState
 					gapHeight = pendingRoute.GetStartX();
 					gapWidth = pendingRoute.GetStartY();
 					leftOffset = pendingRoute.GetInsetLeft();
-					rightOffset = pendingRoute.GetInsetTop();
-					topOffset = pendingRoute.GetInsetRight();
+					rightOffset = pendingRoute.GetInsetRight();
+					topOffset = pendingRoute.GetInsetTop();
 					bottomOffset = pendingRoute.GetInsetBottom();
 					spacing = pendingRoute.GetGap();
 					floor = pendingRoute.GetBaseline();

@@ -109,9 +109,9 @@ internal sealed class RenderSettings
 
 	private float insetLeft;
 
-	private float insetTop;
-
 	private float insetRight;
+
+	private float insetTop;
 
 	private float insetBottom;
 
@@ -321,14 +321,14 @@ internal sealed class RenderSettings
 		return insetLeft;
 	}
 
-	public float GetInsetTop()
-	{
-		return insetTop;
-	}
-
 	public float GetInsetRight()
 	{
 		return insetRight;
+	}
+
+	public float GetInsetTop()
+	{
+		return insetTop;
 	}
 
 	public float GetInsetBottom()
@@ -491,14 +491,14 @@ internal sealed class RenderSettings
 		fillStyle = style;
 	}
 
-	public void SetInsets(LayoutElement.ElementContext kind, float x, float y, float left, float top, float right, float bottom, float gapValue, float stepValue, float baselineValue)
+	public void SetInsets(LayoutElement.ElementContext kind, float x, float y, float left, float right, float top, float bottom, float gapValue, float stepValue, float baselineValue)
 	{
 		shapeKind = kind;
 		startX = x;
 		startY = y;
 		insetLeft = left;
-		insetTop = top;
 		insetRight = right;
+		insetTop = top;
 		insetBottom = bottom;
 		gap = gapValue;
 		baseline = baselineValue;
