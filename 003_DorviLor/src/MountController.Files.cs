@@ -1,7 +1,7 @@
 /*
  * Drives a serial-connected analyzer and keeps the state its display reads. Loading a recording
  * fills resultQueue, leftChannel or rightChannel, and then one shared sequence runs: it sets the
- * display range from the value range (max−5, min+15), the start offset, the amplitude step, the
+ * display range from the value range (min−5, max+15), the start offset, the amplitude step, the
  * last sample index and the mode, and builds a label from the average time between traces.
  * ApplyTraceLabels turns header text into settings and is skipped while connected. RecordPeak
  * fills a 16-slot range table, which BuildPeakString encodes into a character string of sample
@@ -419,14 +419,14 @@ internal sealed partial class MountController : IDisposable
 
                 double minValue;
                 double maxValue;
-                // The display range is derived from the data range: the high level is the maximum
-                // minus 5 and the low level is the minimum plus 15. For example, data from -110 to
-                // -20 gives a high of -25 and a low of -95. ApplyTraceLabels runs after the range
-                // is taken.
-                this.resultQueue.GetValueRange(out minValue, out maxValue, this.calibration);
+                // The display range is derived from the data range: the high setting (the floor)
+                // is the minimum minus 5 and the low setting (the ceiling) is the maximum plus 15.
+                // For example, data from -110 to -20 gives -115 and -5. ApplyTraceLabels runs after
+                // the range is taken.
+                this.resultQueue.GetValueRange(out maxValue, out minValue, this.calibration);
                 this.ApplyTraceLabels(configText, modelText);
-                this.SetPowerHighWithOffset(maxValue - 5.0D);
-                this.SetPowerLowWithOffset(minValue + 15.0D);
+                this.SetPowerHighWithOffset(minValue - 5.0D);
+                this.SetPowerLowWithOffset(maxValue + 15.0D);
                 profile = this.resultQueue.GetTrace(0);
                 this.SetStartOffsetWithCorrection(profile.GetStart());
                 this.amplitudeOffset = profile.GetStep();
@@ -481,9 +481,9 @@ internal sealed partial class MountController : IDisposable
         this.isCaptureActive = true;
         double minValue;
         double maxValue;
-        this.resultQueue.GetValueRange(out minValue, out maxValue, this.calibration);
-        this.SetPowerHighWithOffset(maxValue - 5.0D);
-        this.SetPowerLowWithOffset(minValue + 15.0D);
+        this.resultQueue.GetValueRange(out maxValue, out minValue, this.calibration);
+        this.SetPowerHighWithOffset(minValue - 5.0D);
+        this.SetPowerLowWithOffset(maxValue + 15.0D);
         SignalProfile profile = this.resultQueue.GetTrace(0);
         this.SetStartOffsetWithCorrection(profile.GetStart());
         this.amplitudeOffset = profile.GetStep();
@@ -537,10 +537,10 @@ internal sealed partial class MountController : IDisposable
                 double minValue;
                 double maxValue;
                 // The false flag passed to GetValueRange differs from the resultQueue call;
-                // otherwise the display range follows the same max−5 and min+15 rule.
-                this.leftChannel.GetValueRange(out minValue, out maxValue, this.calibration, false);
-                this.SetPowerHighWithOffset(maxValue - 5.0D);
-                this.SetPowerLowWithOffset(minValue + 15.0D);
+                // otherwise the display range follows the same min−5 and max+15 rule.
+                this.leftChannel.GetValueRange(out maxValue, out minValue, this.calibration, false);
+                this.SetPowerHighWithOffset(minValue - 5.0D);
+                this.SetPowerLowWithOffset(maxValue + 15.0D);
                 point = (FieldPointMessage)this.leftChannel.GetAt(0);
                 this.powerReading = point.Gain();
                 this.SetStartOffsetWithCorrection(point.BaseOffset());
@@ -594,9 +594,9 @@ internal sealed partial class MountController : IDisposable
                 this.isCaptureActive = true;
                 double minValue;
                 double maxValue;
-                this.rightChannel.GetValueRange(out minValue, out maxValue, this.calibration, false);
-                this.SetPowerHighWithOffset(maxValue - 5.0D);
-                this.SetPowerLowWithOffset(minValue + 15.0D);
+                this.rightChannel.GetValueRange(out maxValue, out minValue, this.calibration, false);
+                this.SetPowerHighWithOffset(minValue - 5.0D);
+                this.SetPowerLowWithOffset(maxValue + 15.0D);
                 point = (ValueStringParser)this.rightChannel.GetAt(0);
                 this.startFrequency2 = point.Gain();
                 this.SetStartOffsetWithCorrection(point.BaseOffset());

@@ -344,11 +344,11 @@ internal sealed class SignalRecording : BoundedRecordList
 	/// is scanned, otherwise every frame; each frame is walked using the first frame's sample
 	/// count, and instrument offsets apply whenever an instrument is given.
 	/// </summary>
-	public void GetValueRange (out double minScanFrame, out double maxScanFrame, CalibrationTable instrument, bool bandSwitched
+	public void GetValueRange (out double maximum, out double minimum, CalibrationTable instrument, bool bandSwitched
 		)
 	{
-		minScanFrame = -140.0;
-		maxScanFrame = 50.0;
+		maximum = -140.0;
+		minimum = 50.0;
 		if (GetLastIndex () < 0)
 		{
 			return;
@@ -359,13 +359,13 @@ internal sealed class SignalRecording : BoundedRecordList
 			for (ushort num2 = 0; num2 < Items[0].GetLength(); num2 += 1)
 			{
 				double num3 = ((ChannelData)Items[(int)num]).ReadSample (num2, instrument, instrument != null);
-				if (!seen || minScanFrame < num3)
+				if (!seen || maximum < num3)
 				{
-					minScanFrame = num3;
+					maximum = num3;
 				}
-				if (!seen || maxScanFrame > num3)
+				if (!seen || minimum > num3)
 				{
-					maxScanFrame = num3;
+					minimum = num3;
 				}
 				seen = true;
 			}
