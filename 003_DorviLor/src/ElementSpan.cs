@@ -22,9 +22,9 @@ internal ref partial struct ElementSpan<T>
     [CLSCompliant(false)]
     public unsafe ElementSpan(void* pointer, int length)
     {
-        // T is checked with IsReferenceFree before any field is set; a negative length throws,
+        // T is checked with IsReferenceOrContainsReferences before any field is set; a negative length throws,
         // naming the start argument.
-        if (MemoryHelpers.IsReferenceFree<T>())
+        if (MemoryHelpers.IsReferenceOrContainsReferences<T>())
         {
             ThrowHelper.ThrowInvalidType(typeof(T));
         }

@@ -36,9 +36,9 @@ internal ref partial struct MemorySpan<T>
 	[CLSCompliant(false)]
 	public unsafe MemorySpan(void* ptr, int length)
 	{
-		// The raw-pointer constructor rejects T whenever MemoryHelpers.IsReferenceFree<T>()
+		// The raw-pointer constructor rejects T whenever MemoryHelpers.IsReferenceOrContainsReferences<T>()
 		// returns true.
-		if (MemoryHelpers.IsReferenceFree<T>())
+		if (MemoryHelpers.IsReferenceOrContainsReferences<T>())
 		{
 			ThrowHelper.pbl(typeof(T));
 		}
