@@ -28,7 +28,7 @@ internal static class WaitWindowManager
     private static volatile bool keepOnTop = false;
     private static Thread uiThread = null;
     private static readonly AutoResetEvent formLoaded = new AutoResetEvent(false);
-    private static pt waitForm = null;
+    private static WaitForm waitForm = null;
     /// <summary>
     /// A nesting counter: each SetBusy(true) adds one and each SetBusy(false) removes one, so the
     /// form stays up until every caller has finished.
@@ -171,7 +171,7 @@ internal static class WaitWindowManager
     {
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
-        waitForm = new pt();
+        waitForm = new WaitForm();
         waitForm.StartPosition = FormStartPosition.Manual;
         waitForm.Load += (sender, e) =>
         {
@@ -208,7 +208,7 @@ internal static class WaitWindowManager
             {
                 waitForm.TopMost = false;
                 waitForm.Hide();
-                waitForm.fqz(string.Empty);
+                waitForm.SetText(string.Empty);
             }
         }
         bool busy = busyCount > 0;
@@ -225,11 +225,11 @@ internal static class WaitWindowManager
             }
         }
         if (hasColor)
-            waitForm.fqx(color);
+            waitForm.SetColor(color);
 
         // Text state is recorded at show time. For example, SetBusy(true) and SetText("Saving")
         // before a tick make the form appear with shownWithText true, and the text block below
-        // then passes "Saving" to fqz.
+        // then passes "Saving" to SetText.
         if (busy && !waitForm.Visible)
         {
             CenterWaitForm();
@@ -248,7 +248,7 @@ internal static class WaitWindowManager
             waitForm.Hide();
             // The form's text and both text fields are cleared together, so the comparison below
             // finds nothing to update.
-            waitForm.fqz(string.Empty);
+            waitForm.SetText(string.Empty);
             lock (textLock)
             {
                 isShown = false;
@@ -266,14 +266,14 @@ internal static class WaitWindowManager
         if (!string.Equals(currentText, shownText, StringComparison.Ordinal))
         {
             shownText = currentText;
-            waitForm.fqz(currentText);
+            waitForm.SetText(currentText);
         }
 
         if (busy)
         {
             // Repeated on every busy tick, together with restoring TopMost, while the form stays
             // visible.
-            waitForm.fra();
+            waitForm.BringToFrontAndRefresh();
             if (keepOnTop != waitForm.TopMost)
                 waitForm.TopMost = keepOnTop;
         }

@@ -5,11 +5,11 @@
 using System.Drawing;
 using System.Windows.Forms;
 
-internal sealed class pt : Form
+internal sealed class WaitForm : Form
 {
     private readonly Label textLabel = new Label();
 
-    public pt()
+    public WaitForm()
     {
         FormBorderStyle = FormBorderStyle.None;
         ShowInTaskbar = false;
@@ -19,21 +19,18 @@ internal sealed class pt : Form
         Controls.Add(textLabel);
     }
 
-    // Colour.
-    public void fqx(Color color)
+    public void SetColor(Color color)
     {
         BackColor = color;
     }
 
-    // Text.
-    public void fqz(string text)
+    public void SetText(string text)
     {
         Text = text;
         textLabel.Text = text;
     }
 
-    // To the front.
-    public void fra()
+    public void BringToFrontAndRefresh()
     {
         BringToFront();
         Refresh();
