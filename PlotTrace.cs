@@ -1,13 +1,13 @@
 /*
  * One marker line of a chart frame: the track it belongs to, its text, the y position of the
  * marker on each trace kind (-1 where not shown), its x position and how it is drawn. A DETECTOR
- * marker also carries the callout placed beside it. xph is the colour of a marker's own text.
+ * marker also carries the callout placed beside it. TextColor is the colour of a marker's own text.
  */
 using SharpDX.Mathematics.Interop;
 
 internal sealed class PlotTrace : System.IDisposable
 {
-    public static readonly RawColor4 xph = new RawColor4(1f, 1f, 1f, 1f);
+    public static readonly RawColor4 TextColor = new RawColor4(1f, 1f, 1f, 1f);
 
     private readonly LayoutElement.ElementContext context;
 
@@ -25,7 +25,7 @@ internal sealed class PlotTrace : System.IDisposable
 
     private bool visible;
 
-    private RawColor4 color = xph;
+    private RawColor4 color = TextColor;
 
     private Callout callout;
 
@@ -40,48 +40,48 @@ internal sealed class PlotTrace : System.IDisposable
         this.mode = mode;
     }
 
-    public void xpz(Callout value)
+    public void SetCallout(Callout value)
     {
         callout = value;
     }
 
-    public void xqa(TrackSettings.TrackMode value)
+    public void SetMode(TrackSettings.TrackMode value)
     {
         mode = value;
     }
 
-    public TrackSettings.TrackMode xqb()
+    public TrackSettings.TrackMode GetMode()
     {
         return mode;
     }
 
     /// <summary>Whether the marker is drawn.</summary>
-    public void xqd(bool value)
+    public void SetVisible(bool value)
     {
         visible = value;
     }
 
-    public string xqe()
+    public string GetText()
     {
         return text;
     }
 
-    public RawColor4 xqg()
+    public RawColor4 GetColor()
     {
         return color;
     }
 
-    public void xqh(RawColor4 value)
+    public void SetColor(RawColor4 value)
     {
         color = value;
     }
 
-    public float xqj()
+    public float GetX()
     {
         return x;
     }
 
-    public ushort xql()
+    public ushort GetTrack()
     {
         return track;
     }

@@ -2397,20 +2397,20 @@ internal sealed class TraceProcessor
                         surface.izu(null);
                         if (y > 0)
                         {
-                            surface.izu(new TextLabel(chartState.GetMode(), text, x, y, PlotTrace.xph, true, false, -1, StartupMarker.HorizontalAlign.CENTER, StartupMarker.VerticalAlign.TOP, false, 0f, WordWrapping.NoWrap));
+                            surface.izu(new TextLabel(chartState.GetMode(), text, x, y, PlotTrace.TextColor, true, false, -1, StartupMarker.HorizontalAlign.CENTER, StartupMarker.VerticalAlign.TOP, false, 0f, WordWrapping.NoWrap));
                         }
                     }
                 }
                 float[] positionCopy = (float[])positions.Clone();
                 float[] valueCopy = (float[])values.Clone();
                 PlotTrace marker = new PlotTrace(chartState.GetMode(), 0, text, positionCopy, x, 0f, trackMode);
-                marker.xqd(true);
-                marker.xqh(lineColor);
+                marker.SetVisible(true);
+                marker.SetColor(lineColor);
                 surface.izp().Add(marker);
                 surface.izl().Add(valueCopy);
-                if (marker.xqb() == TrackSettings.TrackMode.DETECTOR)
+                if (marker.GetMode() == TrackSettings.TrackMode.DETECTOR)
                 {
-                    marker.xpz(BuildCallout(marker, placed));
+                    marker.SetCallout(BuildCallout(marker, placed));
                 }
             }
             for (track = 1; track < chartState.GetTracks().Count; track++)
@@ -2462,13 +2462,13 @@ internal sealed class TraceProcessor
                             float[] positionCopy = (float[])positions.Clone();
                             float[] valueCopy = (float[])values.Clone();
                             PlotTrace marker = new PlotTrace(chartState.GetMode(), track, text, positionCopy, x, 0f, chartState.GetTracks()[track].GetMode());
-                            marker.xqd(true);
-                            marker.xqh(lineColor);
+                            marker.SetVisible(true);
+                            marker.SetColor(lineColor);
                             surface.izl().Add(valueCopy);
                             surface.izp().Add(marker);
-                            if (marker.xqb() == TrackSettings.TrackMode.DETECTOR)
+                            if (marker.GetMode() == TrackSettings.TrackMode.DETECTOR)
                             {
-                                marker.xpz(BuildCallout(marker, placed));
+                                marker.SetCallout(BuildCallout(marker, placed));
                             }
                         }
                     }
@@ -2506,8 +2506,8 @@ internal sealed class TraceProcessor
         float lineX, left, right;
         bool toRight;
         bool fits = false;
-        lineX = marker.xqj();
-        callout = new Callout(chartState.GetMode(), marker.xqe(), marker.xql(), lineX, marker.xqg(), chartState.GetTopOffset());
+        lineX = marker.GetX();
+        callout = new Callout(chartState.GetMode(), marker.GetText(), marker.GetTrack(), lineX, marker.GetColor(), chartState.GetTopOffset());
         toRight = true;
         left = lineX + 10;
         right = left + callout.GetLabel().GetWidth() + 4;
@@ -2524,7 +2524,7 @@ internal sealed class TraceProcessor
         placed.Add(spot);
         if (!fits)
         {
-            marker.xqa(TrackSettings.TrackMode.DISABLED);
+            marker.SetMode(TrackSettings.TrackMode.DISABLED);
             return null;
         }
         callout.GetLabel().SetTop(spot.Top + 2);
@@ -2943,8 +2943,8 @@ internal sealed class TraceProcessor
                         text = MapSurface.jaa(0, showLevel ? level : float.NaN, chartState.GetFormat(), chartState.GetPathName(path), showEnabled, frequency, TrackSettings.TrackMode.REFERENCE);
                     }
                     marker = new PlotTrace(chartState.GetMode(), 0, text, null, FrequencyToX((float)frequency), 0f, TrackSettings.TrackMode.REFERENCE);
-                    marker.xqd(true);
-                    marker.xqh(lineColor);
+                    marker.SetVisible(true);
+                    marker.SetColor(lineColor);
                     surface.izp().Add(marker);
                 }
             }
