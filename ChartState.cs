@@ -1347,7 +1347,7 @@ internal sealed class ChartState
 	{
 		if (markers != null)
 		{
-			return markers.Any((MarkerData marker) => marker.jyb().Count > 0);
+			return markers.Any((MarkerData marker) => marker.GetReadings().Count > 0);
 		}
 		return false;
 	}

@@ -35,27 +35,27 @@ internal sealed class MarkerData
         this.signalClass = signalClass;
     }
 
-    public List<Reading> jyb()
+    public List<Reading> GetReadings()
     {
         return readings;
     }
 
-    public bool jyh()
+    public bool IsBackgroundFilled()
     {
         return fillBackground;
     }
 
-    public Color jxz()
+    public Color GetColor()
     {
         return color;
     }
 
-    public ushort jyf()
+    public ushort GetShapeKind()
     {
         return shapeKind;
     }
 
-    public int jyj()
+    public int GetSignalClass()
     {
         return (int)signalClass;
     }

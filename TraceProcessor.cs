@@ -2983,7 +2983,7 @@ internal sealed class TraceProcessor
             for (marker = 0; marker < count; marker++)
             {
                 data = chartState.GetMarkers()[marker];
-                foreach (Reading reading in data.jyb())
+                foreach (Reading reading in data.GetReadings())
                 {
                     low = reading.GetPrimaryValue() - (reading.GetSecondaryValue() / 2);
                     high = reading.GetPrimaryValue() + (reading.GetSecondaryValue() / 2);
@@ -3019,7 +3019,7 @@ internal sealed class TraceProcessor
                             }
                             label.Append(levelText);
                         }
-                        LabelPainter painter = new LabelPainter(chartState.GetMode(), FrequencyToX((float)low), FrequencyToX((float)high), LevelToY(level), label.ToString(), data.jyh(), chartState.GetIsMirrored(), ThemeColors.acgv(data.jxz()), chartState.GetColumns(), data.jyf(), (MarkerData.SignalClass)data.jyj(), chartState.GetIsRotated());
+                        LabelPainter painter = new LabelPainter(chartState.GetMode(), FrequencyToX((float)low), FrequencyToX((float)high), LevelToY(level), label.ToString(), data.IsBackgroundFilled(), chartState.GetIsMirrored(), ThemeColors.acgv(data.GetColor()), chartState.GetColumns(), data.GetShapeKind(), (MarkerData.SignalClass)data.GetSignalClass(), chartState.GetIsRotated());
                         labels.Add(painter);
                     }
                 }
