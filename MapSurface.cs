@@ -1,8 +1,8 @@
 /*
  * The marker overlay of a chart frame: the marker lines, the frequency and the levels each marker
- * reads, the marker table's text rows, and the text over the peak marker. Getters and setters go
- * in pairs (izl/izm, izn/izo, izp/izq, izr/izs, izt/izu). The static members build the texts the
- * overlay shows and test whether a frequency lies on the chart. Dispose releases the texts.
+ * reads, the marker table's text rows, and the text over the peak marker, each with a getter and a
+ * setter. The static members build the texts the overlay shows and test whether a frequency lies on
+ * the chart. Dispose releases the texts.
  */
 using System;
 using System.Collections.Generic;
@@ -21,52 +21,52 @@ internal sealed class MapSurface : IDisposable
 
     private TextLabel peakText;
 
-    public List<float[]> izl()
+    public List<float[]> GetLevels()
     {
         return levels;
     }
 
-    public void izm(List<float[]> value)
+    public void SetLevels(List<float[]> value)
     {
         levels = value;
     }
 
-    public List<double> izn()
+    public List<double> GetFrequencies()
     {
         return frequencies;
     }
 
-    public void izo(List<double> value)
+    public void SetFrequencies(List<double> value)
     {
         frequencies = value;
     }
 
-    public List<PlotTrace> izp()
+    public List<PlotTrace> GetMarkers()
     {
         return markers;
     }
 
-    public void izq(List<PlotTrace> value)
+    public void SetMarkers(List<PlotTrace> value)
     {
         markers = value;
     }
 
-    public List<TextLabel> izr()
+    public List<TextLabel> GetRows()
     {
         return rows;
     }
 
-    public void izs(List<TextLabel> value)
+    public void SetRows(List<TextLabel> value)
     {
         rows = value;
     }
 
-    public TextLabel izt()
+    public TextLabel GetPeakText()
     {
         return peakText;
     }
 
-    public void izu(TextLabel value)
+    public void SetPeakText(TextLabel value)
     {
         peakText = value;
     }
@@ -76,7 +76,7 @@ internal sealed class MapSurface : IDisposable
     /// the frequency when showFrequency is set, and the level converted from dBm into format
     /// unless it is NaN. A disabled marker has no text.
     /// </summary>
-    public static string jaa(ushort track, float level, TraceData.AmplitudeUnit format, string name, bool showFrequency, double frequency, TrackSettings.TrackMode mode)
+    public static string FormatMarkerText(ushort track, float level, TraceData.AmplitudeUnit format, string name, bool showFrequency, double frequency, TrackSettings.TrackMode mode)
     {
         if (mode == TrackSettings.TrackMode.DISABLED)
         {
@@ -95,19 +95,19 @@ internal sealed class MapSurface : IDisposable
     }
 
     /// <summary>The heading of a track in the marker table: its number counted from 1 and its frequency.</summary>
-    public static string izy(double frequency, ushort track)
+    public static string FormatTrackHeading(double frequency, ushort track)
     {
         return (track + 1).ToString(CultureInfo.InvariantCulture) + " " + frequency.ToString("0.000", CultureInfo.InvariantCulture);
     }
 
     /// <summary>The start of a marker table row: the trace kind it reads.</summary>
-    public static string izx(TraceData.Mode mode)
+    public static string FormatRowStart(TraceData.Mode mode)
     {
         return mode.ToString() + " ";
     }
 
     /// <summary>Whether frequency lies from low to high, both included.</summary>
-    public static bool izz(double frequency, double low, double high)
+    public static bool IsInRange(double frequency, double low, double high)
     {
         return frequency >= low && frequency <= high;
     }

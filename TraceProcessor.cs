@@ -2328,7 +2328,7 @@ internal sealed class TraceProcessor
     /// <summary>
     /// Builds the marker overlay. Track 0 follows the overall peak of the displayed-mode trace; its
     /// frequency is written back as the track's scale and its marker is always added. Other enabled
-    /// tracks keep their stored frequency and are added only when izz accepts it and an enabled
+    /// tracks keep their stored frequency and are added only when IsInRange accepts it and an enabled
     /// trace could be read there. Each marker records every enabled mode's level and y position,
     /// -140 and -1 for modes not read, copies the levels into its track, and gets a callout in
     /// DETECTOR mode. The level table follows when ready and not paused.
@@ -2336,12 +2336,12 @@ internal sealed class TraceProcessor
     private MapSurface BuildMarkerSurface(SignalProfile[] traces)
     {
         MapSurface surface = new MapSurface();
-        surface.izq(null);
-        surface.izq(new List<PlotTrace>());
-        surface.izo(null);
-        surface.izo(new List<double>());
-        surface.izm(null);
-        surface.izm(new List<float[]>());
+        surface.SetMarkers(null);
+        surface.SetMarkers(new List<PlotTrace>());
+        surface.SetFrequencies(null);
+        surface.SetFrequencies(new List<double>());
+        surface.SetLevels(null);
+        surface.SetLevels(new List<float[]>());
         ushort track, mode;
         RawColor4 lineColor = ThemeColors.acgv(Color.FromArgb(chartState.GetFirstIndex()));
         try
@@ -2362,7 +2362,7 @@ internal sealed class TraceProcessor
                 if (peakTrace != null)
                 {
                     frequency = peakTrace.GetOverallPeak();
-                    surface.izn().Add(frequency);
+                    surface.GetFrequencies().Add(frequency);
                     peakLevel = (float)Math.Round(peakTrace.InterpolateLevel(frequency), 2);
                     chartState.GetTracks()[0].SetScale(frequency);
                 }
@@ -2386,18 +2386,18 @@ internal sealed class TraceProcessor
                 float x = FrequencyToX((float)frequency);
                 if (showText)
                 {
-                    text = MapSurface.jaa(0, chartState.GetIsVisible() ? peakLevel : float.NaN, chartState.GetFormat(), chartState.GetTrackName(0), chartState.GetIsEnabled(), frequency, trackMode);
+                    text = MapSurface.FormatMarkerText(0, chartState.GetIsVisible() ? peakLevel : float.NaN, chartState.GetFormat(), chartState.GetTrackName(0), chartState.GetIsEnabled(), frequency, trackMode);
                     if (trackMode == TrackSettings.TrackMode.NORMAL && !string.IsNullOrEmpty(text))
                     {
                         // The text sits 22 above the displayed mode's point and is left out when
                         // that would reach the top edge at 0 or above. Any earlier label is
                         // disposed of first.
                         float y = positions[(int)displayed] - 22;
-                        surface.izt()?.Dispose();
-                        surface.izu(null);
+                        surface.GetPeakText()?.Dispose();
+                        surface.SetPeakText(null);
                         if (y > 0)
                         {
-                            surface.izu(new TextLabel(chartState.GetMode(), text, x, y, PlotTrace.TextColor, true, false, -1, StartupMarker.HorizontalAlign.CENTER, StartupMarker.VerticalAlign.TOP, false, 0f, WordWrapping.NoWrap));
+                            surface.SetPeakText(new TextLabel(chartState.GetMode(), text, x, y, PlotTrace.TextColor, true, false, -1, StartupMarker.HorizontalAlign.CENTER, StartupMarker.VerticalAlign.TOP, false, 0f, WordWrapping.NoWrap));
                         }
                     }
                 }
@@ -2406,8 +2406,8 @@ internal sealed class TraceProcessor
                 PlotTrace marker = new PlotTrace(chartState.GetMode(), 0, text, positionCopy, x, 0f, trackMode);
                 marker.SetVisible(true);
                 marker.SetColor(lineColor);
-                surface.izp().Add(marker);
-                surface.izl().Add(valueCopy);
+                surface.GetMarkers().Add(marker);
+                surface.GetLevels().Add(valueCopy);
                 if (marker.GetMode() == TrackSettings.TrackMode.DETECTOR)
                 {
                     marker.SetCallout(BuildCallout(marker, placed));
@@ -2419,10 +2419,10 @@ internal sealed class TraceProcessor
                 {
                     chartState.GetTracks()[track].SetIsLocked(false);
                     double frequency = chartState.GetTrackValue(track);
-                    surface.izn().Add(frequency);
-                    // izz tests the frequency against a lower and an upper bound, both shifted by
+                    surface.GetFrequencies().Add(frequency);
+                    // IsInRange tests the frequency against a lower and an upper bound, both shifted by
                     // GetExtent.
-                    if (MapSurface.izz(frequency, chartState.GetBaseValue() + chartState.GetExtent(), chartState.GetComputedExtent() + chartState.GetExtent()))
+                    if (MapSurface.IsInRange(frequency, chartState.GetBaseValue() + chartState.GetExtent(), chartState.GetComputedExtent() + chartState.GetExtent()))
                     {
                         for (int i = 0; i < 5; i++)
                         {
@@ -2447,7 +2447,7 @@ internal sealed class TraceProcessor
                                     chartState.GetTracks()[track].SetIsLocked(true);
                                     if (showText && (int)displayed == mode)
                                     {
-                                        text = MapSurface.jaa(track, chartState.GetIsVisible() ? level : float.NaN, chartState.GetFormat(), chartState.GetTrackName(track), chartState.GetIsEnabled(), frequency, chartState.GetTracks()[track].GetMode());
+                                        text = MapSurface.FormatMarkerText(track, chartState.GetIsVisible() ? level : float.NaN, chartState.GetFormat(), chartState.GetTrackName(track), chartState.GetIsEnabled(), frequency, chartState.GetTracks()[track].GetMode());
                                     }
                                 }
                                 else
@@ -2464,8 +2464,8 @@ internal sealed class TraceProcessor
                             PlotTrace marker = new PlotTrace(chartState.GetMode(), track, text, positionCopy, x, 0f, chartState.GetTracks()[track].GetMode());
                             marker.SetVisible(true);
                             marker.SetColor(lineColor);
-                            surface.izl().Add(valueCopy);
-                            surface.izp().Add(marker);
+                            surface.GetLevels().Add(valueCopy);
+                            surface.GetMarkers().Add(marker);
                             if (marker.GetMode() == TrackSettings.TrackMode.DETECTOR)
                             {
                                 marker.SetCallout(BuildCallout(marker, placed));
@@ -2631,8 +2631,8 @@ internal sealed class TraceProcessor
     /// </summary>
     private void BuildMarkerTable(MapSurface surface)
     {
-        surface.izs(null);
-        surface.izs(new List<TextLabel>());
+        surface.SetRows(null);
+        surface.SetRows(new List<TextLabel>());
         ushort track;
         float y;
         ushort mode, modeIndex;
@@ -2654,15 +2654,15 @@ internal sealed class TraceProcessor
         {
             if (chartState.IsTrackEnabled(track))
             {
-                string title = MapSurface.izy(chartState.GetTrackValue(track), track);
+                string title = MapSurface.FormatTrackHeading(chartState.GetTrackValue(track), track);
                 header = new TextLabel(chartState.GetMode(), title, headerX, y, headerColor, true, false, -1, StartupMarker.HorizontalAlign.LEFT, StartupMarker.VerticalAlign.MIDDLE, false, 0f, WordWrapping.NoWrap);
                 y = header.GetTop() + header.GetHeight();
-                surface.izr().Add(header);
+                surface.GetRows().Add(header);
                 for (mode = 0; mode < 5; mode++)
                 {
                     if (chartState.GetMaskFlags()[mode])
                     {
-                        text = MapSurface.izx((TraceData.Mode)mode);
+                        text = MapSurface.FormatRowStart((TraceData.Mode)mode);
                         rowColor = mode == (int)displayed ? selectedColor : ThemeColors.acgu(ThemeColors.ThemeColor.GREEN);
                         bool hasLevels = chartState.IsTrackOn(track);
                         if (hasLevels)
@@ -2679,7 +2679,7 @@ internal sealed class TraceProcessor
                             text = ObfuscatedStringCache.GetString(667323081);
                         }
                         row = new TextLabel(chartState.GetMode(), text, rowX, y, rowColor, false, false, -1, StartupMarker.HorizontalAlign.LEFT, StartupMarker.VerticalAlign.MIDDLE, false, 0f, WordWrapping.NoWrap);
-                        surface.izr().Add(row);
+                        surface.GetRows().Add(row);
                         y = row.GetTop() + row.GetHeight();
                         if (!hasLevels)
                         {
@@ -2710,7 +2710,7 @@ internal sealed class TraceProcessor
                 {
                     if (chartState.GetMaskFlags()[modeIndex])
                     {
-                        line = MapSurface.izx((TraceData.Mode)modeIndex);
+                        line = MapSurface.FormatRowStart((TraceData.Mode)modeIndex);
                         if (chartState.IsTrackOn(track))
                         {
                             // Both levels are converted from the chart format to dBm before
@@ -2727,7 +2727,7 @@ internal sealed class TraceProcessor
                 }
                 block = new TextLabel(chartState.GetMode(), summary, headerX + 15, y, headerColor, false, false, -1, StartupMarker.HorizontalAlign.LEFT, StartupMarker.VerticalAlign.MIDDLE, false, 0f, WordWrapping.Wrap);
                 y = block.GetTop() + block.GetHeight();
-                surface.izr().Add(block);
+                surface.GetRows().Add(block);
             }
             // The limit is checked after each whole track, so that track's rows may run past it.
             if (y >= chartState.GetLastIndex())
@@ -2898,7 +2898,7 @@ internal sealed class TraceProcessor
     }
 
     /// <summary>
-    /// Adds a REFERENCE marker for each path frequency that izz accepts between the displayed-mode
+    /// Adds a REFERENCE marker for each path frequency that IsInRange accepts between the displayed-mode
     /// trace's first and last positions. The marker text shows level, name or enabled state as
     /// configured, and no per-mode levels are kept. A displayed trace with fewer than two points
     /// gives an empty surface.
@@ -2906,10 +2906,10 @@ internal sealed class TraceProcessor
     private MapSurface BuildPathSurface(SignalProfile[] traces)
     {
         MapSurface surface = new MapSurface();
-        surface.izq(null);
-        surface.izq(new List<PlotTrace>());
-        surface.izo(null);
-        surface.izm(null);
+        surface.SetMarkers(null);
+        surface.SetMarkers(new List<PlotTrace>());
+        surface.SetFrequencies(null);
+        surface.SetLevels(null);
         SignalProfile trace;
         ushort path;
         double frequency;
@@ -2934,18 +2934,18 @@ internal sealed class TraceProcessor
             for (path = 0; path < chartState.GetPathCount(); path++)
             {
                 frequency = chartState.GetPathValue(path);
-                if (MapSurface.izz(frequency, start, end))
+                if (MapSurface.IsInRange(frequency, start, end))
                 {
                     float level = (float)Math.Round(trace.InterpolateLevel(frequency), 2);
                     text = string.Empty;
                     if (showText)
                     {
-                        text = MapSurface.jaa(0, showLevel ? level : float.NaN, chartState.GetFormat(), chartState.GetPathName(path), showEnabled, frequency, TrackSettings.TrackMode.REFERENCE);
+                        text = MapSurface.FormatMarkerText(0, showLevel ? level : float.NaN, chartState.GetFormat(), chartState.GetPathName(path), showEnabled, frequency, TrackSettings.TrackMode.REFERENCE);
                     }
                     marker = new PlotTrace(chartState.GetMode(), 0, text, null, FrequencyToX((float)frequency), 0f, TrackSettings.TrackMode.REFERENCE);
                     marker.SetVisible(true);
                     marker.SetColor(lineColor);
-                    surface.izp().Add(marker);
+                    surface.GetMarkers().Add(marker);
                 }
             }
         }
