@@ -762,7 +762,7 @@ internal sealed class ChartState
 			{
 				// Only a layout with at least one item is returned, yet Reset clears the buffers
 				// either way.
-				if (pageLayout != null && pageLayout.vou().Count > 0)
+				if (pageLayout != null && pageLayout.GetRows().Count > 0)
 				{
 					data = new PrintPageData(null, null, null, null, null, null, pageLayout, null, null, null, -240f);
 				}

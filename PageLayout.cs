@@ -2,7 +2,7 @@
  * The summary page of a chart frame: up to capacity rows, one for each trace added, each the
  * trace's levels placed in the page's level window (0 at the floor, 1 at the ceiling, clamped)
  * and multiplied by the ratio. An empty row (null) stands for a trace slot left blank. Rows past
- * the capacity are dropped; voz ends the page, after which nothing more is added.
+ * the capacity are dropped; EndPage ends the page, after which nothing more is added.
  */
 using System;
 using System.Collections.Generic;
@@ -25,19 +25,19 @@ internal sealed class PageLayout
     }
 
     /// <summary>Sets the level window.</summary>
-    public void vow(double floor, double ceiling)
+    public void SetLevelWindow(double floor, double ceiling)
     {
         this.floor = floor;
         this.ceiling = ceiling;
     }
 
     /// <summary>Adds a blank row.</summary>
-    public void voy()
+    public void AddBlankRow()
     {
         AddRow(null);
     }
 
-    public void vox(SignalProfile trace, bool applyCalibration, double ratio)
+    public void AddTrace(SignalProfile trace, bool applyCalibration, double ratio)
     {
         float[] row = new float[trace.GetLength()];
         double range = ceiling - floor;
@@ -51,12 +51,12 @@ internal sealed class PageLayout
     }
 
     /// <summary>Ends the page.</summary>
-    public void voz()
+    public void EndPage()
     {
         complete = true;
     }
 
-    public List<float[]> vou()
+    public List<float[]> GetRows()
     {
         return rows;
     }

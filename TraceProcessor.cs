@@ -1806,7 +1806,7 @@ internal sealed class TraceProcessor
     /// <summary>
     /// Fills a PageLayout with up to GetCapacity traces, walking backwards from index, and hands it
     /// to ChartState. The main device layout always starts at the newest trace; otherwise the
-    /// caller's index is the start and voy() runs before each trace. A null trace is skipped but
+    /// caller's index is the start and AddBlankRow() runs before each trace. A null trace is skipped but
     /// still uses up one slot. Returns false only for an empty store.
     /// </summary>
     private bool DrawSummaryPage(TraceSet store, ushort index)
@@ -1824,7 +1824,7 @@ internal sealed class TraceProcessor
             return false;
         }
         layout = new PageLayout(chartState.GetCapacity());
-        layout.vow(chartState.GetFloor(), chartState.GetCeiling());
+        layout.SetLevelWindow(chartState.GetFloor(), chartState.GetCeiling());
         mainDevice = IsMainDevice();
         if (mainDevice)
         {
@@ -1838,16 +1838,16 @@ internal sealed class TraceProcessor
             trace = store.GetTrace(index);
             if (!mainDevice)
             {
-                layout.voy();
+                layout.AddBlankRow();
             }
             if (trace != null)
             {
-                layout.vox(trace, false, chartState.GetRatio());
+                layout.AddTrace(trace, false, chartState.GetRatio());
             }
             remaining--;
             index--;
         }
-        layout.voz();
+        layout.EndPage();
         chartState.SetSummary(layout);
         if (!chartState.IsErrorLogEmpty())
         {
