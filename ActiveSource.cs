@@ -2,7 +2,7 @@
  * One chart frame of traces in pixel coordinates: the x position of every point and, for each
  * trace kind (live, average, maximum, minimum, max-hold), its row of y positions, or null where
  * that kind is not shown; with the chart's bottom edge and the spacing the frame was laid out
- * with. yvm gives each row as a line, or null for a row that is not shown.
+ * with. GetLines gives each row as a line, or null for a row that is not shown.
  */
 using SharpDX.Mathematics.Interop;
 
@@ -24,7 +24,7 @@ internal sealed class ActiveSource
         this.Spacing = spacing;
     }
 
-    public PolyLine[] yvm()
+    public PolyLine[] GetLines()
     {
         PolyLine[] lines = new PolyLine[y.Length];
         for (int row = 0; row < y.Length; row++)

@@ -643,9 +643,9 @@ internal sealed class ChartState
 
 	/// <summary>
 	/// The flags are checked in order: display first, then level, then holder. Only when all three
-	/// are false is a full frame built, and that needs at least one line whose aahy value is zero
-	/// or more. Reset runs afterwards in every case, so buffered frame data is dropped even when
-	/// nothing qualified.
+	/// are false is a full frame built, and that needs at least one line whose GetSegmentCount value
+	/// is zero or more. Reset runs afterwards in every case, so buffered frame data is dropped even
+	/// when nothing qualified.
 	/// </summary>
 	public bool TryDrain(out PrintPageData data, bool displayOnly, bool levelOnly, bool holderOnly)
 	{
@@ -677,7 +677,7 @@ internal sealed class ChartState
 						data = new PrintPageData(null, null, null, null, null, null, null, null, null, stateHolder, -240f);
 					}
 				}
-				else if (activeSource != null && activeSource.yvm().Any((PolyLine item) => item != null && item.aahy() >= 0))
+				else if (activeSource != null && activeSource.GetLines().Any((PolyLine item) => item != null && item.GetSegmentCount() >= 0))
 				{
 					data = new PrintPageData(activeSource, primarySurface, overlaySurface, null, null, frameBitmap, null, signalProfile, labelPainters, stateHolder, -240f);
 				}
@@ -826,7 +826,7 @@ internal sealed class ChartState
 				counters.updateCount++;
 				// The replace count rises only when the source being replaced still had a non-null
 				// line.
-				if (activeSource != null && activeSource.yvm().Any((PolyLine item) => item != null))
+				if (activeSource != null && activeSource.GetLines().Any((PolyLine item) => item != null))
 				{
 					counters.replaceCount++;
 				}
@@ -876,7 +876,7 @@ internal sealed class ChartState
 			lock (syncRoot)
 			{
 				counters.updateCount++;
-				if (activeSource != null && activeSource.yvm().Any((PolyLine item) => item != null))
+				if (activeSource != null && activeSource.GetLines().Any((PolyLine item) => item != null))
 				{
 					counters.replaceCount++;
 				}

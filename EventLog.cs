@@ -19,12 +19,6 @@ internal class EventLog : SignalProfile
         return validPointCount;
     }
 
-    /// <summary>The same count as GetValidPointCount, under the name the worker uses.</summary>
-    public ushort fgy()
-    {
-        return GetValidPointCount();
-    }
-
     /// <summary>Marks how many points hold data; 0 empties the sweep.</summary>
     public void SetCount(ushort count)
     {
@@ -77,7 +71,7 @@ internal class EventLog : SignalProfile
     /// A snapshot of the sweep as it stands: its layout, samples, timestamp and valid count, which
     /// later points arriving in this sweep do not change.
     /// </summary>
-    public EventLog fhc()
+    public EventLog Snapshot()
     {
         EventLog copy = new EventLog();
         copy.StartX = StartX;

@@ -771,7 +771,7 @@ internal sealed partial class MountController : IDisposable
         try
         {
             Monitor.Enter(this.eventLog);
-            result = this.eventLog.fhc();
+            result = this.eventLog.Snapshot();
         }
         finally
         {

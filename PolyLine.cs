@@ -16,7 +16,7 @@ internal sealed class PolyLine
     }
 
     /// <summary>The number of segments, one for each point after the first.</summary>
-    public int aahy()
+    public int GetSegmentCount()
     {
         return Rest.Length;
     }

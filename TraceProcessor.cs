@@ -90,8 +90,8 @@ internal sealed class TraceProcessor
     }
 
     /// <summary>
-    /// Returns fhc() from the live source only when its fgy() count is above zero, otherwise null.
-    /// The count test and the fhc() call run inside one Monitor hold on liveSource, and any
+    /// Returns Snapshot() from the live source only when its GetValidPointCount() count is above zero, otherwise null.
+    /// The count test and the Snapshot() call run inside one Monitor hold on liveSource, and any
     /// exception turns into a null result instead of reaching the drawing code.
     /// </summary>
     internal EventLog TakeLiveSource()
@@ -100,9 +100,9 @@ internal sealed class TraceProcessor
         try
         {
             Monitor.Enter(liveSource);
-            if (liveSource != null && liveSource.fgy() > 0)
+            if (liveSource != null && liveSource.GetValidPointCount() > 0)
             {
-                result = liveSource.fhc();
+                result = liveSource.Snapshot();
             }
         }
         catch (Exception)
@@ -860,10 +860,10 @@ internal sealed class TraceProcessor
                     PrepareReduction(length, start, end, shown, reduced, highs, lows, out factor);
                 }
             }
-            // The loop runs over the stored length, or over the live count from fgy() when nothing
+            // The loop runs over the stored length, or over the live count from GetValidPointCount() when nothing
             // is stored. With both present, points beyond the live count come from the stored
             // trace.
-            ushort sampleCount = stored != null ? stored.GetLength() : live.fgy();
+            ushort sampleCount = stored != null ? stored.GetLength() : live.GetValidPointCount();
             // History depth handed to ComputeHistory, read from ChartState's GetVersion.
             uint depth = chartState.GetVersion();
             ushort normalPosition = 0;
@@ -1184,7 +1184,7 @@ internal sealed class TraceProcessor
                     PrepareReduction(length, start, end, shown, reduced, highs, lows, out factor);
                 }
             }
-            ushort sampleCount = stored != null ? stored.GetLength() : live.fgy();
+            ushort sampleCount = stored != null ? stored.GetLength() : live.GetValidPointCount();
             uint depth = chartState.GetVersion();
             ushort normalPosition = 0;
             ushort maximumPosition = 0;
@@ -1324,7 +1324,7 @@ internal sealed class TraceProcessor
             }
             else
             {
-                sampleCount = live.fgy();
+                sampleCount = live.GetValidPointCount();
             }
             uint depth = chartState.GetVersion();
             for (ushort point = 0; point < sampleCount; point++)
@@ -1452,7 +1452,7 @@ internal sealed class TraceProcessor
             }
             else
             {
-                sampleCount = live.fgy();
+                sampleCount = live.GetValidPointCount();
             }
             uint depth = chartState.GetVersion();
             for (ushort point = 0; point < sampleCount; point++)
@@ -1542,7 +1542,7 @@ internal sealed class TraceProcessor
             }
             else
             {
-                channelCount = live.fgy();
+                channelCount = live.GetValidPointCount();
             }
             // Sweeps longer than 59 points return false before anything is cleared or built.
             if (channelCount > 59)
@@ -1763,7 +1763,7 @@ internal sealed class TraceProcessor
             }
             else
             {
-                channelCount = live.fgy();
+                channelCount = live.GetValidPointCount();
             }
             if (channelCount > 59)
             {
@@ -1895,7 +1895,7 @@ internal sealed class TraceProcessor
             lastIndex = (ushort)(count - 1);
             stored = store.GetTrace(lastIndex);
         }
-        return (live != null || stored != null) && (count > 0 || live != null && live.fgy() > 0);
+        return (live != null || stored != null) && (count > 0 || live != null && live.GetValidPointCount() > 0);
     }
 
     /// <summary>
@@ -1964,7 +1964,7 @@ internal sealed class TraceProcessor
     {
         double level = 0;
         fromLive = false;
-        if (live != null && point < live.fgy())
+        if (live != null && point < live.GetValidPointCount())
         {
             fromLive = true;
             level = live.GetLevelCorrected(point, null, false);

@@ -62,13 +62,13 @@ public class LiveProcessingTests
 
             PrintPageData frame = WaitFor(() => chart.TryDrain(out PrintPageData data, false, false, false) ? data : null);
             Assert.NotNull(frame);
-            PolyLine live0 = frame.GetHeader().yvm()[0];
+            PolyLine live0 = frame.GetHeader().GetLines()[0];
             Assert.Equal(10f, live0.First.X);
             Assert.Equal(20f + 100f * 3f, live0.First.Y);
-            Assert.Equal(99, live0.aahy());
+            Assert.Equal(99, live0.GetSegmentCount());
             Assert.Equal(10f + 99 * 2f, live0.Rest[98].X);
             Assert.Equal(20f + 91f * 3f, live0.Rest[98].Y);
-            Assert.Null(frame.GetHeader().yvm()[1]);
+            Assert.Null(frame.GetHeader().GetLines()[1]);
 
             object[] relayed = worker.GetOutgoingQueue().ToArray();
             Assert.Equal("status text", relayed[0]);
