@@ -1,15 +1,16 @@
 /*
- * Int-array helpers that IntArrayKey uses: owv copies an array (null stays null), owp compares two
- * arrays by content and owu hashes an array by content, so equal contents give equal hashes.
+ * Int-array helpers that IntArrayKey uses: Copy copies an array (null stays null), ContentEquals
+ * compares two arrays by content and ContentHash hashes an array by content, so equal contents give
+ * equal hashes.
  */
 internal static class ArrayHelper
 {
-    internal static int[] owv(int[] values)
+    internal static int[] Copy(int[] values)
     {
         return values == null ? null : (int[])values.Clone();
     }
 
-    internal static bool owp(int[] first, int[] second)
+    internal static bool ContentEquals(int[] first, int[] second)
     {
         if (first == second)
         {
@@ -29,7 +30,7 @@ internal static class ArrayHelper
         return true;
     }
 
-    internal static int owu(int[] values)
+    internal static int ContentHash(int[] values)
     {
         if (values == null)
         {

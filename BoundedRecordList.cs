@@ -258,8 +258,8 @@ internal sealed class IntArrayKey : IntArrayBase
 
     internal IntArrayKey(int[] source)
     {
-        // Values pass through ArrayHelper.owv both on the way in and in GetValues.
-        values = ArrayHelper.owv(source);
+        // Values pass through ArrayHelper.Copy both on the way in and in GetValues.
+        values = ArrayHelper.Copy(source);
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -271,7 +271,7 @@ internal sealed class IntArrayKey : IntArrayBase
 
     public int[] GetValues()
     {
-        return ArrayHelper.owv(values);
+        return ArrayHelper.Copy(values);
     }
 
     public override bool Equals(object obj)
@@ -287,14 +287,14 @@ internal sealed class IntArrayKey : IntArrayBase
             return false;
         }
 
-        // Equality goes through owp and the hash through owu over the same array, so both must
-        // treat identical contents alike.
-        return ArrayHelper.owp(values, other.values);
+        // Equality goes through ContentEquals and the hash through ContentHash over the same array,
+        // so both must treat identical contents alike.
+        return ArrayHelper.ContentEquals(values, other.values);
     }
 
     public override int GetHashCode()
     {
-        return ArrayHelper.owu(values);
+        return ArrayHelper.ContentHash(values);
     }
 }
 

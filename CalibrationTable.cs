@@ -16,12 +16,6 @@ internal sealed class CalibrationTable
         return corrections.TryGetValue(frequencyMhz, out correction) ? correction : 0f;
     }
 
-    /// <summary>The same lookup as GetCorrection, under the name the frame classes use.</summary>
-    public float ipm(int frequencyMhz)
-    {
-        return GetCorrection(frequencyMhz);
-    }
-
     /// <summary>Whether a correction is held for the frequency written in key, in megahertz.</summary>
     public bool Contains(string key)
     {

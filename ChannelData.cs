@@ -101,7 +101,7 @@ internal class ChannelData : TraceData
 		{
 			if (inst != null && use_inst_offsets)
 			{
-				return (float)GetSamples () [(int)index] / 100f + inst.ipm ((int)gain);
+				return (float)GetSamples () [(int)index] / 100f + inst.GetCorrection ((int)gain);
 			}
 			return (float)GetSamples () [(int)index] / 100f;
 		}

@@ -1,6 +1,6 @@
 /*
- * The chart's colours as Direct2D colours: acgu for the named theme colours, acgv for any GDI+
- * colour, each channel scaled from 0..255 to 0..1.
+ * The chart's colours as Direct2D colours: FromTheme for the named theme colours, FromColor for any
+ * GDI+ colour, each channel scaled from 0..255 to 0..1.
  */
 using System.Drawing;
 using SharpDX.Mathematics.Interop;
@@ -13,12 +13,12 @@ internal static class ThemeColors
         GREEN
     }
 
-    public static RawColor4 acgu(ThemeColors.ThemeColor color)
+    public static RawColor4 FromTheme(ThemeColors.ThemeColor color)
     {
-        return acgv(color == ThemeColor.GREEN ? Color.Green : Color.LightGray);
+        return FromColor(color == ThemeColor.GREEN ? Color.Green : Color.LightGray);
     }
 
-    public static RawColor4 acgv(Color color)
+    public static RawColor4 FromColor(Color color)
     {
         return new RawColor4(color.R / 255f, color.G / 255f, color.B / 255f, color.A / 255f);
     }

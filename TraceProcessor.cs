@@ -2343,7 +2343,7 @@ internal sealed class TraceProcessor
         surface.SetLevels(null);
         surface.SetLevels(new List<float[]>());
         ushort track, mode;
-        RawColor4 lineColor = ThemeColors.acgv(Color.FromArgb(chartState.GetFirstIndex()));
+        RawColor4 lineColor = ThemeColors.FromColor(Color.FromArgb(chartState.GetFirstIndex()));
         try
         {
             bool showText = chartState.GetIsEnabled() || chartState.GetIsVisible() || chartState.GetHasNames();
@@ -2649,7 +2649,7 @@ internal sealed class TraceProcessor
         headerX = chartState.GetLeftOffset() + 4;
         float rowX = chartState.GetLeftOffset() + 8;
         TraceData.Mode displayed = GetDisplayedMode();
-        headerColor = ThemeColors.acgu(ThemeColors.ThemeColor.LIGHT_GRAY);
+        headerColor = ThemeColors.FromTheme(ThemeColors.ThemeColor.LIGHT_GRAY);
         for (track = 0; track < chartState.GetTracks().Count; track++)
         {
             if (chartState.IsTrackEnabled(track))
@@ -2663,7 +2663,7 @@ internal sealed class TraceProcessor
                     if (chartState.GetMaskFlags()[mode])
                     {
                         text = MapSurface.FormatRowStart((TraceData.Mode)mode);
-                        rowColor = mode == (int)displayed ? selectedColor : ThemeColors.acgu(ThemeColors.ThemeColor.GREEN);
+                        rowColor = mode == (int)displayed ? selectedColor : ThemeColors.FromTheme(ThemeColors.ThemeColor.GREEN);
                         bool hasLevels = chartState.IsTrackOn(track);
                         if (hasLevels)
                         {
@@ -2924,7 +2924,7 @@ internal sealed class TraceProcessor
         }
         try
         {
-            RawColor4 lineColor = ThemeColors.acgv(Color.FromArgb(chartState.GetTrackCount()));
+            RawColor4 lineColor = ThemeColors.FromColor(Color.FromArgb(chartState.GetTrackCount()));
             double start = trace.GetPosition(0);
             double end = trace.GetPosition((ushort)(trace.GetLength() - 1));
             showLevel = chartState.GetIsVisible();
@@ -3019,7 +3019,7 @@ internal sealed class TraceProcessor
                             }
                             label.Append(levelText);
                         }
-                        LabelPainter painter = new LabelPainter(chartState.GetMode(), FrequencyToX((float)low), FrequencyToX((float)high), LevelToY(level), label.ToString(), data.IsBackgroundFilled(), chartState.GetIsMirrored(), ThemeColors.acgv(data.GetColor()), chartState.GetColumns(), data.GetShapeKind(), (MarkerData.SignalClass)data.GetSignalClass(), chartState.GetIsRotated());
+                        LabelPainter painter = new LabelPainter(chartState.GetMode(), FrequencyToX((float)low), FrequencyToX((float)high), LevelToY(level), label.ToString(), data.IsBackgroundFilled(), chartState.GetIsMirrored(), ThemeColors.FromColor(data.GetColor()), chartState.GetColumns(), data.GetShapeKind(), (MarkerData.SignalClass)data.GetSignalClass(), chartState.GetIsRotated());
                         labels.Add(painter);
                     }
                 }

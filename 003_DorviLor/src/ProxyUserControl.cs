@@ -860,7 +860,7 @@ internal struct PackedPoint
 	}
 }
 /// <summary>
-/// Requires a non-null curve context. The optional data goes through ArrayHelper.owv both when
+/// Requires a non-null curve context. The optional data goes through ArrayHelper.Copy both when
 /// stored and again on every GetData.
 /// </summary>
 internal sealed class PayloadWrapper
@@ -881,7 +881,7 @@ internal sealed class PayloadWrapper
 			throw new ArgumentNullException(ObfuscatedStringCache.GetString(667307773));
 		}
 		this.context = context;
-		this.data = ArrayHelper.owv(data);
+		this.data = ArrayHelper.Copy(data);
 	}
 
 	public CurvePoint GetContext()
@@ -891,7 +891,7 @@ internal sealed class PayloadWrapper
 
 	public byte[] GetData()
 	{
-		return ArrayHelper.owv(data);
+		return ArrayHelper.Copy(data);
 	}
 }
 internal abstract class HostKeyVerifier : MessageBase2
