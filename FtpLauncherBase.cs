@@ -1,19 +1,20 @@
 /*
- * The base FtpUploadLauncher builds on (cko), and the FTP settings it reads (aeoc). aeop tells
- * whether an FTP server answers a login with the given user and password, aeol writes a log line,
- * aeob holds the command-line arguments the external program is started with. The settings come
- * from the program's configuration file (appSettings keys of the same names), empty when absent.
+ * The base FtpUploadLauncher builds on, and the FTP settings it reads (FtpSettings). CanLogIn tells
+ * whether an FTP server answers a login with the given user and password, Log writes a log line,
+ * launchArguments holds the command-line arguments the external program is started with. The
+ * settings come from the program's configuration file (appSettings keys of the same names), empty
+ * when absent.
  */
 using System;
 using System.Configuration;
 using System.Diagnostics;
 using System.Net;
 
-internal abstract class cko
+internal abstract class FtpLauncherBase
 {
-    protected string aeob = string.Empty;
+    protected string launchArguments = string.Empty;
 
-    protected bool aeop(string server, string user, string password)
+    protected bool CanLogIn(string server, string user, string password)
     {
         try
         {
@@ -28,18 +29,18 @@ internal abstract class cko
         }
         catch (Exception ex)
         {
-            aeol(server + ": " + ex.Message);
+            Log(server + ": " + ex.Message);
             return false;
         }
     }
 
-    protected void aeol(string message)
+    protected void Log(string message)
     {
         Trace.WriteLine(message);
     }
 }
 
-internal static class aeoc
+internal static class FtpSettings
 {
     public static string FTPServerName = Setting("FTPServerName");
     public static string FTPUserName = Setting("FTPUserName");

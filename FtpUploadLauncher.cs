@@ -12,7 +12,7 @@ using System.Windows.Forms;
 
 #pragma warning disable 1591
 
-internal sealed class FtpUploadLauncher : cko
+internal sealed class FtpUploadLauncher : FtpLauncherBase
 {
     public FtpUploadLauncher() { }
 
@@ -22,13 +22,13 @@ internal sealed class FtpUploadLauncher : cko
         if (interactive) Application.DoEvents();
         try
         {
-            if (!aeop(aeoc.FTPServerName, aeoc.FTPUserName, ObfuscatedStringCache.GetString(667414273)) &&
-                !aeop(aeoc.FTPServerName2, aeoc.FTPUserName2, ObfuscatedStringCache.GetString(667414273)) &&
-                !aeop(ObfuscatedStringCache.GetString(667414334) + aeoc.FTPServerIP, aeoc.FTPUserName, ObfuscatedStringCache.GetString(667414273)) &&
-                !aeop(ObfuscatedStringCache.GetString(667414334) + aeoc.FTPServerIP2, aeoc.FTPUserName2, ObfuscatedStringCache.GetString(667414273)))
+            if (!CanLogIn(FtpSettings.FTPServerName, FtpSettings.FTPUserName, ObfuscatedStringCache.GetString(667414273)) &&
+                !CanLogIn(FtpSettings.FTPServerName2, FtpSettings.FTPUserName2, ObfuscatedStringCache.GetString(667414273)) &&
+                !CanLogIn(ObfuscatedStringCache.GetString(667414334) + FtpSettings.FTPServerIP, FtpSettings.FTPUserName, ObfuscatedStringCache.GetString(667414273)) &&
+                !CanLogIn(ObfuscatedStringCache.GetString(667414334) + FtpSettings.FTPServerIP2, FtpSettings.FTPUserName2, ObfuscatedStringCache.GetString(667414273)))
             {
                 string msg = ObfuscatedStringCache.GetString(667375794);
-                aeol(msg);
+                Log(msg);
                 if (interactive) CodeImageRenderer.pty(msg, null, ObfuscatedStringCache.GetString(667375228), MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, default(LayoutForm.DialogOptions));
                 result = false;
             }
@@ -60,20 +60,20 @@ internal sealed class FtpUploadLauncher : cko
 
             if (exist)
             {
-                aeol(ObfuscatedStringCache.GetString(667375967) + pp);
-                Process.Start(pp, aeob);
-                aeol(ObfuscatedStringCache.GetString(667375982));
+                Log(ObfuscatedStringCache.GetString(667375967) + pp);
+                Process.Start(pp, launchArguments);
+                Log(ObfuscatedStringCache.GetString(667375982));
             }
             else
             {
-                aeol(ObfuscatedStringCache.GetString(667376031));
+                Log(ObfuscatedStringCache.GetString(667376031));
                 result = false;
             }
         }
         catch (Exception ex)
         {
             if (interactive) CodeImageRenderer.pty(ObfuscatedStringCache.GetString(667376049), null, ObfuscatedStringCache.GetString(667375228), MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, default(LayoutForm.DialogOptions));
-            aeol(ObfuscatedStringCache.GetString(667407858) + ex.ToString());
+            Log(ObfuscatedStringCache.GetString(667407858) + ex.ToString());
             result = false;
         }
         return result;

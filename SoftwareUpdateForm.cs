@@ -317,8 +317,7 @@ internal sealed class SoftwareUpdateForm : Form
         return (contentGroupBox.Width - width) / 2;
     }
 
-    // add
-    public void iwv(EventHandler handler)
+    public void AddLogHandler(EventHandler handler)
     {
         EventHandler original;
         EventHandler current = logHandler;
@@ -332,8 +331,7 @@ internal sealed class SoftwareUpdateForm : Form
         while (!ReferenceEquals(current, original));
     }
 
-    // remove
-    public void iww(EventHandler handler)
+    public void RemoveLogHandler(EventHandler handler)
     {
         EventHandler original;
         EventHandler current = logHandler;

@@ -49,13 +49,13 @@ public class FtpUploadLauncherTests
         try
         {
             string address = "ftp://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + "/";
-            aeoc.FTPServerName = address;
-            aeoc.FTPServerName2 = address;
-            aeoc.FTPUserName = "nobody";
-            aeoc.FTPUserName2 = "nobody";
+            FtpSettings.FTPServerName = address;
+            FtpSettings.FTPServerName2 = address;
+            FtpSettings.FTPUserName = "nobody";
+            FtpSettings.FTPUserName2 = "nobody";
             Assert.False(new FtpUploadLauncher().CheckServersAndStart(false));
 
-            aeoc.FTPUserName2 = "probe";
+            FtpSettings.FTPUserName2 = "probe";
             // The second server takes the login; the external program is not installed here, which
             // a non-interactive run does not count as a failure.
             Assert.True(new FtpUploadLauncher().CheckServersAndStart(false));
