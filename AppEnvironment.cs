@@ -36,7 +36,7 @@ internal static class AppEnvironment
 
 	public static byte[] DataKeyB = new byte[16];
 
-	public static string BuildId = BuildIdProvider.qzi();
+	public static string BuildId = BuildIdProvider.GetBuildId();
 
 	private static bool canRun = EnvironmentChecker.kva();
 

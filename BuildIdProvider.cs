@@ -3,7 +3,7 @@
  */
 internal static class BuildIdProvider
 {
-	public static string qzi()
+	public static string GetBuildId()
 	{
 		return typeof(BuildIdProvider).Assembly.ManifestModule.ModuleVersionId.ToString();
 	}

@@ -33,11 +33,11 @@ internal sealed class CodeEntryForm : Form
     {
         try
         {
-            CodeImageRenderer.ptq(this);
+            CodeImageRenderer.ShowCodeDialog(this);
         }
         catch
         {
-            CodeImageRenderer.pty(LocalizedResources.GetStringResource152(), this, ObfuscatedStringCache.GetString(667400905) + LocalizedResources.GetStringResource154(), MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, default(LayoutForm.DialogOptions));
+            CodeImageRenderer.ShowMessage(LocalizedResources.GetStringResource152(), this, ObfuscatedStringCache.GetString(667400905) + LocalizedResources.GetStringResource154(), MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, default(LayoutForm.DialogOptions));
         }
     }
 

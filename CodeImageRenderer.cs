@@ -3,8 +3,9 @@
  * Render turns a text into a square QR-code bitmap of the asked size (through the QRCoder
  * package), used by the markup dialog's code element; the empty first text falls back to the
  * second. The quiet-zone flag keeps or drops the blank border modules. CreateCodeImage draws the
- * code dialog's image, ptq shows that dialog, OpenLink opens a link in the system's browser and
- * pty shows a message box over an owner window. Language is the interface language Localizer keeps.
+ * code dialog's image, ShowCodeDialog shows that dialog, OpenLink opens a link in the system's
+ * browser and ShowMessage shows a message box over an owner window. Language is the interface
+ * language Localizer keeps.
  */
 using System;
 using System.Diagnostics;
@@ -40,7 +41,7 @@ internal static class CodeImageRenderer
     }
 
     /// <summary>Shows the code dialog with its own code and link over the owner.</summary>
-    public static void ptq(Form owner)
+    public static void ShowCodeDialog(Form owner)
     {
         using (ImagePreviewForm2 form = new ImagePreviewForm2())
         {
@@ -63,12 +64,12 @@ internal static class CodeImageRenderer
         }
         catch (Exception ex)
         {
-            pty(ex.Message, owner, caption, MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, default(LayoutForm.DialogOptions));
+            ShowMessage(ex.Message, owner, caption, MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, default(LayoutForm.DialogOptions));
         }
     }
 
     /// <summary>A message box over the owner (none when null); the system box has no dark mode.</summary>
-    public static DialogResult pty(string text, IWin32Window owner, string caption, MessageBoxButtons buttons = MessageBoxButtons.OK, MessageBoxIcon icon = MessageBoxIcon.None, MessageBoxDefaultButton defaultButton = MessageBoxDefaultButton.Button1, LayoutForm.DialogOptions options = default(LayoutForm.DialogOptions))
+    public static DialogResult ShowMessage(string text, IWin32Window owner, string caption, MessageBoxButtons buttons = MessageBoxButtons.OK, MessageBoxIcon icon = MessageBoxIcon.None, MessageBoxDefaultButton defaultButton = MessageBoxDefaultButton.Button1, LayoutForm.DialogOptions options = default(LayoutForm.DialogOptions))
     {
         return MessageBox.Show(owner, text, caption, buttons, icon, defaultButton);
     }

@@ -29,7 +29,7 @@ internal sealed class FtpUploadLauncher : FtpLauncherBase
             {
                 string msg = ObfuscatedStringCache.GetString(667375794);
                 Log(msg);
-                if (interactive) CodeImageRenderer.pty(msg, null, ObfuscatedStringCache.GetString(667375228), MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, default(LayoutForm.DialogOptions));
+                if (interactive) CodeImageRenderer.ShowMessage(msg, null, ObfuscatedStringCache.GetString(667375228), MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, default(LayoutForm.DialogOptions));
                 result = false;
             }
         }
@@ -72,7 +72,7 @@ internal sealed class FtpUploadLauncher : FtpLauncherBase
         }
         catch (Exception ex)
         {
-            if (interactive) CodeImageRenderer.pty(ObfuscatedStringCache.GetString(667376049), null, ObfuscatedStringCache.GetString(667375228), MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, default(LayoutForm.DialogOptions));
+            if (interactive) CodeImageRenderer.ShowMessage(ObfuscatedStringCache.GetString(667376049), null, ObfuscatedStringCache.GetString(667375228), MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, default(LayoutForm.DialogOptions));
             Log(ObfuscatedStringCache.GetString(667407858) + ex.ToString());
             result = false;
         }

@@ -13,7 +13,7 @@ internal static class ProgramCommands
 {
     public static CommandKind LastCommand { get; private set; }
 
-    public static void lmu(CommandKind command, string argument)
+    public static void Issue(CommandKind command, string argument)
     {
         LastCommand = command;
     }

@@ -176,11 +176,11 @@ internal sealed class SoftwareUpdateForm : Form
             {
                 case AppEnvironment.SoftwareKind.RFETOUCH_SOFTWARE:
                     succeeded = DownloadAndRunInstaller(StringTable.gso(-188879734), StringTable.gso(-188879662));
-                    ProgramCommands.lmu(CommandKind.UPDATE_SW, string.Empty);
+                    ProgramCommands.Issue(CommandKind.UPDATE_SW, string.Empty);
                     break;
                 case AppEnvironment.SoftwareKind.RFEWIN_SOFTWARE:
                     succeeded = DownloadAndRunInstaller(StringTable.gso(-188879823), StringTable.gso(-188879854));
-                    ProgramCommands.lmu(CommandKind.UPDATE_SW, string.Empty);
+                    ProgramCommands.Issue(CommandKind.UPDATE_SW, string.Empty);
                     break;
                 default:
                     Log(StringTable.gso(-188879860));
@@ -258,7 +258,7 @@ internal sealed class SoftwareUpdateForm : Form
             }
             else
             {
-                CodeImageRenderer.pty(LocalizedResources.meq(), this, StringTable.gso(-188880234));
+                CodeImageRenderer.ShowMessage(LocalizedResources.meq(), this, StringTable.gso(-188880234));
             }
         }
         catch (Win32Exception win32Exception)
@@ -272,14 +272,14 @@ internal sealed class SoftwareUpdateForm : Form
             else
             {
                 Log(StringTable.gso(-188880139) + fileName + StringTable.gso(-188954798) + win32Exception.ToString());
-                CodeImageRenderer.pty(LocalizedResources.met() + win32Exception.Message, this, StringTable.gso(-188880234));
+                CodeImageRenderer.ShowMessage(LocalizedResources.met() + win32Exception.Message, this, StringTable.gso(-188880234));
             }
         }
         catch (Exception ex)
         {
             success = false;
             Log(StringTable.gso(-188880139) + fileName + StringTable.gso(-188954798) + ex.ToString());
-            CodeImageRenderer.pty(LocalizedResources.met() + ex.Message, this, StringTable.gso(-188880234));
+            CodeImageRenderer.ShowMessage(LocalizedResources.met() + ex.Message, this, StringTable.gso(-188880234));
         }
 
         return success;
