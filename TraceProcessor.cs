@@ -1591,12 +1591,12 @@ internal sealed class TraceProcessor
                 // thirteen and twenty-eight variants, and 5 otherwise.
                 if (chartState.IsExtendedRange())
                 {
-                    frequency = WifiChannels.GetChannelInfo6Ghz(channel).upw;
+                    frequency = WifiChannels.GetChannelInfo6Ghz(channel).CenterMhz;
                     width = 20;
                 }
                 else if (chartState.IsVariantThirteen())
                 {
-                    frequency = WifiChannels.GetChannelInfo5Low(channel).upw;
+                    frequency = WifiChannels.GetChannelInfo5Low(channel).CenterMhz;
                     width = 20;
                 }
                 else if (chartState.IsVariantTwentyEight())
@@ -1606,7 +1606,7 @@ internal sealed class TraceProcessor
                 }
                 else
                 {
-                    frequency = WifiChannels.GetChannelInfo24(channel).upw;
+                    frequency = WifiChannels.GetChannelInfo24(channel).CenterMhz;
                     width = 5;
                 }
                 double displayed = level + offset;
@@ -1623,7 +1623,7 @@ internal sealed class TraceProcessor
                     {
                         if (listChannels)
                         {
-                            AddChannelText(channelTexts, WifiChannels.GetChannelInfo6Ghz(channel).upx.ToString(), displayed, WifiChannels.GetChannelInfo6Ghz(channel).upw, startup);
+                            AddChannelText(channelTexts, WifiChannels.GetChannelInfo6Ghz(channel).Channel.ToString(), displayed, WifiChannels.GetChannelInfo6Ghz(channel).CenterMhz, startup);
                         }
                         // Each channel's level is recorded before the group tests below run.
                         WifiChannels.RecordLevel(level);
@@ -1633,29 +1633,29 @@ internal sealed class TraceProcessor
                         // same pattern with their own tests, tables and colours.
                         if (list40 && WifiChannels.IsOddChannel(channel))
                         {
-                            double center = WifiChannels.GetChannelInfo6Ghz80(index40).upw;
+                            double center = WifiChannels.GetChannelInfo6Ghz80(index40).CenterMhz;
                             double peak = WifiChannels.GetPeakLevel(WifiChannels.PeakKind.PEAK_COL_BLUE);
                             peak += offset;
                             bars40.Add(BuildBar(center, 40, peak));
-                            AddChannelText(texts40, WifiChannels.GetChannelInfo6Ghz80(index40).upx.ToString(), peak, center, false);
+                            AddChannelText(texts40, WifiChannels.GetChannelInfo6Ghz80(index40).Channel.ToString(), peak, center, false);
                             index40++;
                         }
                         if (list80 && WifiChannels.IsValid40MhzEnd(channel))
                         {
-                            double center = WifiChannels.GetChannelInfo6Ghz160(index80).upw;
+                            double center = WifiChannels.GetChannelInfo6Ghz160(index80).CenterMhz;
                             double peak = WifiChannels.GetPeakLevel(WifiChannels.PeakKind.PEAK_COL_CYAN);
                             peak += offset;
                             bars80.Add(BuildBar(center, 80, peak));
-                            AddChannelText(texts80, WifiChannels.GetChannelInfo6Ghz160(index80).upx.ToString(), peak, center, false);
+                            AddChannelText(texts80, WifiChannels.GetChannelInfo6Ghz160(index80).Channel.ToString(), peak, center, false);
                             index80++;
                         }
                         if (list160 && WifiChannels.IsValid80MhzEnd(channel))
                         {
-                            double center = WifiChannels.GetChannelInfo6Ghz320(index160).upw;
+                            double center = WifiChannels.GetChannelInfo6Ghz320(index160).CenterMhz;
                             double peak = WifiChannels.GetPeakLevel(WifiChannels.PeakKind.PEAK_COL_GREEN);
                             peak += offset;
                             bars160.Add(BuildBar(center, 160, peak));
-                            AddChannelText(texts160, WifiChannels.GetChannelInfo6Ghz320(index160).upx.ToString(), peak, center, false);
+                            AddChannelText(texts160, WifiChannels.GetChannelInfo6Ghz320(index160).Channel.ToString(), peak, center, false);
                             index160++;
                         }
                     }
@@ -1667,13 +1667,13 @@ internal sealed class TraceProcessor
                     // regardless of the flags and records nothing for grouping.
                     if (chartState.IsVariantThirteen())
                     {
-                        AddChannelText(channelTexts, WifiChannels.GetChannelInfo5Low(channel).upx.ToString(), displayed, frequency, startup);
+                        AddChannelText(channelTexts, WifiChannels.GetChannelInfo5Low(channel).Channel.ToString(), displayed, frequency, startup);
                     }
                     else if (chartState.IsVariantTwentyEight())
                     {
                         if (listChannels)
                         {
-                            AddChannelText(channelTexts, WifiChannels.GetChannelInfo5Full(channel).upx.ToString(), displayed, WifiChannels.GetChannelInfo5Full(channel).upw, startup);
+                            AddChannelText(channelTexts, WifiChannels.GetChannelInfo5Full(channel).Channel.ToString(), displayed, WifiChannels.GetChannelInfo5Full(channel).CenterMhz, startup);
                         }
                         // Only channels for which IsReservedChannel holds are recorded and can add
                         // 40, 80 or 160 entries.
@@ -1686,7 +1686,7 @@ internal sealed class TraceProcessor
                                 double peak = WifiChannels.GetPeakLevel(WifiChannels.PeakKind.PEAK_COL_BLUE);
                                 peak += offset;
                                 bars40.Add(BuildBar(center, 40, peak));
-                                AddChannelText(texts40, WifiChannels.GetChannelInfo5Ghz40(index40).upx.ToString(), peak, WifiChannels.GetChannelInfo5Ghz40(index40).upw, false);
+                                AddChannelText(texts40, WifiChannels.GetChannelInfo5Ghz40(index40).Channel.ToString(), peak, WifiChannels.GetChannelInfo5Ghz40(index40).CenterMhz, false);
                                 index40++;
                             }
                             if (list80 && WifiChannels.IsValid40MhzStart(channel))
@@ -1695,7 +1695,7 @@ internal sealed class TraceProcessor
                                 double peak = WifiChannels.GetPeakLevel(WifiChannels.PeakKind.PEAK_COL_CYAN);
                                 peak += offset;
                                 bars80.Add(BuildBar(center, 80, peak));
-                                AddChannelText(texts80, WifiChannels.GetChannelInfo5Ghz80(index80).upx.ToString(), peak, WifiChannels.GetChannelInfo5Ghz80(index80).upw, false);
+                                AddChannelText(texts80, WifiChannels.GetChannelInfo5Ghz80(index80).Channel.ToString(), peak, WifiChannels.GetChannelInfo5Ghz80(index80).CenterMhz, false);
                                 index80++;
                             }
                             if (list160 && WifiChannels.IsValid80MhzStart(channel))
@@ -1704,7 +1704,7 @@ internal sealed class TraceProcessor
                                 double peak = WifiChannels.GetPeakLevel(WifiChannels.PeakKind.PEAK_COL_GREEN);
                                 peak += offset;
                                 bars160.Add(BuildBar(center, 160, peak));
-                                AddChannelText(texts160, WifiChannels.GetChannelInfo5Ghz160(index160).upx.ToString(), peak, WifiChannels.GetChannelInfo5Ghz160(index160).upw, false);
+                                AddChannelText(texts160, WifiChannels.GetChannelInfo5Ghz160(index160).Channel.ToString(), peak, WifiChannels.GetChannelInfo5Ghz160(index160).CenterMhz, false);
                                 index160++;
                             }
                         }

@@ -1,8 +1,8 @@
 /*
- * The channel tables WifiChannels fills: azq pairs each channel's centre frequency with its
- * channel number and hands them out by table position as yq entries (upw = centre frequency in
- * MHz, upx = channel number). PeakKind picks how many of the newest recorded levels GetPeakLevel
- * looks at; the colour names are what the chart calls the same widths.
+ * The channel tables WifiChannels fills: ChannelTable pairs each channel's centre frequency with its
+ * channel number and hands them out by table position as ChannelEntry values (CenterMhz, the centre
+ * frequency in MHz, and Channel, the channel number). PeakKind picks how many of the newest
+ * recorded levels GetPeakLevel looks at; the colour names are what the chart calls the same widths.
  */
 internal static partial class WifiChannels
 {
@@ -17,16 +17,16 @@ internal static partial class WifiChannels
     }
 }
 
-internal sealed class azq
+internal sealed class ChannelTable
 {
-    private readonly yq[] entries;
+    private readonly ChannelEntry[] entries;
 
-    public azq(double[] frequencies, double[] channels)
+    public ChannelTable(double[] frequencies, double[] channels)
     {
-        entries = new yq[frequencies.Length];
+        entries = new ChannelEntry[frequencies.Length];
         for (int index = 0; index < entries.Length; index++)
         {
-            entries[index] = new yq(frequencies[index], channels[index]);
+            entries[index] = new ChannelEntry(frequencies[index], channels[index]);
         }
     }
 
@@ -35,21 +35,21 @@ internal sealed class azq
         get { return entries.Length; }
     }
 
-    public yq this[int index]
+    public ChannelEntry this[int index]
     {
         get { return entries[index]; }
     }
 }
 
-internal sealed class yq
+internal sealed class ChannelEntry
 {
-    public readonly double upw;
+    public readonly double CenterMhz;
 
-    public readonly double upx;
+    public readonly double Channel;
 
-    public yq(double frequency, double channel)
+    public ChannelEntry(double frequency, double channel)
     {
-        upw = frequency;
-        upx = channel;
+        CenterMhz = frequency;
+        Channel = channel;
     }
 }

@@ -117,9 +117,9 @@ public class LiveProcessingTests
     [Fact]
     public void WifiChannelTablesAndGroupedPeaks()
     {
-        Assert.Equal(new[] { 2412.0, 1.0 }, new[] { WifiChannels.GetChannelInfo24(0).upw, WifiChannels.GetChannelInfo24(0).upx });
-        Assert.Equal(new[] { 5825.0, 165.0 }, new[] { WifiChannels.GetChannelInfo5Low(12).upw, WifiChannels.GetChannelInfo5Low(12).upx });
-        Assert.Equal(new[] { 5210.0, 42.0 }, new[] { WifiChannels.GetChannelInfo5Ghz80(0).upw, WifiChannels.GetChannelInfo5Ghz80(0).upx });
+        Assert.Equal(new[] { 2412.0, 1.0 }, new[] { WifiChannels.GetChannelInfo24(0).CenterMhz, WifiChannels.GetChannelInfo24(0).Channel });
+        Assert.Equal(new[] { 5825.0, 165.0 }, new[] { WifiChannels.GetChannelInfo5Low(12).CenterMhz, WifiChannels.GetChannelInfo5Low(12).Channel });
+        Assert.Equal(new[] { 5210.0, 42.0 }, new[] { WifiChannels.GetChannelInfo5Ghz80(0).CenterMhz, WifiChannels.GetChannelInfo5Ghz80(0).Channel });
         Assert.Equal(7115.0, WifiChannels.GetTopChannel());
 
         WifiChannels.ClearRecorded();
