@@ -286,12 +286,7 @@ internal sealed class SignalRecording : BoundedRecordList
 						// DateTime.Parse, which throws on text it cannot read.
 						if (text.Length == num4 && num4 > 0)
 						{
-							DateTime stamp;
-							if (!DateTime.TryParseExact (text, ObfuscatedStringCache.GetString (667413252), System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out stamp))
-							{
-								stamp = DateTime.Parse (text);
-							}
-							frame.SetTimestamp (stamp);
+							frame.SetTimestamp (TraceSet.ParseTimestamp (text));
 						}
 						float num6 = 0f;
 						for (ushort num7 = 0; num7 < channel_count2; num7 += 1)

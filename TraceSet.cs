@@ -2625,11 +2625,7 @@ internal sealed class TraceSet : BoundedRecordList
                             {
                                 // The text is read in the format it was written in, else by
                                 // DateTime.Parse; an empty field leaves the timestamp unset.
-                                if (!DateTime.TryParseExact(timestampText, ObfuscatedStringCache.GetString(667413252), CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime stamp))
-                                {
-                                    stamp = DateTime.Parse(timestampText);
-                                }
-                                trace.SetTimestamp(stamp);
+                                trace.SetTimestamp(TraceSet.ParseTimestamp(timestampText));
                             }
                         }
                         if (hasMetadata || state.FormatLevel >= 8)
@@ -2757,6 +2753,20 @@ internal sealed class TraceSet : BoundedRecordList
             }
         }
         return count;
+    }
+
+    /// <summary>
+    /// Reads a time stamp in the format the legacy writers (this class and SignalRecording) write it
+    /// in, in the current culture, else by DateTime.Parse, which throws on text it cannot read.
+    /// </summary>
+    internal static DateTime ParseTimestamp(string text)
+    {
+        DateTime stamp;
+        if (!DateTime.TryParseExact(text, ObfuscatedStringCache.GetString(667413252), CultureInfo.CurrentCulture, DateTimeStyles.None, out stamp))
+        {
+            stamp = DateTime.Parse(text);
+        }
+        return stamp;
     }
 
     private static string ReadTimestampText(ref TraceSet.LoadState state)
