@@ -971,7 +971,11 @@ internal static class AppEnvironment
 										MemoryStream memoryStream = new MemoryStream(imageBytes);
 										try
 										{
-											AppEnvironment.Status.Image = new Bitmap(memoryStream);
+											// A copy, because a bitmap read from a stream needs that stream for as long as it lives.
+											using (Bitmap decoded = new Bitmap(memoryStream))
+											{
+												AppEnvironment.Status.Image = new Bitmap(decoded);
+											}
 											AppEnvironment.Status.Log = AppEnvironment.Status.Log + StringDecoder.iaa(-1818512380) + Environment.NewLine;
 										}
 										finally
@@ -1184,7 +1188,10 @@ internal static class AppEnvironment
 											MemoryStream imageStream = new MemoryStream(imageBytes);
 											try
 											{
-												AppEnvironment.Status.Image = new Bitmap(imageStream);
+												using (Bitmap decoded = new Bitmap(imageStream))
+												{
+													AppEnvironment.Status.Image = new Bitmap(decoded);
+												}
 												AppEnvironment.Status.Log = AppEnvironment.Status.Log + StringDecoder.iaa(-1818523510) + Environment.NewLine;
 											}
 											finally
@@ -1430,7 +1437,7 @@ internal static class AppEnvironment
 							message += StringDecoder.iaa(-1818524804);
 							AppEnvironment.inError = true;
 						}
-						else if (string.Compare(maximumVersion, minimumVersion) < 0)
+						else if (AppEnvironment.IsVersionLower(maximumVersion, minimumVersion))
 						{
 							message = message + StringDecoder.iaa(-1818524924) + maximumVersion + StringDecoder.iaa(-1818543108) + minimumVersion + StringDecoder.iaa(-1818531783);
 							AppEnvironment.inError = true;
@@ -1552,7 +1559,12 @@ internal static class AppEnvironment
 				using (GZipStream gzipStream = new GZipStream(decodedStream, CompressionMode.Decompress))
 				{
 					byte[] buffer = new byte[112640000];
-					int count = gzipStream.Read(buffer, 0, buffer.Length);
+					int count = 0;
+					int read;
+					while ((read = gzipStream.Read(buffer, count, buffer.Length - count)) > 0)
+					{
+						count += read;
+					}
 					if (count > 0)
 					{
 						unpacked = new byte[count];
@@ -1634,7 +1646,9 @@ internal static class AppEnvironment
 						message = message + StringDecoder.iaa(-1818525622) + destination + Environment.NewLine;
 						using (MemoryStream memoryStream = new MemoryStream(unpacked))
 						{
-							AppEnvironment.TryExtractArchive(memoryStream, StringDecoder.iaa(-1818525679), true, false, out message);
+							string extractLog;
+							result = AppEnvironment.TryExtractArchive(memoryStream, StringDecoder.iaa(-1818525679), true, false, out extractLog);
+							message += extractLog;
 						}
 						message = string.Concat(new string[]
 						{

@@ -296,7 +296,7 @@ internal sealed class CircularBuffer
         }
         bool success = false;
         int index = -1;
-        System.Threading.Tasks.Parallel.For(start, start + num, delegate (int i, System.Threading.Tasks.ParallelLoopState loopState)
+        System.Threading.Tasks.ParallelLoopResult leadResult = System.Threading.Tasks.Parallel.For(start, num, delegate (int i, System.Threading.Tasks.ParallelLoopState loopState)
         {
             int num2 = (head + i) % GetCapacity();
             if (_Queue[num2] == byteOrderMarkLead)
@@ -308,11 +308,13 @@ internal sealed class CircularBuffer
         });
         if (success)
         {
+            // Offsets are tested in parallel, so the lowest one that broke is the first lead byte.
+            index = (int)leadResult.LowestBreakIteration.Value;
             success = false;
             int next = index + 1;
-            // The second pass tests for the remaining marker bytes at and just after the offset
-            // found by the first pass.
-            System.Threading.Tasks.Parallel.For(next, next + byteOrderMarkTail.Length, delegate (int j, System.Threading.Tasks.ParallelLoopState loopState)
+            // The second pass tests for the remaining marker bytes right after the lead byte found
+            // by the first pass.
+            System.Threading.Tasks.Parallel.For(next, next + 1, delegate (int j, System.Threading.Tasks.ParallelLoopState loopState)
             {
                 if (MatchesAt(j, byteOrderMarkTail))
                 {

@@ -802,6 +802,7 @@ public sealed class FirmwareUpdateForm : System.Windows.Forms.Form
 		{
 			Log(ex.ToString(), false);
 			Log(" Send Data to Charger Error: " + ex.Message, true);
+			_success = false;
 		}
 		finally
 		{

@@ -25,6 +25,8 @@ internal sealed class TextLabel : PointerTargetBase
   private VerticalAlign verticalAlign = VerticalAlign.Top;
   private int fontSize = 12;
   private string text = string.Empty;
+  private float padding;
+  private WordWrapping wrapping;
 
   public TextLabel(LayoutElement.ElementContext context, string text, float x, float y, RawColor4 color, bool bold, bool enabled, int order, HorizontalAlign horizontalAlign = HorizontalAlign.Center, VerticalAlign verticalAlign = VerticalAlign.Top, bool vertical = false, float padding = 20f, WordWrapping style = WordWrapping.Wrap)
     : base(context, enabled, order)
@@ -62,12 +64,13 @@ internal sealed class TextLabel : PointerTargetBase
 
   public void SetText(string value)
   {
-    // Unchanged text returns early. Otherwise alignment is reapplied from anchorX and the current
-    // top, and the size measured by UpdateFormat is kept.
+    // Unchanged text returns early. Otherwise the new text is measured with the last padding and
+    // wrapping, and alignment is reapplied from the anchor.
     if (!(this.text != value))
       return;
     this.text = value;
-    this.UpdatePosition(this.anchorX, this.GetTop());
+    this.UpdateFormat(this.padding, this.wrapping);
+    this.UpdatePosition(this.anchorX, this.anchorY);
   }
 
   public void SetOrigin(PointF origin) => this.UpdatePosition(origin.X, origin.Y);
@@ -79,12 +82,14 @@ internal sealed class TextLabel : PointerTargetBase
       return;
     this.fontSize = size;
     this.UpdateFormat(padding, WordWrapping.Wrap);
-    this.UpdatePosition(this.anchorX, this.GetTop());
+    this.UpdatePosition(this.anchorX, this.anchorY);
   }
 
   private void UpdateFormat(float padding, WordWrapping style)
   {
     FontWeight weight = this.bold ? FontWeight.Bold : FontWeight.Normal;
+    this.padding = padding;
+    this.wrapping = style;
     // The previous format is disposed before a new one is created, so repeated rebuilds release
     // each native format.
     this.textFormat?.Dispose();

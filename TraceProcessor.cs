@@ -343,6 +343,9 @@ internal sealed class TraceProcessor
                                                 // 131072 and traceFactor becomes 131072/2000 = 65.
                                                 // For 30000 points the budget stays 180000 and
                                                 // traceFactor stays 3.
+                                                // The lock is taken first, so the finally below
+                                                // always releases a lock that is held.
+                                                Monitor.Enter(traceStore);
                                                 traceFactor = 3;
                                                 pointBudget = sweep.GetLength() * 2 * traceFactor;
                                                 if (pointBudget < 131072)
@@ -350,9 +353,6 @@ internal sealed class TraceProcessor
                                                     pointBudget = 131072;
                                                     traceFactor = pointBudget / (sweep.GetLength() * 2);
                                                 }
-                                                // The worker holds the shared history's lock only
-                                                // for the count and the compression below.
-                                                Monitor.Enter(traceStore);
                                                 // Compresses only when at least traceFactor traces
                                                 // are still uncompressed, so a short history is left
                                                 // as it is.
@@ -1830,9 +1830,9 @@ internal sealed class TraceProcessor
         {
             index = (ushort)(count - 1);
         }
-        // Takes min(capacity, count) steps: with capacity 50 and 8 traces on the main device
-        // layout, it reads indexes 7 down to 0.
-        remaining = chartState.GetCapacity() > count ? count : chartState.GetCapacity();
+        // Takes min(capacity, count, index + 1) steps: with capacity 50 and 8 traces on the main
+        // device layout, it reads indexes 7 down to 0, and it never steps below index 0.
+        remaining = Math.Min(chartState.GetCapacity() > count ? count : chartState.GetCapacity(), index + 1);
         while (remaining > 0)
         {
             trace = store.GetTrace(index);
@@ -2713,9 +2713,9 @@ internal sealed class TraceProcessor
                         line = MapSurface.FormatRowStart((TraceData.Mode)modeIndex);
                         if (chartState.IsTrackOn(track))
                         {
-                            // Both levels are converted from the chart format to dBm before
-                            // subtracting.
-                            double difference = TraceData.ConvertUnit(chartState.GetFormat(), chartState.GetTrackLevel(track, modeIndex), TraceData.AmplitudeUnit.DBM) - TraceData.ConvertUnit(chartState.GetFormat(), chartState.GetTrackLevel(reference, modeIndex), TraceData.AmplitudeUnit.DBM);
+                            // Both levels are held in dBm, as the rows above read them, so their
+                            // difference is in dB whatever the chart format.
+                            double difference = chartState.GetTrackLevel(track, modeIndex) - chartState.GetTrackLevel(reference, modeIndex);
                             line = line + difference.ToString(ObfuscatedStringCache.GetString(667386812)) + ObfuscatedStringCache.GetString(667323130);
                         }
                         else

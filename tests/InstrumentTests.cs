@@ -26,6 +26,28 @@ public class InstrumentTests
     }
 
     [Fact]
+    public void ReceiveRingStripsOnlyAWholeMarkerInsideItsWindow()
+    {
+        // A marker past the end of the window (2 bytes from offset 4) is not looked at.
+        var ring = new CircularBuffer(64);
+        ring.TryWrite(new byte[] { 1, 2, 3, 4, 5, 6, 255, 254, 255, 254, 0 }, 11);
+        Assert.False(ring.TryStripByteOrderMark(2, true, 4));
+        Assert.Equal(11, ring.GetCount());
+
+        // The rest of the marker must follow its first byte directly.
+        ring = new CircularBuffer(64);
+        ring.TryWrite(new byte[] { 255, 1, 254, 255, 254, 0 }, 6);
+        Assert.False(ring.TryStripByteOrderMark(6, true, 0));
+        Assert.Equal(6, ring.GetCount());
+
+        // A whole marker after other bytes is stripped with what lies before it.
+        ring = new CircularBuffer(64);
+        ring.TryWrite(new byte[] { 7, 7, 255, 254, 255, 254, 0, 9 }, 8);
+        Assert.True(ring.TryStripByteOrderMark(8, true, 0));
+        Assert.Equal(1, ring.GetCount());
+    }
+
+    [Fact]
     public void AnalyzerSettingsRoundTripThroughJson()
     {
         var settings = new AnalyzerSettings();

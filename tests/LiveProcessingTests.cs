@@ -107,6 +107,13 @@ public class LiveProcessingTests
             queue.Enqueue(new SignalProfile(2400.0, 0.001, ref levels, DateTime.Now));
             Assert.NotNull(WaitFor(() => history.GetBlocksCopy().Count > 0 ? history : null));
             Assert.Equal(0, history.CountUncompressed(10));
+
+            // An empty sweep at the next try is reported, and the worker goes on relaying.
+            Thread.Sleep(20500);
+            var empty = new float[0];
+            queue.Enqueue(new SignalProfile(2400.0, 0.001, ref empty, DateTime.Now));
+            queue.Enqueue("still relaying");
+            Assert.NotNull(WaitFor(() => worker.GetOutgoingQueue().Contains("still relaying") ? history : null));
         }
         finally
         {

@@ -22,37 +22,37 @@ internal sealed class CbcBlockTransformer : BlockTransform
   {
     // Both remaining-length checks and the exact-count check must pass. For example, with 16-byte
     // blocks, a 20-byte input at offset 8 leaves 12 bytes and throws.
-    if (input.Length - inputOffset < CbcBlockTransformer.blockSize)
+    if (input.Length - inputOffset < this.blockSize)
       throw new ArgumentException(ObfuscatedStringCache.GetString(667304701));
-    if (output.Length - outputOffset < CbcBlockTransformer.blockSize)
+    if (output.Length - outputOffset < this.blockSize)
       throw new ArgumentException(ObfuscatedStringCache.GetString(667304720));
-    if (inputCount != CbcBlockTransformer.blockSize)
-      throw new ArgumentException(string.Format((IFormatProvider) CultureInfo.CurrentCulture, ObfuscatedStringCache.GetString(667304756), (object) CbcBlockTransformer.blockSize));
-    for (int index = 0; index < CbcBlockTransformer.blockSize; ++index)
-      CbcBlockTransformer.feedback[index] ^= input[inputOffset + index];
-    CbcBlockTransformer.cipher.EncryptBlock(CbcBlockTransformer.feedback, 0, inputCount, output, outputOffset);
+    if (inputCount != this.blockSize)
+      throw new ArgumentException(string.Format((IFormatProvider) CultureInfo.CurrentCulture, ObfuscatedStringCache.GetString(667304756), (object) this.blockSize));
+    for (int index = 0; index < this.blockSize; ++index)
+      this.feedback[index] ^= input[inputOffset + index];
+    this.cipher.EncryptBlock(this.feedback, 0, inputCount, output, outputOffset);
     // Copying the ciphertext back into feedback is what links this block to the next one. Without
     // it, each block would be encrypted on its own.
-    Buffer.BlockCopy((Array) output, outputOffset, (Array) CbcBlockTransformer.feedback, 0, CbcBlockTransformer.feedback.Length);
-    return CbcBlockTransformer.blockSize;
+    Buffer.BlockCopy((Array) output, outputOffset, (Array) this.feedback, 0, this.feedback.Length);
+    return this.blockSize;
   }
 
   public override int DecryptBlock(byte[] input, int inputOffset, int inputCount, byte[] output, int outputOffset)
   {
-    if (input.Length - inputOffset < CbcBlockTransformer.blockSize)
+    if (input.Length - inputOffset < this.blockSize)
       throw new ArgumentException(ObfuscatedStringCache.GetString(667304701));
-    if (output.Length - outputOffset < CbcBlockTransformer.blockSize)
+    if (output.Length - outputOffset < this.blockSize)
       throw new ArgumentException(ObfuscatedStringCache.GetString(667304720));
-    if (inputCount != CbcBlockTransformer.blockSize)
-      throw new ArgumentException(string.Format((IFormatProvider) CultureInfo.CurrentCulture, ObfuscatedStringCache.GetString(667304756), (object) CbcBlockTransformer.blockSize));
+    if (inputCount != this.blockSize)
+      throw new ArgumentException(string.Format((IFormatProvider) CultureInfo.CurrentCulture, ObfuscatedStringCache.GetString(667304756), (object) this.blockSize));
     // Decryption runs the steps in reverse: decrypt first, then XOR with the previous ciphertext
     // held in feedback.
-    CbcBlockTransformer.cipher.DecryptBlock(input, inputOffset, inputCount, output, outputOffset);
-    for (int index = 0; index < CbcBlockTransformer.blockSize; ++index)
-      output[outputOffset + index] ^= CbcBlockTransformer.feedback[index];
+    this.cipher.DecryptBlock(input, inputOffset, inputCount, output, outputOffset);
+    for (int index = 0; index < this.blockSize; ++index)
+      output[outputOffset + index] ^= this.feedback[index];
     // Feedback takes this call's input ciphertext only after the XOR, because the XOR still needs
     // the previous block.
-    Buffer.BlockCopy((Array) input, inputOffset, (Array) CbcBlockTransformer.feedback, 0, CbcBlockTransformer.feedback.Length);
-    return CbcBlockTransformer.blockSize;
+    Buffer.BlockCopy((Array) input, inputOffset, (Array) this.feedback, 0, this.feedback.Length);
+    return this.blockSize;
   }
 }

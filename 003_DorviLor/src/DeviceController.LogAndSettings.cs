@@ -627,6 +627,11 @@ internal sealed partial class DeviceController : IDisposable
 					double latitudeWhole = Convert.ToDouble(latitude.Substring(0, latitudeSplit), System.Globalization.CultureInfo.InvariantCulture);
 					double latitudeMinutes = Convert.ToDouble(latitude.Substring(latitudeSplit, latitude.Length - latitudeSplit - 1), System.Globalization.CultureInfo.InvariantCulture);
 					latitudeDegrees = latitudeWhole + latitudeMinutes / 60.0;
+					// The last letter, cut off above, is the hemisphere: S and W are negative.
+					if (char.ToUpper(latitude[latitude.Length - 1]) == 'S')
+					{
+						latitudeDegrees *= -1.0;
+					}
 					if (latitudeDegrees > maxLatitude || latitudeDegrees < -1.0 * maxLatitude)
 					{
 						isValid = false;
@@ -643,7 +648,10 @@ internal sealed partial class DeviceController : IDisposable
 					double longitudeWhole = Convert.ToDouble(longitude.Substring(0, longitudeSplit), System.Globalization.CultureInfo.InvariantCulture);
 					double longitudeMinutes = Convert.ToDouble(longitude.Substring(longitudeSplit, longitude.Length - longitudeSplit - 1), System.Globalization.CultureInfo.InvariantCulture);
 					longitudeDegrees = longitudeWhole + longitudeMinutes / 60.0;
-					longitudeDegrees *= -1.0;
+					if (char.ToUpper(longitude[longitude.Length - 1]) == 'W')
+					{
+						longitudeDegrees *= -1.0;
+					}
 					if (longitudeDegrees > maxLongitude || longitudeDegrees < -1.0 * maxLongitude)
 					{
 						isValid = false;

@@ -31,7 +31,7 @@ internal abstract class MacAlgorithm : MacAlgorithm2
         return BlobConverter.aadn(ComputeHmac(digest), expected);
     }
 
-    public override byte[] __n97f1992e1207c0c0f670adfd(byte[] input)
+    public override byte[] ComputeMac(byte[] input)
     {
         byte[] digest = ComputeDigest(input);
         byte[] digestInfo = ComputeHmac(digest);

@@ -1,11 +1,11 @@
 using System;
 
-internal sealed class TextRecord : OffsetMessage
+internal sealed class RemoveDirectoryRecord : OffsetMessage
 {
 	private byte[] _FileText;
 	private System.Text.Encoding _encoding;
 
-	public TextRecord(uint u1Key, uint u4Value, string pstrFileText, System.Text.Encoding psfData, System.Action<RecordContext> callback) : base(u1Key, u4Value, callback)
+	public RemoveDirectoryRecord(uint u1Key, uint u4Value, string pstrFileText, System.Text.Encoding psfData, System.Action<RecordContext> callback) : base(u1Key, u4Value, callback)
 	{
 		_setencSetEncoding(psfData);
 		_setFileText(pstrFileText);
