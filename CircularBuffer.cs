@@ -302,7 +302,6 @@ internal sealed class CircularBuffer
             if (_Queue[num2] == byteOrderMarkLead)
             {
                 success = true;
-                System.Threading.Interlocked.Exchange(ref index, i);
                 loopState.Break();
             }
         });

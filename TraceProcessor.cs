@@ -1832,7 +1832,7 @@ internal sealed class TraceProcessor
         }
         // Takes min(capacity, count, index + 1) steps: with capacity 50 and 8 traces on the main
         // device layout, it reads indexes 7 down to 0, and it never steps below index 0.
-        remaining = Math.Min(chartState.GetCapacity() > count ? count : chartState.GetCapacity(), index + 1);
+        remaining = Math.Min(Math.Min(chartState.GetCapacity(), count), index + 1);
         while (remaining > 0)
         {
             trace = store.GetTrace(index);
